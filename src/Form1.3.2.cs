@@ -1,0 +1,273 @@
+using Microsoft.Win32;
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Forms;
+using System.Net.NetworkInformation;
+using System.Net.Http;
+using System.Text.Json;
+using System.Drawing;
+
+namespace RalroRa
+{
+    public partial class Form1 : Form
+    {
+        private void SayfaUrunStokCiz()
+        {
+            TableLayoutPanel altToolbar = new TableLayoutPanel { Dock = DockStyle.Top, Height = 54, BackColor = Color.White, Padding = new Padding(8), ColumnCount = 9, RowCount = 1 };
+            float[] pcts = { 18f, 11f, 11f, 10f, 10f, 10f, 13f, 10f, 7f };
+            foreach (var p in pcts) altToolbar.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, p));
+
+            TextBox txtAra = new TextBox { PlaceholderText = "🔍 Barkod, ürün veya reyon ara...", Dock = DockStyle.Fill, Font = new Font("Segoe UI", 10f), Margin = new Padding(0, 3, 6, 3) };
+            Button btnKritik = GridButon("🚨 Azalanlar", Color.FromArgb(190, 18, 60));
+            Button btnYeni = GridButon("➕ Ürün Ekle", RenkAktifTab);
+            Button btnDuzenle = GridButon("✏️ Düzenle", RenkTuruncu);
+            Button btnReyon = GridButon("🗂️ Reyonlar", RenkTeal);
+            Button btnToplu = GridButon("📈 Zam/İnd.", RenkMor);
+            Button btnIceriAktar = GridButon("📥 İçeri Aktar", RenkYesil);
+            Button btnExcel = GridButon("📤 Excel Çıktı", Color.FromArgb(51, 65, 85));
+            Button btnSil = GridButon("🗑️ Sil", RenkKirmizi);
+
+            altToolbar.Controls.Add(txtAra, 0, 0); altToolbar.Controls.Add(btnKritik, 1, 0); altToolbar.Controls.Add(btnYeni, 2, 0); altToolbar.Controls.Add(btnDuzenle, 3, 0);
+            altToolbar.Controls.Add(btnReyon, 4, 0); altToolbar.Controls.Add(btnToplu, 5, 0); altToolbar.Controls.Add(btnIceriAktar, 6, 0); altToolbar.Controls.Add(btnExcel, 7, 0);
+            altToolbar.Controls.Add(btnSil, 8, 0);
+
+            Panel tableCard = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(14) };
+            DataGridView dgvList = ModernGrid();
+            dgvList.Columns.Add("ID", "No"); dgvList.Columns["ID"].FillWeight = 35f;
+            dgvList.Columns.Add("Barkod", "Barkod No"); dgvList.Columns["Barkod"].FillWeight = 85f;
+            dgvList.Columns.Add("Kategori", "Reyon / Kategori"); dgvList.Columns["Kategori"].FillWeight = 95f;
+            dgvList.Columns.Add("Ad", "Ürün Adı"); dgvList.Columns["Ad"].FillWeight = 155f;
+            dgvList.Columns.Add("Alis", "Alış Fiyatı"); dgvList.Columns["Alis"].FillWeight = 70f;
+            dgvList.Columns.Add("AlisKdv", "Alış KDV"); dgvList.Columns["AlisKdv"].FillWeight = 52f;
+            dgvList.Columns.Add("Satis", "Satış Fiyatı"); dgvList.Columns["Satis"].FillWeight = 75f;
+            dgvList.Columns.Add("SatisKdv", "Satış KDV"); dgvList.Columns["SatisKdv"].FillWeight = 52f;
+            dgvList.Columns.Add("Stok", "Stok Miktarı"); dgvList.Columns["Stok"].FillWeight = 80f;
+
+            bool sadeceKritik = false;
+            btnKritik.Click += (s, e) => { sadeceKritik = !sadeceKritik; btnKritik.BackColor = sadeceKritik ? Color.FromArgb(5, 150, 105) : Color.FromArgb(190, 18, 60); SayfaUrunStokCiz(); };
+            dgvList.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) new frmHizliUrunDuzenle(e.RowIndex).ShowDialog(); };
+            txtAra.TextChanged += (s, e) => FiltreleUrunler(dgvList, txtAra.Text, sadeceKritik);
+            btnYeni.Click += (s, e) => new frmUrunEkle().ShowDialog();
+            btnDuzenle.Click += (s, e) => {
+                if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Lütfen düzenlenecek üründen birine tıklayın.", "Uyarı"); return; }
+                new frmHizliUrunDuzenle(dgvList.SelectedRows[0].Index).ShowDialog();
+            };
+            btnReyon.Click += (s, e) => new frmReyonlar().ShowDialog();
+            btnToplu.Click += (s, e) => new frmTopluFiyat().ShowDialog();
+            btnIceriAktar.Click += (s, e) => new frmExcelAktar().ShowDialog();
+            btnExcel.Click += (s, e) => {
+                SaveFileDialog sfd = new SaveFileDialog { Filter = "Excel CSV (*.csv)|*.csv", FileName = $"UrunListesi_{DateTime.Now:yyyyMMdd}.csv" };
+                if (sfd.ShowDialog() == DialogResult.OK) {
+                    StringBuilder sb = new StringBuilder("Barkod;UrunAdi;Kategori;Birim;AlisFiyati;SatisFiyati;StokMiktari\n");
+                    foreach (var u in MarketVeritabani.Veri.Urunler) sb.AppendLine($"{u.Barkod};{u.UrunAdi};{u.Kategori};{u.Birim};{u.AlisFiyati:0.##};{u.SatisFiyati:0.##};{u.StokMiktari:0.##}");
+                    System.IO.File.WriteAllText(sfd.FileName, sb.ToString(), Encoding.UTF8);
+                    MessageBox.Show("Ürünler Excel (CSV) formatında dışa aktarıldı!", "Örnek Yazılım");
+                }
+            };
+            btnSil.Click += (s, e) => {
+                if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Silmek için ürün seçin.", "Uyarı"); return; }
+                int idx = dgvList.SelectedRows[0].Index;
+                if (MessageBox.Show("Seçili ürünü kalıcı olarak silmek istiyor musunuz?", "Onay", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
+                    MarketVeritabani.Veri.Urunler.RemoveAt(idx);
+                    MarketVeritabani.Kaydet();
+                    SayfaUrunStokCiz();
+                }
+            };
+
+            FiltreleUrunler(dgvList, "", false);
+            tableCard.Controls.Add(dgvList);
+            pnlContent.Controls.Add(tableCard);
+            pnlContent.Controls.Add(altToolbar);
+        }
+
+        // ETIKET
+        private void SayfaEtiketBasimStudyosuCiz()
+        {
+            TableLayoutPanel container = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 1 };
+            container.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 54f));
+            container.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 46f));
+
+            Panel leftPanel = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Margin = new Padding(0, 0, 10, 0), Padding = new Padding(15) };
+            TextBox txtAra = new TextBox { PlaceholderText = "🔍 Barkod veya ürün adı ara...", Dock = DockStyle.Top, Font = new Font("Segoe UI", 10.5f) };
+            DataGridView dgvUrun = ModernGrid();
+            dgvUrun.Columns.Add("ID", "No"); dgvUrun.Columns["ID"].FillWeight = 35f;
+            dgvUrun.Columns.Add("Barkod", "Barkod"); dgvUrun.Columns["Barkod"].FillWeight = 85f;
+            dgvUrun.Columns.Add("Ad", "Ürün Adı"); dgvUrun.Columns["Ad"].FillWeight = 150f;
+            dgvUrun.Columns.Add("Fiyat", "Satış Fiyatı"); dgvUrun.Columns["Fiyat"].FillWeight = 75f;
+
+            Panel rightPanel = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(20) };
+
+            ComboBox cmbSablon = new ComboBox { Location = new Point(165, 49), Width = 295, Font = new Font("Segoe UI", 9.5f), DropDownStyle = ComboBoxStyle.DropDownList };
+            cmbSablon.Items.AddRange(new object[] { "Ürün Barkod Etiketi (40x20mm - Standart)", "Ürün Barkod Etiketi (50x30mm - Orta)", "Standart Market Raf Etiketi (80x40mm)", "Büyük Kampanya Etiketi (A6)" });
+            cmbSablon.SelectedIndex = 0;
+
+            ComboBox cmbRenk = new ComboBox { Location = new Point(165, 89), Width = 295, Font = new Font("Segoe UI", 9.5f), DropDownStyle = ComboBoxStyle.DropDownList };
+            cmbRenk.Items.AddRange(new object[] { "Beyaz Standart Zemin (#FFFFFF)", "Sarı Kampanya Zemini (#FEF08A)", "Turuncu Fırsat Zemini (#FED7AA)" });
+            cmbRenk.SelectedIndex = 0;
+
+            NumericUpDown nudAdet = new NumericUpDown { Location = new Point(165, 129), Width = 110, Font = new Font("Segoe UI", 10.5f, FontStyle.Bold), Minimum = 1, Maximum = 500, Value = 1 };
+            CheckBox chkBarkodCizgi = new CheckBox { Text = "Gerçek Barkod Çizgisi (Code128)", Location = new Point(20, 168), AutoSize = true, Checked = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold) };
+            CheckBox chkKdvGoster = new CheckBox { Text = "Birim ve Tarih Göster (Raf Etiketi)", Location = new Point(235, 168), AutoSize = true, Checked = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold) };
+
+            MarketUrun? seciliUrunEtiket = MarketVeritabani.Veri.Urunler.FirstOrDefault();
+
+            Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = Color.FromArgb(241, 245, 249), BorderStyle = BorderStyle.FixedSingle };
+            pnlOnizleme.Paint += (s, e) =>
+            {
+                if (seciliUrunEtiket == null) return;
+                e.Graphics.Clear(ColorTranslator.FromHtml(cmbRenk.SelectedIndex == 0 ? "#FFFFFF" : cmbRenk.SelectedIndex == 1 ? "#FEF08A" : "#FED7AA"));
+                e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                using (Font fEtAd = new Font("Segoe UI Variable", 15f, FontStyle.Bold)) e.Graphics.DrawString(seciliUrunEtiket.UrunAdi, fEtAd, Brushes.Black, new Rectangle(12, 12, 270, 140));
+                using (Font fEtFiyat = new Font("Consolas", 34f, FontStyle.Bold)) e.Graphics.DrawString($"₺{seciliUrunEtiket.SatisFiyati:0.00}", fEtFiyat, new SolidBrush(Color.FromArgb(185, 28, 28)), new PointF(12, 80));
+
+                if (chkBarkodCizgi.Checked)
+                {
+                    string dBarkodRakam = seciliUrunEtiket.Barkod; char dStart = '\u00EC'; int dChecksum = 104;
+                    for (int i = 0; i < dBarkodRakam.Length; i++) { char c = dBarkodRakam[i]; char patInt = c == '0' ? '\u00F2' : c == '1' ? '\u00E3' : c == '2' ? '\u00E4' : c == '3' ? '\u00E5' : c == '4' ? '\u00E6' : c == '5' ? '\u00E7' : c == '6' ? '\u00E8' : c == '7' ? '\u00E9' : c == '8' ? '\u00EA' : '\u00EB'; dStart += patInt; dChecksum += (i + 1) * (c - '0'); }
+                    dStart += (char)(dChecksum % 103);
+                    using (Font fBar = new Font("X-Barcode", 32f)) e.Graphics.DrawString("" + dStart + dBarkodRakam + '\u00EE', fBar, Brushes.Black, new PointF(12, 130));
+                    using (Font fText = new Font("Segoe UI", 9f, FontStyle.Bold)) e.Graphics.DrawString(dBarkodRakam, fText, Brushes.Black, new PointF(150, 168));
+                }
+            };
+
+            // Eventlar
+            dgvUrun.SelectionChanged += (s, e) => { if (dgvUrun.CurrentRow != null) { int rIdx = int.Parse(dgvUrun.CurrentRow.Cells["ID"].Value?.ToString() ?? "0") - 1; seciliUrunEtiket = MarketVeritabani.Veri.Urunler[rIdx]; pnlOnizleme.Invalidate(); } };
+            cmbRenk.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
+            cmbSablon.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
+            chkBarkodCizgi.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
+            chkKdvGoster.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
+            txtAra.TextChanged += (s, e) => FiltrUrunEtiket(dgvUrun, txtAra.Text);
+
+            Button btnYazdirSecili = new Button
+            {
+                Text = "🖨️ SEÇİLİ ÜRÜN İÇİN BARKOD / ETİKET YAZDIR",
+                Location = new Point(20, 438),
+                Size = new Size(440, 48),
+                BackColor = RenkAktifTab,
+                ForeColor = Color.White,
+                Font = new Font("Segoe UI", 10.5f, FontStyle.Bold)
+            };
+            btnYazdirSecili.FlatStyle = FlatStyle.Flat;
+            btnYazdirSecili.Cursor = Cursors.Hand;
+            btnYazdirSecili.FlatAppearance.BorderSize = 0;
+            btnYazdirSecili.Click += (s, e) => BarkodYazdirmaMotoru.BarkodBas(seciliUrunEtiket, cmbSablon.SelectedIndex, cmbRenk.SelectedIndex, (int)nudAdet.Value, chkBarkodCizgi.Checked, chkKdvGoster.Checked);
+
+            Button btnToplu = new Button
+            {
+                Text = "📋 STOKTAKİ TÜM ÜRÜNLERE TOPLU RAF ETİKETİ BAS (A4)",
+                Location = new Point(20, 496),
+                Size = new Size(440, 44),
+                BackColor = RenkTeal,
+                ForeColor = Color.White,
+                Font = new Font("Segoe UI", 9.5f, FontStyle.Bold)
+            };
+            btnToplu.FlatStyle = FlatStyle.Flat;
+            btnToplu.Cursor = Cursors.Hand;
+            btnToplu.FlatAppearance.BorderSize = 0;
+            btnToplu.Click += (s, e) => BarkodYazdirmaMotoru.BarkodBas(null, cmbSablon.SelectedIndex, cmbRenk.SelectedIndex, (int)nudAdet.Value, chkBarkodCizgi.Checked, chkKdvGoster.Checked);
+
+            FiltrUrunEtiket(dgvUrun, "");
+
+            leftPanel.Controls.Add(dgvUrun);
+            leftPanel.Controls.Add(txtAra);
+            leftPanel.Controls.Add(new Label { Text = "📦 1. Adım: Barkodu/Etiketi Basılacak Ürünü Seçin", Font = new Font("Segoe UI", 11f, FontStyle.Bold), Dock = DockStyle.Top, Height = 30 });
+
+            rightPanel.Controls.AddRange(new Control[] { new Label { Text = "🏷️ 2. Adım: Barkod & Etiket Tasarımı ve Canlı Önizleme", Font = new Font("Segoe UI", 11f, FontStyle.Bold), Location = new Point(20, 15), AutoSize = true }, new Label { Text = "Etiket Şablonu:", Location = new Point(20, 52), AutoSize = true, Font = new Font("Segoe UI", 9.5f, FontStyle.Bold) }, cmbSablon, new Label { Text = "Zemin Rengi:", Location = new Point(20, 92), AutoSize = true, Font = new Font("Segoe UI", 9.5f, FontStyle.Bold) }, cmbRenk, new Label { Text = "Etiket Adedi:", Location = new Point(20, 132), AutoSize = true, Font = new Font("Segoe UI", 9.5f, FontStyle.Bold) }, nudAdet, chkBarkodCizgi, chkKdvGoster, pnlOnizleme, btnYazdirSecili, btnToplu });
+
+            container.Controls.Add(leftPanel, 0, 0);
+            container.Controls.Add(rightPanel, 1, 0);
+
+            pnlContent.Controls.Add(container);
+        }
+
+        private void SayfaVeresiyeDefteriCiz()
+        {
+            TableLayoutPanel filterBar = new TableLayoutPanel { Dock = DockStyle.Top, Height = 54, BackColor = Color.White, Padding = new Padding(12,8,12,8), ColumnCount = 4, RowCount = 1 };
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 260f)); filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 210f));
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 280f)); filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
+
+            TextBox txtAra = new TextBox { PlaceholderText = "🔍 Müşteri adı veya telefon ara...", Dock = DockStyle.Fill, Font = new Font("Segoe UI", 10.5f), Margin = new Padding(0, 3, 10, 3) };
+            Button btnYeni = GridButon("➕ Yeni Veresiye Müşterisi Ekle", RenkAktifTab);
+            Button btnDetay = GridButon("📂 Müşteri Detayı / Tahsilat & Borç", RenkYesil);
+            Button btnVade = GridButon("⏳ Yaşlandırma & Vade", RenkTuruncu);
+
+            filterBar.ColumnStyles.Clear(); filterBar.ColumnCount = 5;
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 210f));
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 175f));
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 220f));
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 165f));
+            filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
+            filterBar.Controls.Clear();
+            filterBar.Controls.Add(txtAra, 0, 0); filterBar.Controls.Add(btnYeni, 1, 0); filterBar.Controls.Add(btnDetay, 2, 0); filterBar.Controls.Add(btnVade, 3, 0);
+            Label lblIpucu = new Label { Text = "💡 Tahsilat yapmak veya borç eklemek için müşterinin üzerine ÇİFT TIKLAYIN!", Dock = DockStyle.Fill, Font = new Font("Segoe UI", 8.5f, FontStyle.Italic), ForeColor = Color.FromArgb(100, 116, 139), TextAlign = ContentAlignment.MiddleLeft };
+            filterBar.Controls.Add(lblIpucu, 4, 0);
+
+            Panel tableCard = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(14) };
+            DataGridView dgv = ModernGrid();
+            dgv.Columns.Add("ID", "No"); dgv.Columns["ID"].FillWeight = 35f;
+            dgv.Columns.Add("AdSoyad", "Müşteri Adı Soyadı (Çift Tıklayın)"); dgv.Columns["AdSoyad"].FillWeight = 150f;
+            dgv.Columns.Add("Telefon", "Telefon Numarası"); dgv.Columns["Telefon"].FillWeight = 95f;
+            dgv.Columns.Add("Not", "Adres ve Özel Not"); dgv.Columns["Not"].FillWeight = 150f;
+            dgv.Columns.Add("Bakiye", "Güncel Veresiye Borcu (₺)"); dgv.Columns["Bakiye"].FillWeight = 95f;
+
+            btnVade.Click += (s, e) => new frmVadeTakibi().ShowDialog();
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int mId)) new frmVeresiyeIslem(mId).ShowDialog(); };
+            btnDetay.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int mId)) new frmVeresiyeIslem(mId).ShowDialog(); };
+            txtAra.TextChanged += (s, e) => FiltrMusteri(dgv, txtAra.Text);
+            btnYeni.Click += (s, e) => { new frmVeresiyeMusteriEkle().ShowDialog(); dgv.DataSource = null; FiltrMusteri(dgv, ""); };
+
+            FiltrMusteri(dgv, "");
+            tableCard.Controls.Add(dgv);
+            pnlContent.Controls.Add(tableCard);
+            pnlContent.Controls.Add(filterBar);
+        }
+
+        private void SayfaToptancilarCiz()
+        {
+            Panel topBar = new Panel { Dock = DockStyle.Top, Height = 48, BackColor = RenkKoyuBar, Padding = new Padding(16, 8, 16, 8) };
+            Label lblTitle = new Label { Text = "🚛 TOPTANCI CARİ HESAPLARI, MAL ALIM FATURALARI VE ÖDEME TAKİBİ", Font = new Font("Segoe UI", 10f, FontStyle.Bold), ForeColor = Color.FromArgb(56, 189, 248), Dock = DockStyle.Left, AutoSize = true, TextAlign = ContentAlignment.MiddleLeft };
+            Label lblToplamBorc = new Label { Text = "TOPLAM BORCUMUZ: 0,00 ₺", Font = new Font("Consolas", 15f, FontStyle.Bold), ForeColor = Color.FromArgb(250, 204, 21), Dock = DockStyle.Right, AutoSize = true, TextAlign = ContentAlignment.MiddleRight };
+            topBar.Controls.Add(lblToplamBorc); topBar.Controls.Add(lblTitle);
+
+            TableLayoutPanel filterBar = new TableLayoutPanel { Dock = DockStyle.Top, Height = 54, BackColor = Color.White, Padding = new Padding(10, 8, 10, 8), ColumnCount = 6, RowCount = 1 };
+            float[] pcts = { 22f, 15f, 16f, 16f, 15f, 16f };
+            foreach (var p in pcts) filterBar.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, p));
+
+            TextBox txtAra = new TextBox { PlaceholderText = "🔍 Toptancı firma veya yetkili ara...", Dock = DockStyle.Fill, Font = new Font("Segoe UI", 10f), Margin = new Padding(0, 3, 8, 3) };
+            Button btnYeniTopt = GridButon("🏢 Yeni Toptancı", RenkAktifTab);
+            Button btnStokluAl = GridButon("📦 Stoklu Mal Al", RenkYesil);
+            Button btnFaturaEkle = GridButon("📄 Borç / Fatura Ekle", Color.FromArgb(124, 58, 237));
+            Button btnOdeme = GridButon("💸 Ödeme Yap", RenkTuruncu);
+            Button btnEkstre = GridButon("📋 Ekstre & Detay", RenkMor);
+
+            filterBar.Controls.Add(txtAra, 0, 0); filterBar.Controls.Add(btnYeniTopt, 1, 0); filterBar.Controls.Add(btnStokluAl, 2, 0); filterBar.Controls.Add(btnFaturaEkle, 3, 0); filterBar.Controls.Add(btnOdeme, 4, 0); filterBar.Controls.Add(btnEkstre, 5, 0);
+
+            Panel tableCard = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(14) };
+            DataGridView dgv = ModernGrid();
+            dgv.Columns.Add("ID", "No"); dgv.Columns["ID"].FillWeight = 35f;
+            dgv.Columns.Add("Firma", "Toptancı Firma Ünvanı (Çift Tıklayın)"); dgv.Columns["Firma"].FillWeight = 160f;
+            dgv.Columns.Add("Yetkili", "Yetkili Kişi / Plasiyer"); dgv.Columns["Yetkili"].FillWeight = 105f;
+            dgv.Columns.Add("Telefon", "Telefon Numarası"); dgv.Columns["Telefon"].FillWeight = 90f;
+            dgv.Columns.Add("Not", "Dağıtım Günü / Not"); dgv.Columns["Not"].FillWeight = 110f;
+            dgv.Columns.Add("ToplamAlim", "Toplam Alım (₺)"); dgv.Columns["ToplamAlim"].FillWeight = 85f;
+            dgv.Columns.Add("ToplamOdenen", "Ödenen (₺)"); dgv.Columns["ToplamOdenen"].FillWeight = 85f;
+            dgv.Columns.Add("Borc", "Kalan Borcumuz (₺)"); dgv.Columns["Borc"].FillWeight = 95f;
+
+            txtAra.TextChanged += (s, e) => FiltreleToptanci(dgv, txtAra.Text);
+            btnYeniTopt.Click += (s, e) => { new frmToptanciEkle().ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); };
+            btnStokluAl.Click += (s, e) => { new frmStokluFaturaGirisi().ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); };
+            btnFaturaEkle.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { new frmBorcIslem(fId, false, 0).ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); } };
+            btnOdeme.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { new frmOdemeIslem(fId, false, 0).ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); } };
+            btnEkstre.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) new frmMusteriKartOzet(fId, false).ShowDialog(); };
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int fId)) new frmMusteriKartOzet(fId, false).ShowDialog(); };
+
+            FiltreleToptanci(dgv, "");
+            tableCard.Controls.Add(dgv);
+            pnlContent.Controls.Add(tableCard);
+            pnlContent.Controls.Add(filterBar);
+            pnlContent.Controls.Add(topBar);
+        }
+    }
+}

@@ -1,0 +1,709 @@
+/*
+ * Runs a checkout through a fixed chain of gates and then persists it. PosSatisTamamla checks the
+ * license, an empty cart, credit-customer selection, the credit limit and register confirmation,
+ * in that order. It then hands off to SatisiVeritabaninaKaydet, which saves the sale before
+ * reporting it to the fiscal register and offers a selective cancel if reporting fails. All of
+ * these share the form's aktifSepet cart, the posIadeModu refund flag and the txtBarkodGiris box,
+ * which gets focus back after every exit. The dialog helpers build borderless modal forms whose
+ * button clicks set a captured flag that the method returns. SayfaUrunStokCiz wires a toolbar of
+ * buttons and a search box to one product grid through a captured critical-only flag.
+ */
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace RalroRa
+{
+    public partial class Form1 : Form
+    {
+        /// <summary>
+        /// Any early return leaves the cart untouched, so the cashier can retry. Example: a total
+        /// of 120 paid by "Kredi Kartı" passes every gate and reaches the save step with nakit 0,
+        /// kart 120 and veresiye 0.
+        /// </summary>
+        private void PosSatisTamamla(string odemeTuru)
+        {
+            // The timestamp is set before any gate, so even a rejected or cancelled checkout
+            // counts as activity.
+            _sonEtkilesim = DateTime.Now; // Satış yapıldı - AutoLogout sıfırla
+
+            // LİSANS KONTROLÜ: İlk 5 ürünün ötesine geçilmesini engelle
+            if (!MarketLisans.LisansliMi() && MarketVeritabani.Veri.Urunler.Count > 5)
+            {
+                // With no license and more than five products, only the protection check runs and
+                // nothing is saved.
+                KopyaKorumaKontrol();
+                return;
+            }
+
+            // Sepet boşsa işlem yapma
+            if (aktifSepet.Count == 0)
+            {
+                // An empty cart just returns focus to the barcode box and records nothing.
+                txtBarkodGiris.Focus();
+                return;
+            }
+
+            // TOPLAM TUTARI HESAPLA
+            decimal toplamTutar = NetSepetTutari();
+            // This stays null for cash and card sales, and the later limit check and customer
+            // texts rely on that null to skip themselves.
+            VeresiyeMusteri secilenMusteri = null;
+
+            // EĞER VERESİYE İSE -> MÜŞTERİ SEÇ VE LİMİT KONTROL ET
+            if (odemeTuru == "Veresiye")
+            {
+                // 1. Müşteri Seçtir (Yeni Pencere)
+                VeresiyeMusteriSecForm frmMusteri = new VeresiyeMusteriSecForm(toplamTutar, posIadeModu);
+                // Cancelling the picker and confirming it without a selection both abort the sale.
+                // The picker receives the total and the refund flag.
+                if (frmMusteri.ShowDialog() != DialogResult.OK || frmMusteri.SecilenMusteri == null)
+                {
+                    txtBarkodGiris.Focus(); // Müşteri seçmeden vazgeçilirse işlemi iptal et
+                    return;
+                }
+                secilenMusteri = frmMusteri.SecilenMusteri;
+            }
+
+            // 2. LİMİT DOLUSA İŞLEMİ DURDUR (İADE MODUNDA ATLANIR)
+            if (!posIadeModu && secilenMusteri != null && !MarketVeritabani.VeresiyeLimitKontrol(secilenMusteri, toplamTutar))
+            {
+                // A failed limit check aborts here. In refund mode the check is skipped entirely,
+                // so credit refunds are never limited.
+                txtBarkodGiris?.Focus();
+                return;
+            }
+
+            // Only cash or card sales outside refund mode need cashier confirmation. Credit sales
+            // and refunds skip this dialog, yet they are still reported to the register in
+            // SatisiVeritabaninaKaydet whenever it is enabled.
+            if (MarketVeritabani.Veri.YazarkasaAktif && !posIadeModu && (odemeTuru == "Nakit" || odemeTuru == "Kredi Kartı"))
+            {
+                // Count gives the number of distinct lines and the sum gives total quantity, which
+                // may be fractional. Example: lines with quantities 3 and 0.5 show as "2 çeşit |
+                // 3.5 adet".
+                decimal toplamAdet = aktifSepet.Sum(x => x.Miktar);
+                // False means the cashier chose İptal, pressed Escape or closed the dialog some
+                // other way.
+                if (!HuginFisOnayPenceresiGoster(odemeTuru, toplamTutar, aktifSepet.Count, toplamAdet))
+                {
+                    txtBarkodGiris?.Focus();
+                    return;
+                }
+            }
+
+            // SATIŞ TAMAMLANDI - GÜNCELLENMİŞ KAYIT METODUNU ÇAĞIR
+            decimal nakitPay = odemeTuru == "Nakit" ? toplamTutar : 0;
+            // The whole total lands in exactly one bucket. An unrecognised payment type leaves all
+            // three at zero.
+            decimal kartPay = odemeTuru == "Kredi Kartı" ? toplamTutar : 0;
+            decimal veresiyePay = odemeTuru == "Veresiye" ? toplamTutar : 0;
+
+            // The callee is async void, so this call returns before the save and the register
+            // report finish.
+            SatisiVeritabaninaKaydet(odemeTuru, nakitPay, kartPay, veresiyePay, secilenMusteri);
+        }
+
+        /// <summary>
+        /// The total is recomputed from the same unchanged cart, so it matches the caller's value.
+        /// The order is save, log, report to the register, then clear the cart. Every exception,
+        /// including one from an awaited register call, lands in the catch, because an async void
+        /// method has no caller to receive it.
+        /// </summary>
+        private async void SatisiVeritabaninaKaydet(string odemeTuru, decimal nakitPay, decimal kartPay, decimal veresiyePay, VeresiyeMusteri musteri)
+        {
+            try
+            {
+                // 1. Satış kaydını oluştur
+                decimal toplamTutar = NetSepetTutari();
+                // With no customer the description is empty.
+                string aciklama = musteri != null ? $"Müşteri: {musteri.AdiSoyadi}" : "";
+                // The cart and the refund flag go to the database. The returned sale's FisNo is
+                // reused for the log, the selective cancel and the success message.
+                Satis yeniSatis = MarketVeritabani.SatisYap(aktifSepet, odemeTuru, aciklama, nakitPay, kartPay, veresiyePay, null, posIadeModu);
+                // N2 formats the amount with two decimals and group separators, so 1234.5 becomes
+                // 1,234.50 in an invariant-style culture.
+                MarketVeritabani.LoglaKaydet("Satış yapıldı", $"Fiş No: {yeniSatis.FisNo} | Tutar: {toplamTutar:N2} TL | {odemeTuru}{(musteri != null ? $" | {musteri.AdiSoyadi}" : "")}", "Satış", toplamTutar, yeniSatis.FisNo);
+
+                // ==========================================
+                // 2. HUGIN HK-RP330 AKTİF YAZAR KASA ENTEGRASYONU
+                // ==========================================
+                if (MarketVeritabani.Veri.YazarkasaAktif)
+                {
+                    // huginOk starts false, so a payment type that matches no branch is treated as
+                    // a failed report.
+                    bool huginOk = false;
+                    if (odemeTuru == "Nakit") huginOk = await HuginHk390NakitSatisRaporuGonder(toplamTutar);
+                    else if (odemeTuru == "Kredi Kartı") huginOk = await HuginHk390KartSatisRaporuGonder(toplamTutar);
+                    else if (odemeTuru == "Veresiye") huginOk = await HuginVeresiyeSatisRaporuGonder(toplamTutar, musteri?.AdiSoyadi ?? "Bilinmeyen Müşteri");
+                    
+                    // At this point the sale is already stored. A failed report cannot undo that,
+                    // so the cashier only decides whether a selective cancel follows.
+                    if (!huginOk)
+                    {
+                        DialogResult uyari = MessageBox.Show("⚠️ Satış veritabanına kaydedildi, ancak Hugin HK-RP330 yazar kasa modeminden çıktı alınamadı (Lütfen COM Port bağlantısını ve ayarları kontrol edin).\nİşlemi iptal etmek ve Seçimlik İptal yapmak ister misiniz?", "Hugin Yazıcı Hatası", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                        // Answering No falls through to the success message and the normal cart
+                        // clearing.
+                        if (uyari == DialogResult.Yes)
+                        {
+                            // The cancel targets the stored sale by its FisNo. The cart is then
+                            // cleared without any success message.
+                            await HuginHk390SeçimlikIptalAsync(yeniSatis.FisNo);
+                            aktifSepet.Clear();
+                            SepetiEkranaCiz();
+                            txtBarkodGiris.Focus();
+                            return;
+                        }
+                    }
+                }
+
+                // This is reached when the register is disabled, when the report succeeded or when
+                // the cashier declined the cancel.
+                MessageBox.Show(
+                    $"Satış başarıyla kaydedildi!\n\nFiş No: {yeniSatis.FisNo}\nToplam: {toplamTutar:N2} TL\nÖdeme: {odemeTuru}" +
+                    (musteri != null ? $"\nMüşteri: {musteri.AdiSoyadi}" : ""),
+                    "Başarılı",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Information);
+
+                // Sepeti temizle
+                aktifSepet.Clear();
+                // The cart is cleared only on this path, so after an exception it is still there
+                // for another attempt.
+                SepetiEkranaCiz();
+                txtBarkodGiris.Focus();
+            }
+            catch (Exception ex)
+            {
+                // Errors are told apart only by message text: one containing SYS_001 gets a
+                // maintenance notice asking for a retry. Every other error gets a generic message
+                // that does not include the exception text.
+                if (ex.Message.Contains("SYS_001"))
+                {
+                    MessageBox.Show("Veri Tabanı Bakımı Devam Ediyor. Lütfen İşlemi Tekrarlayın.", "Sistem Meşgul", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                else
+                {
+                    MessageBox.Show($"Satış kaydedilirken bir hata oluştu.\nLütfen tekrar deneyin veya teknik destek ile iletişime geçin.", "Satış Hatası", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
+        }
+        /// <summary>
+        /// Shows a blocking, borderless notice with a title, a message and one button in a chosen
+        /// accent color. It returns after the dialog closes and always disposes the dialog
+        /// afterwards.
+        /// </summary>
+        private void HuginBilgiPenceresiGoster(string baslik, string mesaj, Color vurguRenk)
+        {
+            // The form has no border and no system caption, so the Tamam button, Enter and Escape
+            // are the only ways to close it. TopMost keeps it above other windows.
+            Form dlg = new Form
+            {
+                Text = baslik,
+                Size = new Size(490, 250),
+                StartPosition = FormStartPosition.CenterParent,
+                FormBorderStyle = FormBorderStyle.None,
+                BackColor = Color.FromArgb(15, 23, 42),
+                TopMost = true,
+                ShowInTaskbar = false
+            };
+
+            try
+            {
+                // The frame is painted by hand because the form has no border. The 1 offset and
+                // the -3 size keep the 2 px pen inside the client area: at width 490 the rectangle
+                // spans x 1 to 488.
+                dlg.Paint += (s, e) =>
+                {
+                    using (Pen p = new Pen(vurguRenk, 2))
+                        e.Graphics.DrawRectangle(p, 1, 1, dlg.Width - 3, dlg.Height - 3);
+                };
+
+                // Header
+                Panel pnlHdr = new Panel { Dock = DockStyle.Top, Height = 44, BackColor = Color.FromArgb(23, 37, 84), Padding = new Padding(16, 0, 12, 0) };
+                Label lblTitle = new Label
+                {
+                    Text = baslik, Dock = DockStyle.Fill,
+                    ForeColor = Color.FromArgb(147, 197, 253),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 10f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                pnlHdr.Controls.Add(lblTitle);
+
+                // Kart
+                Panel pnlKart = new Panel
+                {
+                    Location = new Point(20, 58), Size = new Size(450, 118),
+                    BackColor = Color.FromArgb(30, 41, 59)
+                };
+                // The card panel gets a 1 px outline drawn just inside its edges, which is why one
+                // is subtracted from its size.
+                pnlKart.Paint += (s, e) => { using (Pen bp = new Pen(Color.FromArgb(51, 65, 85))) e.Graphics.DrawRectangle(bp, 0, 0, pnlKart.Width - 1, pnlKart.Height - 1); };
+
+                Label lblIcerik = new Label
+                {
+                    Text = mesaj,
+                    Location = new Point(16, 8), Size = new Size(424, 102),
+                    ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                pnlKart.Controls.Add(lblIcerik);
+
+                Button btnTamam = new Button
+                {
+                    Text = "✅ Tamam", Location = new Point(290, 188), Size = new Size(180, 40),
+                    BackColor = vurguRenk, ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold),
+                    FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand
+                };
+                btnTamam.FlatAppearance.BorderSize = 0;
+                // Closing the dialog simply ends ShowDialog, since this dialog returns no result.
+                btnTamam.Click += (s, e) => dlg.Close();
+
+                dlg.AcceptButton = btnTamam;
+                // The same button is both AcceptButton and CancelButton, so Enter and Escape both
+                // dismiss the notice.
+                dlg.CancelButton = btnTamam;
+
+                // Güvenli Aktivasyon (Z-Index kaymasını önler)
+                dlg.Shown += (s, e) =>
+                {
+                    // Activating the dialog and focusing the button once it is shown sends
+                    // keystrokes straight to Tamam.
+                    dlg.Activate();
+                    dlg.BringToFront();
+                    btnTamam.Focus();
+                };
+
+                dlg.Controls.AddRange(new Control[] { pnlHdr, pnlKart, btnTamam });
+                // Passing this as owner makes CenterParent center the dialog on the main form and
+                // blocks the caller until it closes.
+                dlg.ShowDialog(this);
+            }
+            finally
+            {
+                // A modally shown form is not disposed when it closes, so its handle and child
+                // controls are released here.
+                if (dlg != null) dlg.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Returns true only when "Yazar Kasaya Gönder" is clicked or Enter is pressed. Escape,
+        /// İptal and any other way of closing return false. The accent colors follow whether the
+        /// payment type is card.
+        /// </summary>
+        private bool HuginFisOnayPenceresiGoster(string odemeTuru, decimal tutar, int kalemCesit, decimal toplamAdet)
+        {
+            bool onaylandi = false;
+            // This comparison ignores case, while the caller matches "Kredi Kartı" exactly.
+            bool kart = odemeTuru.Equals("Kredi Kartı", StringComparison.OrdinalIgnoreCase);
+            Color vurgu = kart ? Color.FromArgb(37, 99, 235) : Color.FromArgb(16, 185, 129);
+            Color noktaRenk = kart ? Color.FromArgb(29, 78, 216) : Color.FromArgb(5, 150, 105);
+            string yazarKasaMesaji = kart ? "Uygulama cihaza aşağıdaki değerleri gönderir:" : "Ödeme yazar kasaya kart ödemesi olarak gönderilir.";
+
+            Form dlg = new Form
+            {
+                Text = "Yazar Kasa Fiş Onayı",
+                Size = new Size(480, 265),
+                StartPosition = FormStartPosition.CenterParent,
+                FormBorderStyle = FormBorderStyle.None,
+                BackColor = Color.FromArgb(15, 23, 42),
+                TopMost = true,
+                ShowInTaskbar = false,
+                KeyPreview = true
+            };
+
+            try
+            {
+                dlg.Paint += (s, e) =>
+                {
+                    using (Pen p = new Pen(vurgu, 2))
+                        e.Graphics.DrawRectangle(p, 1, 1, dlg.Width - 3, dlg.Height - 3);
+                };
+
+                // ── Başlık ──────────────────────────────────────────────────
+                Panel pnlHdr = new Panel { Dock = DockStyle.Top, Height = 46, BackColor = Color.FromArgb(23, 37, 84), Padding = new Padding(16, 0, 16, 0) };
+                Label lblHdr = new Label
+                {
+                    Text = "🖨️  Yazar Kasa Fiş Onayı",
+                    Dock = DockStyle.Fill,
+                    ForeColor = Color.FromArgb(147, 197, 253),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 10f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                Label lblOdemeTipi = new Label
+                {
+                    Text = yazarKasaMesaji,
+                    Dock = DockStyle.Right,
+                    Width = 155,
+                    ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 8.5f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleRight
+                };
+                pnlHdr.Controls.Add(lblOdemeTipi);
+                pnlHdr.Controls.Add(lblHdr);
+
+                // ── Orta Panel ──────────────────────────────────────────────
+                Panel pnlGovde = new Panel
+                {
+                    Location = new Point(18, 60),
+                    Size = new Size(444, 128),
+                    BackColor = Color.FromArgb(30, 41, 59)
+                };
+                pnlGovde.Paint += (s, e) =>
+                {
+                    using (Pen bp = new Pen(Color.FromArgb(51, 65, 85)))
+                        e.Graphics.DrawRectangle(bp, 0, 0, pnlGovde.Width - 1, pnlGovde.Height - 1);
+                };
+
+                Label lblTahsilatMetni = new Label
+                {
+                    Text = "Yazar kasaya gönderilecek tutar:",
+                    Location = new Point(16, 12), Size = new Size(412, 24),
+                    ForeColor = Color.FromArgb(203, 213, 225),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold)
+                };
+                // N2 shows the amount with two decimals, so 120 appears as 120.00 TL with the
+                // current culture's separators.
+                Label lblTutar = new Label
+                {
+                    Text = $"{tutar:N2} TL",
+                    Location = new Point(16, 38), Size = new Size(412, 46),
+                    ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 22f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                // The 0.### format drops trailing zeros and keeps at most three decimals: 2 shows
+                // as 2, 3.500 as 3.5 and 1.23456 as 1.235.
+                Label lblOzet = new Label
+                {
+                    Text = $"Sepet: {kalemCesit} çeşit  |  {toplamAdet:0.###} adet",
+                    Location = new Point(16, 92), Size = new Size(412, 24),
+                    ForeColor = Color.FromArgb(148, 163, 184),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 8.5f, FontStyle.Regular)
+                };
+                pnlGovde.Controls.AddRange(new Control[] { lblTahsilatMetni, lblTutar, lblOzet });
+
+                // ── Butonlar ─────────────────────────────────────────────────
+                Button btnIptal = new Button
+                {
+                    Text = "❌ İptal",
+                    Location = new Point(18, 202), Size = new Size(195, 42),
+                    BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.FromArgb(226, 232, 240),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold),
+                    FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand
+                };
+                btnIptal.FlatAppearance.BorderSize = 0;
+                // The lambdas capture onaylandi and set it before Close, so its value is final
+                // when ShowDialog returns.
+                btnIptal.Click += (s, e) => { onaylandi = false; dlg.Close(); };
+
+                Button btnOnayla = new Button
+                {
+                    Text = "🖨️  Yazar Kasaya Gönder",
+                    Location = new Point(225, 202), Size = new Size(237, 42),
+                    BackColor = noktaRenk, ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold),
+                    FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand
+                };
+                btnOnayla.FlatAppearance.BorderSize = 0;
+                btnOnayla.Click += (s, e) => { onaylandi = true; dlg.Close(); };
+
+                // Enter confirms and Escape cancels.
+                dlg.AcceptButton = btnOnayla;
+                dlg.CancelButton = btnIptal;
+
+                // Güvenli Aktivasyon (Z-Index kaymasını önler)
+                dlg.Shown += (s, e) =>
+                {
+                    dlg.Activate();
+                    dlg.BringToFront();
+                    // The dialog opens focused on the confirm button, so Enter sends the sale at
+                    // once.
+                    btnOnayla.Focus();
+                };
+
+                dlg.Controls.AddRange(new Control[] { pnlHdr, pnlGovde, btnIptal, btnOnayla });
+                dlg.ShowDialog(this);
+                // This is read only after the modal loop has ended, when the button handlers have
+                // already run.
+                return onaylandi;
+            }
+            finally
+            {
+                if (dlg != null) dlg.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Shows a paper-out notice that prints the given docId in its text. The method returns
+        /// true only when the single button is clicked or Enter is pressed. There is no
+        /// CancelButton, so Escape does nothing, and any other way of closing leaves the result
+        /// false.
+        /// </summary>
+        private bool HuginKagitBittiPenceresiGoster(string docId)
+        {
+            bool devamEt = false;
+            Form dlg = new Form
+            {
+                Text = "Hugin Kağıt Uyarısı",
+                Size = new Size(500, 255),
+                StartPosition = FormStartPosition.CenterParent,
+                FormBorderStyle = FormBorderStyle.None,
+                BackColor = Color.FromArgb(15, 23, 42),
+                TopMost = true,
+                ShowInTaskbar = false
+            };
+
+            try
+            {
+                Color vurgu = Color.FromArgb(37, 99, 235);
+
+                dlg.Paint += (s, e) =>
+                {
+                    using (Pen p = new Pen(vurgu, 2)) e.Graphics.DrawRectangle(p, 1, 1, dlg.Width - 3, dlg.Height - 3);
+                };
+
+                Panel pnlHdr = new Panel { Dock = DockStyle.Top, Height = 46, BackColor = Color.FromArgb(23, 37, 84), Padding = new Padding(16, 0, 12, 0) };
+                Label lblHdr = new Label
+                {
+                    Text = "Hugin HK-RP330 Yazar Kasa Bilgilendirmesi",
+                    Dock = DockStyle.Fill, ForeColor = Color.FromArgb(147, 197, 253),
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 10, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                pnlHdr.Controls.Add(lblHdr);
+
+                Panel pnlKart = new Panel { Location = new Point(20, 60), Size = new Size(460, 118), BackColor = Color.FromArgb(30, 41, 59) };
+                pnlKart.Paint += (s, e) => { using (Pen bp = new Pen(Color.FromArgb(51, 65, 85))) e.Graphics.DrawRectangle(bp, 0, 0, pnlKart.Width - 1, pnlKart.Height - 1); };
+
+                Label lblIcerik = new Label
+                {
+                    Text = $"📜 Yazar Kasa Kağıdı Bitti veya Takılı Kaldı!\n\nHugin HK-RP330 cihazının rulosunda kalan fişler (Doc ID: {docId}) tam olarak basılmadı.\n\n1. Lütfen cihazın kapağını açıp kağıdı tekrar yerleştirin.\n2. Çıkan tüm fiş çıktılarını toplayın.\n3. Ardından aşağıdaki butona basarak işlemi tamamlayın.",
+                    Location = new Point(16, 10), Size = new Size(432, 98),
+                    ForeColor = Color.White, Font = new Font(VfpArayuz.VarsayilanFont(), 9.5f, FontStyle.Bold),
+                    TextAlign = ContentAlignment.MiddleLeft
+                };
+                pnlKart.Controls.Add(lblIcerik);
+
+                Button btnDevam = new Button
+                {
+                    Text = "Çıktılar Tamamlandı / Satışı Bitir",
+                    Location = new Point(20, 192), Size = new Size(460, 44),
+                    BackColor = Color.FromArgb(22, 163, 74), ForeColor = Color.White,
+                    Font = new Font(VfpArayuz.VarsayilanFont(), 10, FontStyle.Bold),
+                    FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand
+                };
+                btnDevam.FlatAppearance.BorderSize = 0;
+                // devamEt is set before closing, so the return statement below sees the click.
+                btnDevam.Click += (s, e) => { devamEt = true; dlg.Close(); };
+
+                // Only an AcceptButton is set, so Escape cannot dismiss this notice.
+                dlg.AcceptButton = btnDevam;
+                dlg.Controls.AddRange(new Control[] { pnlHdr, pnlKart, btnDevam });
+                dlg.ShowDialog(this);
+                return devamEt;
+            }
+            finally
+            {
+                if (dlg != null) dlg.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Static, so it can run without a form instance. Its result depends only on whether
+        /// EnumerateCandidatePorts reports at least one port: if it does, a log entry is written
+        /// and the method returns true. Every failure, including the thrown no-port error, is
+        /// logged and returned as false instead of propagating.
+        /// </summary>
+        public static async Task<bool> HuginVeresiyeTahsilatYapAsync(decimal tahsilatTutar, string musteriAdi, string odemeTipi = "EFT_POS", int kdvOrani = 0)
+        {
+            try
+            {
+                int bulundu = await GuardedComPort.EnumerateCandidatePorts();
+                // Treating any count of zero or below as failure covers both an empty result and a
+                // negative one.
+                if (bulundu <= 0)
+                {
+                    // The exception only steers control to the catch below, which logs its message
+                    // and returns false.
+                    throw new Exception("Sistemde aktif bir COM portu bulunamadı. Lütfen USB-RS232 kablonuzun bilgisayara takılı olduğundan emin olun.");
+                }
+
+                // The log call sits in its own empty catch, so a logging failure cannot turn a
+                // successful result into false. F2 has no group separator: 1234.5 is logged as
+                // 1234.50TL.
+                try { MarketVeritabani.LoglaKaydet("Veresiye tahsilat yazıldı", $"Müşteri: {musteriAdi} | Tutar: {tahsilatTutar:F2}TL", "YAZICI"); } catch { }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                // This catch logs the failure together with the exception message, and again
+                // ignores any error from the logger itself.
+                try { MarketVeritabani.LoglaKaydet("Veresiye tahsilat hatası", $"Müşteri: {musteriAdi} | Tutar: {tahsilatTutar:F2}TL | Hata: {ex.Message}", "YAZICI"); } catch { }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Passes "KREDI" as the payment type and returns the shared method's task unchanged, so
+        /// the result follows the same rules.
+        /// </summary>
+        public static Task<bool> HuginVeresiyeKartTahsilatYapAsync(decimal tahsilatTutar, string musteriAdi, int kdvOrani = 0)
+        {
+            return HuginVeresiyeTahsilatYapAsync(tahsilatTutar, musteriAdi, "KREDI", kdvOrani);
+        }
+        #region BOLUM 5: URUN VE STOK YONETIMI
+
+        // =================================================================================
+        // 5. ÜRÜN VE STOK YÖNETİMİ (SayfaUrunStokCiz)
+        // =================================================================================
+        private void SayfaUrunStokCiz()
+        {
+            // Üst Bar
+            var pnlTop = new TableLayoutPanel { Dock = DockStyle.Top, Height = 54, BackColor = Color.White, Padding = new Padding(8), ColumnCount = 12, RowCount = 1 };
+            // The twelve percentages match ColumnCount and add up to exactly 100, with one column
+            // for the search box and one for each button.
+            foreach (float w in new float[] { 14, 8.2f, 8.2f, 7.8f, 9.5f, 7.8f, 7.8f, 8.8f, 7.8f, 7.8f, 7.3f, 5 })
+                pnlTop.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, w));
+
+            var txtAra = new TextBox { PlaceholderText = " Ürün Adı veya Barkod Ara...", Dock = DockStyle.Fill, Font = new Font(VfpArayuz.VarsayilanFont(), 10f), Margin = new Padding(0, 3, 6, 3) };
+
+            var btnKritik = GridButon("⚠️ Kritik", Color.FromArgb(190, 18, 60));
+            var btnGoster = GridButon("Tümünü Dök", RenkAktifTab);
+            var btnMinMaks = GridButon("Dizili Doldur", RenkTuruncu);
+            var btnStokIslem = GridButon("📦 Girdi / Çıktı", RenkYesil);
+            var btnExcel = GridButon("Excel Aktar", RenkTeal);
+            var btnOzet = GridButon("İstatistik", RenkMor);
+            var btnTarih = GridButon("Hareket", Color.FromArgb(14, 116, 144));
+            var btnSayimAc = GridButon("🔍 Sayım Modu", Color.FromArgb(79, 70, 229));
+            var btnSayimKaydet = GridButon("💾 Sayımı Kaydet", Color.FromArgb(21, 128, 61));
+            var btnSayimSifirla = GridButon("🔄 Sıfırla", Color.FromArgb(51, 65, 85));
+            var btnEtiketYazdir = GridButon("🏷️ Etiket Bas", RenkKirmizi);
+
+            // The column index of each control follows the percentage list above, so the search
+            // box gets the 14 % column.
+            pnlTop.Controls.Add(txtAra, 0, 0);
+            pnlTop.Controls.Add(btnKritik, 1, 0);
+            pnlTop.Controls.Add(btnGoster, 2, 0);
+            pnlTop.Controls.Add(btnMinMaks, 3, 0);
+            pnlTop.Controls.Add(btnStokIslem, 4, 0);
+            pnlTop.Controls.Add(btnExcel, 5, 0);
+            pnlTop.Controls.Add(btnOzet, 6, 0);
+            pnlTop.Controls.Add(btnTarih, 7, 0);
+            pnlTop.Controls.Add(btnSayimAc, 8, 0);
+            pnlTop.Controls.Add(btnSayimKaydet, 9, 0);
+            pnlTop.Controls.Add(btnSayimSifirla, 10, 0);
+            pnlTop.Controls.Add(btnEtiketYazdir, 11, 0);
+
+            // Tablo
+            var pnlTableInner = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(14) };
+            // Columns are later read by key, as with "ID" for label printing. FillWeight values
+            // are relative: Urun at 150 out of a total of 761 gets about 20 % of the width, and ID
+            // at 35 gets about 5 %.
+            var dgv = ModernGrid();
+            dgv.Columns.Add("ID", "No"); dgv.Columns["ID"].FillWeight = 35;
+            dgv.Columns.Add("Batr", "Barkod"); dgv.Columns["Batr"].FillWeight = 85;
+            dgv.Columns.Add("Gurp", "Grubu"); dgv.Columns["Gurp"].FillWeight = 95;
+            dgv.Columns.Add("Urun", "Tüm Satılan Ürünler / Stoklar"); dgv.Columns["Urun"].FillWeight = 150;
+            dgv.Columns.Add("DevrKdv", "% KDV"); dgv.Columns["DevrKdv"].FillWeight = 68;
+            dgv.Columns.Add("Devr", "Birim"); dgv.Columns["Devr"].FillWeight = 50;
+            dgv.Columns.Add("GrupdaFiyat", "⭐ Rafta Gösteren Fiyat TL"); dgv.Columns["GrupdaFiyat"].FillWeight = 72;
+            dgv.Columns.Add("Arttr", "Yakın Stok"); dgv.Columns["Arttr"].FillWeight = 50;
+            dgv.Columns.Add("Heps", "⭐ Kasadaki Gerçek Stok"); dgv.Columns["Heps"].FillWeight = 78;
+            dgv.Columns.Add("Sayim", "🔍 Sayım / İşlem Oku"); dgv.Columns["Sayim"].FillWeight = 78;
+
+            // BUTON OLAYLARI
+            bool sadeceKritik = false;
+            // sadeceKritik is a local captured by several handlers, so this toggle also changes
+            // what later typing in the search box lists. Each click flips it, relabels the button
+            // and re-lists with the current search text.
+            btnKritik.Click += (s, e) => { sadeceKritik = !sadeceKritik; btnKritik.Text = sadeceKritik ? "⚠️ Tüm Ürünler" : "Kritik"; UrunleriListele(txtAra.Text, sadeceKritik); };
+            // Header double-clicks give RowIndex -1 and are ignored. Only data rows open
+            // UrunFormuAc with true.
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) UrunFormuAc(true); };
+
+            // Arama Mantığı - Akıllı Filtre ve Otomatik Ekleme (POS'taki gibi)
+            txtAra.TextChanged += (s, e) => UrunleriListele(txtAra.Text, sadeceKritik);
+            // Enter on a blank box does nothing. Otherwise a text made only of digits is treated
+            // as a barcode to register, and any other text simply re-lists.
+            txtAra.KeyDown += (s, e) =>
+            {
+                if (e.KeyCode == Keys.Enter && !string.IsNullOrWhiteSpace(txtAra.Text))
+                {
+                    // Suppressing the key stops Enter from reaching the TextBox, so it does not
+                    // beep or insert anything.
+                    e.SuppressKeyPress = true;
+
+                    // Rakam kontrolü
+                    bool sadeceSayilar = Regex.IsMatch(txtAra.Text, @"^\d+$");
+
+                    if (sadeceSayilar)
+                    {
+                        // The barcode comparison is an exact string match, so "0123" and "123" are
+                        // different barcodes.
+                        var urun = MarketVeritabani.Veri.Urunler.FirstOrDefault(u => u.Barkod == txtAra.Text);
+                        if (urun != null)
+                        {
+                            // Clearing the text fires TextChanged before the message appears, so
+                            // the grid goes back to the unfiltered list.
+                            txtAra.Text = "";
+                            MessageBox.Show($"✅ Ürün zaten kayıtlı:\n\n{urun.Ad}\nBarkod: {urun.Barkod}", "Bilgi", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            return;
+                        }
+
+                        // The typed barcode goes to the new-product form before the box is
+                        // cleared. The clearing again re-lists the grid.
+                        UrunFormuAc(false, txtAra.Text);
+                        txtAra.Text = "";
+                    }
+                    else
+                    {
+                        UrunleriListele(txtAra.Text, sadeceKritik);
+                    }
+                }
+            };
+
+            // Setting the text to empty already fires TextChanged and re-lists, and the explicit
+            // call lists once more with the same filter.
+            btnGoster.Click += (s, e) => { txtAra.Text = ""; UrunleriListele("", sadeceKritik); };
+            btnExcel.Click += (s, e) => ExcelAktar();
+            btnOzet.Click += (s, e) => UrunIstatistikleriniGoster();
+            btnTarih.Click += (s, e) => TarihceyiListele();
+            // After MinMaksForm closes, the whole page is built again from scratch.
+            btnMinMaks.Click += (s, e) => { var f = new MinMaksForm(); f.ShowDialog(); SayfaUrunStokCiz(); };
+            btnSayimAc.Click += (s, e) => SayimModunu_Ac();
+            btnSayimKaydet.Click += (s, e) => SayimModunu_Kaydet();
+            btnSayimSifirla.Click += (s, e) => SayimModunu_Sifirla();
+            btnEtiketYazdir.Click += (s, e) => {
+                // Label printing needs a selected row. With several rows selected, only the first
+                // in SelectedRows is used.
+                if (dgv.SelectedRows.Count == 0) { MessageBox.Show("Lütfen önce etiket yazdırmak için ürünü listeden seçin."); return; }
+                // An empty ID cell converts to 0, which normally matches no product, so nothing is
+                // printed.
+                int secilenId = Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value);
+                MarketVeritabani.Urun secilenUrun = MarketVeritabani.Veri.Urunler.FirstOrDefault(u => u.Id == secilenId);
+                // When no product has that Id, the click does nothing and shows no message.
+                if (secilenUrun != null) new BarkodBasmaFormu(secilenUrun).ShowDialog();
+            };
+
+            // Doluluk göster
+            UrunleriListele();
+
+            // The grid fills the inner panel, whose 14 px padding leaves a white margin around the
+            // table.
+            pnlTableInner.Controls.Add(dgv);
+            // Docking works from the last control added back to the first, so pnlTop, added
+            // afterwards, takes its 54 px at the top before the table panel fills the rest of the
+            // space.
+            pnlContent.Controls.Add(pnlTableInner);
+            pnlContent.Controls.Add(pnlTop);
+        }
+        #endregion
+    }
+}
