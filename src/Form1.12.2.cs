@@ -2,7 +2,7 @@ using System.Data;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using MarketVeritabani;
+using static RalroRa.MarketVeritabani;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 

@@ -1,6 +1,6 @@
 // ===== Form1.cs — Ana Form (Modüler) =====
 
-using MarketVeritabani;
+using static RalroRa.MarketVeritabani;
 using System;
 using System.IO.Ports;
 using System.Drawing.Printing;

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using MarketVeritabani;
+using static RalroRa.MarketVeritabani;
 
 namespace RalroRa
 {
@@ -189,10 +189,5 @@ namespace RalroRa
             txtBarkodGiris.Focus();
         }
 
-        private void FiyatGorAc()
-        {
-            new FiyatGorKioskForm().ShowDialog();
-            txtBarkodGiris?.Focus();
-        }
     }
 }
