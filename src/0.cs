@@ -20,9 +20,13 @@ namespace RalroRa
         public decimal SatisFiyati { get; set; }
         public int SatisKdvOrani { get; set; } = 1;
         public decimal StokMiktari { get; set; }
+        public decimal DepoStok { get; set; }
         public decimal KritikStok { get; set; } = 10;
         public decimal EskiAlisFiyati { get; set; }
         public bool PosVitrindeGoster { get; set; } = true;
+        public string ResimYolu { get; set; } = "";
+        public string HuginOnEk { get; set; } = "";
+        public string HuginUrunKodu { get; set; } = "";
     }
 
     public class Kullanici

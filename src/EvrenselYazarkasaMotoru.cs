@@ -36,9 +36,10 @@ namespace RalroRa
             {
                 Directory.CreateDirectory(KopruKlasoru);
 
-                // The match is case-sensitive: any connection type whose text contains "TCP" takes
-                // the network path, and everything else is treated as a serial port name.
-                if (baglantiTuru.Contains("TCP"))
+                // The match is case-sensitive: any connection type whose text contains "TCP", or the
+                // "SOCKET" type that the PC-Link settings form stores with its URL, takes the network
+                // path, and everything else is treated as a serial port name.
+                if (baglantiTuru.Contains("TCP") || baglantiTuru == "SOCKET")
                 {
                     string tcpHedef = (ipPort ?? "192.168.1.245:4443").Trim();
                     if (!tcpHedef.Contains("://"))

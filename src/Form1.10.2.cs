@@ -67,10 +67,12 @@ namespace RalroRa
             internal void qm(object s, System.Windows.Forms.DataGridViewCellEventArgs e)
             {
                 if (e.RowIndex < 0 || e.RowIndex >= qf.aktifSepet.Count) return;
-                SepetKalemi kalem = qf.aktifSepet[e.RowIndex];
+                // Tablo sepeti tersten listeler (en son eklenen üstte): satır numarası sepette sondan sayılır.
+                int sira = qf.aktifSepet.Count - 1 - e.RowIndex;
+                SepetKalemi kalem = qf.aktifSepet[sira];
                 string colName = qf.dgvPosSepet.Columns[e.ColumnIndex].Name;
                 if (colName == "Artir") { kalem.Miktar += 1m; }
-                else if (colName == "Azalt") { if (kalem.Miktar > 1m) kalem.Miktar -= 1m; else { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' miktar azaltılarak silindi.", "Uyari"); qf.aktifSepet.RemoveAt(e.RowIndex); } }
+                else if (colName == "Azalt") { if (kalem.Miktar > 1m) kalem.Miktar -= 1m; else { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' miktar azaltılarak silindi.", "Uyari"); qf.aktifSepet.RemoveAt(sira); } }
                 else if (colName == "Fiyat")
                 {
                     if (!Form1.AktifKullanici.YetkiFiyatIndirim) { Form1.YetkiUyarisi("Kasada Fiyat Değiştirme"); return; }
@@ -78,7 +80,7 @@ namespace RalroRa
                     OzelFiyatDegistirForm f = new OzelFiyatDegistirForm(kalem);
                     if (f.ShowDialog() == DialogResult.OK) { kalem.BirimFiyat = f.YeniFiyat; MarketVeritabani.LogEkle("Özel Fiyat Değişimi", $"{kalem.UrunAdi} fiyatı kasada {eski:N2} ₺ -> {kalem.BirimFiyat:N2} ₺ yapıldı.", "Uyari"); }
                 }
-                else if (colName == "Sil") { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' ({kalem.Miktar} {kalem.Birim} - {kalem.Toplam:N2} ₺) silindi!", "Kritik"); qf.aktifSepet.RemoveAt(e.RowIndex); }
+                else if (colName == "Sil") { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' ({kalem.Miktar} {kalem.Birim} - {kalem.Toplam:N2} ₺) silindi!", "Kritik"); qf.aktifSepet.RemoveAt(sira); }
                 qf.PosSepetGuncelle(""); qf.txtBarkodGiris.Focus();
             }
             internal void qn(object s, System.Windows.Forms.KeyEventArgs e)

@@ -224,6 +224,13 @@ namespace RalroRa
                         tc.ReadOnly = true;
                 };
 
+                kapsam = new EntegrasyonKapsami
+                {
+                    nudOran = nudOran, dgv = dgv, cmbSaglayici = cmbSaglayici, txtUrl = txtUrl, txtKullanici = txtKullanici,
+                    txtFirma = txtFirma, txtParola = txtParola, chkKoru = chkKoru, ayar = ayar, btnFaturaCek = btnFaturaCek,
+                    dtpBasTarih = dtpBasTarih, dtpBitTarih = dtpBitTarih
+                };
+
                 // Each handler receives the controls themselves, so it reads the values current at
                 // click time rather than those at construction.
                 btnInv.Click += (_, _) => InvEFaturaListele(txtUrl, txtKullanici, txtParola, txtFirma, nudOran, chkKoru);
@@ -245,6 +252,39 @@ namespace RalroRa
                 PnlGovde.Controls.Add(dgv);
                 PnlGovde.Controls.Add(pnlAyar);
                 AltButonlar("✕ Kapat", 0, RenkKoyuBar).Click += (_, _) => Close();
+            }
+
+            // Kurucunun bağladığı işleyiciler, kapanıştaki (EntegrasyonKapsami) karşılıklarını çağırır.
+            private EntegrasyonKapsami kapsam;
+
+            // Girilen bağlantı ayarlarını kaydeder ve servisteki faturaları listeler.
+            private void InvEFaturaListele(TextBox url, TextBox kul, TextBox par, TextBox firma, NumericUpDown oran, CheckBox koru)
+            {
+                kapsam.AyarlariKaydet(this, EventArgs.Empty);
+                kapsam.FaturaCekTiklandi(this, EventArgs.Empty);
+            }
+
+            private Task FaturaCekEksikStokFormdaAsync(TextBox url, TextBox kul, TextBox par, TextBox firma, NumericUpDown oran, CheckBox koru, ComboBox saglayici, DateTimePicker bas, DateTimePicker bit)
+            {
+                kapsam.FaturaCekTiklandi(this, EventArgs.Empty);
+                return Task.CompletedTask;
+            }
+
+            private void HesaplaSonSatfiyatiTumu(NumericUpDown oran, CheckBox koru)
+            {
+                kapsam.OranDegisti(this, EventArgs.Empty);
+            }
+
+            // Tıklamada hücre zaten düzenlemededir (EditOnEnter); düzenleme bitince satır yeniden hesaplanır.
+            private void Manuel_Satir_Arama_Msgbox(DataGridViewCellEventArgs e, CheckBox koru, NumericUpDown oran)
+            {
+                if (kapsam.dgv.IsCurrentCellInEditMode) return;
+                kapsam.HucreDuzenlemeBitti(this, e);
+            }
+
+            private void BarkoduAlistanEkleVeFiyatSihriUygula(NumericUpDown oran, CheckBox koru)
+            {
+                kapsam.StogaAktar(this, EventArgs.Empty);
             }
 
             /// <summary>

@@ -7,78 +7,50 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
-        // Toptancı listesi işlemleri
-        private sealed partial class ToptanciListesi
+        // Toptancı listesi işlemleri (eksik kopya: Form1.11.2.disarida.cs)
+
+        // Satış fişleri sayfası: Form1.4.2.cs'teki düzen, işleyicileri SatisFisleriListesi'nde
+        private void SayfaSatisFisleriCiz()
         {
-            internal Toptanci SeciliToptanci()
-            {
-                if (dgv.SelectedRows.Count <= 0)
-                {
-                    return null;
-                }
-                return MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value));
-            }
+            var liste = new SatisFisleriListesi { form = this };
+            FlowLayoutPanel barPanel = UstBarOlustur();
 
-            internal void Yenile_Click(object s, EventArgs e)
-            {
-                Listele();
-            }
+            liste.dtpBas = new DateTimePicker { Format = DateTimePickerFormat.Short, Width = 100, Font = new Font("Segoe UI", 9.5f), Value = DateTime.Today, Margin = new Padding(0, 5, 6, 0) };
+            liste.dtpBit = new DateTimePicker { Format = DateTimePickerFormat.Short, Width = 100, Font = new Font("Segoe UI", 9.5f), Value = DateTime.Today, Margin = new Padding(0, 5, 8, 0) };
+            Button btnBugun = BarButon("Bugün", Color.FromArgb(71, 85, 105), 65);
+            Button btnDun = BarButon("Dün", Color.FromArgb(71, 85, 105), 55);
+            Button btnTumuFis = BarButon("Tüm Fişler", RenkMor, 85);
+            Button btnOdemeTuruDegistir = BarButon("🔄 Ödeme Türü Değiştir (Nakit/Kart/Cari)", RenkTuruncu, 280);
+            Button btnFisBasGeri = BarButon("🖨️ Bilgi Fişi Bas", RenkAktifTab, 140);
+            Button btnIade = BarButon("↩️ Fişi İptal / İade Al", RenkKirmizi, 165);
 
-            internal void YeniToptanci_Click(object s, EventArgs e)
-            {
-                new ToptanciKartForm(null).ShowDialog();
-                Listele();
-            }
+            barPanel.Controls.AddRange(new Control[] { new Label { Text = "📅 Başlangıç:", AutoSize = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold), Margin = new Padding(0, 9, 4, 0) }, liste.dtpBas, new Label { Text = "Bitiş:", AutoSize = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold), Margin = new Padding(0, 9, 4, 0) }, liste.dtpBit, btnBugun, btnDun, btnTumuFis, btnOdemeTuruDegistir, btnFisBasGeri, btnIade });
 
-            internal void MalAlim_Click(object s, EventArgs e)
-            {
-                Toptanci toptanci = SeciliToptanci();
-                if (toptanci != null)
-                {
-                    new ToptanciMalAlimForm(toptanci).ShowDialog();
-                    Listele();
-                }
-            }
+            Panel pnlTable = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(14) };
+            liste.dgv = ModernGrid();
+            liste.dgv.Columns.Add("ID", "No"); liste.dgv.Columns["ID"].FillWeight = 35;
+            liste.dgv.Columns.Add("FisNo", "Fiş No"); liste.dgv.Columns["FisNo"].FillWeight = 85;
+            liste.dgv.Columns.Add("Tarih", "Tarih / Saat"); liste.dgv.Columns["Tarih"].FillWeight = 80;
+            liste.dgv.Columns.Add("Kasiyer", "Kasiyer"); liste.dgv.Columns["Kasiyer"].FillWeight = 75;
+            liste.dgv.Columns.Add("Tur", "İşlem / Ödeme (Çift Tıkla Değiştir)"); liste.dgv.Columns["Tur"].FillWeight = 95;
+            liste.dgv.Columns.Add("Musteri", "Müşteri"); liste.dgv.Columns["Musteri"].FillWeight = 100;
+            liste.dgv.Columns.Add("Icerik", "Satılan Kalemler"); liste.dgv.Columns["Icerik"].FillWeight = 150;
+            liste.dgv.Columns.Add("Tutar", "Net Tutar (₺)"); liste.dgv.Columns["Tutar"].FillWeight = 80;
 
-            internal void BorcEkle_Click(object s, EventArgs e)
-            {
-                Toptanci toptanci = SeciliToptanci();
-                if (toptanci != null)
-                {
-                    new ToptanciBorcEkleForm(toptanci).ShowDialog();
-                    Listele();
-                }
-            }
+            liste.dtpBas.ValueChanged += liste.Baslangic_ValueChanged;
+            liste.dtpBit.ValueChanged += liste.Bitis_ValueChanged;
+            btnBugun.Click += liste.Bugun_Click;
+            btnDun.Click += liste.Dun_Click;
+            btnTumuFis.Click += liste.Tumu_Click;
+            btnOdemeTuruDegistir.Click += liste.OdemeTuru_Click;
+            liste.dgv.CellDoubleClick += liste.Grid_CellDoubleClick;
+            btnFisBasGeri.Click += liste.Yazdir_Click;
+            btnIade.Click += liste.Iade_Click;
 
-            internal void Odeme_Click(object s, EventArgs e)
-            {
-                Toptanci toptanci = SeciliToptanci();
-                if (toptanci != null)
-                {
-                    new ToptanciOdemeForm(toptanci).ShowDialog();
-                    Listele();
-                }
-            }
-
-            internal void Detay_Click(object s, EventArgs e)
-            {
-                Toptanci toptanci = SeciliToptanci();
-                if (toptanci != null)
-                {
-                    new ToptanciDetayForm(toptanci).ShowDialog();
-                    Listele();
-                }
-            }
-
-            internal void Grid_CellDoubleClick(object s, DataGridViewCellEventArgs e)
-            {
-                Toptanci toptanci = SeciliToptanci();
-                if (toptanci != null)
-                {
-                    new ToptanciDetayForm(toptanci).ShowDialog();
-                    Listele();
-                }
-            }
+            liste.FisleriListele();
+            pnlTable.Controls.Add(liste.dgv);
+            pnlContent.Controls.Add(pnlTable);
+            pnlContent.Controls.Add(barPanel);
         }
 
         // Satış fişleri listesi işlemleri

@@ -10,7 +10,7 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
-        private sealed partial class RaporKontrolleri
+        private sealed partial class ZRaporuSayfasi
         {
             internal void RaporuYenile()
             {
@@ -46,7 +46,7 @@ namespace RalroRa
                     .ToList();
 
                 sonTahsilat = tahsilatlar.Sum(x => Math.Abs(x.Tutar));
-                decimal nakitTahsilat = tahsilatlar
+                nakitTahsilat = tahsilatlar
                     .Where(x => x.IslemTuru.Contains("Nakit", StringComparison.OrdinalIgnoreCase))
                     .Sum(x => Math.Abs(x.Tutar));
                 kartTahsilat = tahsilatlar
@@ -85,7 +85,7 @@ namespace RalroRa
 
                 foreach (var odeme in kasaOdemeleri)
                 {
-                    string toptanciAdi = Form1.jo(odeme);
+                    string toptanciAdi = Form1.CariAdiniGetir(odeme);
                     var eslesenGider = giderler.FirstOrDefault(g =>
                         Math.Abs(g.Tutar) == Math.Abs(odeme.Tutar)
                         && Math.Abs((g.Tarih - odeme.Tarih).TotalSeconds) < 5);
@@ -118,11 +118,11 @@ namespace RalroRa
                 sonNetKar = brutKar - sonGider;
 
                 tlpKartlar.Controls.Clear();
-                tlpKartlar.Controls.Add(uj.OzetKart("💵 NAKİT KASA (ÇEKMECE)", $"{sonNetKasa:N2} ₺", $"Satış: {sonNakitSatis:N2} | Tahsilat: +{nakitTahsilat:N2}", Form1.RenkYesil), 0, 0);
-                tlpKartlar.Controls.Add(uj.OzetKart("💳 KREDİ KARTI (POS)", $"{sonKartSatis:N2} ₺", $"Tahsilat Kart: +{kartTahsilat:N2}", Form1.RenkAktifTab), 1, 0);
-                tlpKartlar.Controls.Add(uj.OzetKart("📒 VERESİYE (YAZILAN)", $"{sonVeresiyeSatis:N2} ₺", "Deftere Borç Yazılan", Form1.RenkTuruncu), 2, 0);
-                tlpKartlar.Controls.Add(uj.OzetKart("📤 KASADAN ÇIKAN GİDER", $"{sonGider:N2} ₺", "Masraf ve Ödemeler", Form1.RenkKirmizi), 3, 0);
-                tlpKartlar.Controls.Add(uj.OzetKart("💰 DÖNEM NET KÂR", $"{sonNetKar:N2} ₺", $"Brüt Kâr: {brutKar:N2} ₺", Form1.RenkTeal), 4, 0);
+                tlpKartlar.Controls.Add(form.OzetKart("💵 NAKİT KASA (ÇEKMECE)", $"{sonNetKasa:N2} ₺", $"Satış: {sonNakitSatis:N2} | Tahsilat: +{nakitTahsilat:N2}", Form1.RenkYesil), 0, 0);
+                tlpKartlar.Controls.Add(form.OzetKart("💳 KREDİ KARTI (POS)", $"{sonKartSatis:N2} ₺", $"Tahsilat Kart: +{kartTahsilat:N2}", Form1.RenkAktifTab), 1, 0);
+                tlpKartlar.Controls.Add(form.OzetKart("📒 VERESİYE (YAZILAN)", $"{sonVeresiyeSatis:N2} ₺", "Deftere Borç Yazılan", Form1.RenkTuruncu), 2, 0);
+                tlpKartlar.Controls.Add(form.OzetKart("📤 KASADAN ÇIKAN GİDER", $"{sonGider:N2} ₺", "Masraf ve Ödemeler", Form1.RenkKirmizi), 3, 0);
+                tlpKartlar.Controls.Add(form.OzetKart("💰 DÖNEM NET KÂR", $"{sonNetKar:N2} ₺", $"Brüt Kâr: {brutKar:N2} ₺", Form1.RenkTeal), 4, 0);
 
                 dgv.Rows.Clear();
                 dgvUrunToplam.Rows.Clear();
@@ -160,10 +160,10 @@ namespace RalroRa
                 {
                     int satir = dgvUrunToplam.Rows.Add(urun.UrunAdi, $"{urun.ToplamMiktar:0.###} {urun.Birim}", $"{urun.ToplamTutar:N2} ₺");
                     var hucreler = dgvUrunToplam.Rows[satir].Cells;
-                    hucreler["TopMiktar"].Style.ForeColor = Color.FromArgb(37, 99, 235);
-                    hucreler["TopMiktar"].Style.Font = new Font("Segoe UI", 9.5f, FontStyle.Bold);
-                    hucreler["TopTutar"].Style.ForeColor = Form1.RenkYesil;
-                    hucreler["TopTutar"].Style.Font = new Font("Segoe UI", 9f, FontStyle.Bold);
+                    hucreler[va.aff.dz()].Style.ForeColor = Color.FromArgb(37, 99, 235);
+                    hucreler[va.aff.dz()].Style.Font = new Font("Segoe UI", 9.5f, FontStyle.Bold);
+                    hucreler[va.aff.Ea()].Style.ForeColor = Form1.RenkYesil;
+                    hucreler[va.aff.Ea()].Style.Font = new Font("Segoe UI", 9f, FontStyle.Bold);
                 }
 
                 decimal adetToplami = urunSatirlari
@@ -321,7 +321,7 @@ namespace RalroRa
 
             internal void ZRaporuYazdir_Click(object sender, EventArgs e)
             {
-                uj.HtmlZRaporuYazdir(sonNakitSatis, sonKartSatis, sonVeresiyeSatis, sonTahsilat, sonGider, sonNetKasa, sonCiro, sonFisSayisi, dtpBas.Value, dtpBit.Value);
+                form.HtmlZRaporuYazdir(sonNakitSatis, sonKartSatis, sonVeresiyeSatis, sonTahsilat, sonGider, sonNetKasa, sonCiro, sonFisSayisi, dtpBas.Value, dtpBit.Value);
             }
         }
     }

@@ -26,6 +26,9 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
+        // Yazarkasada o an açık duran PC-Link belgesi (satış raporu sürerken) ve meşgul bayrağı.
+        private bool _huginIslemSuruyor;
+        private string? _aktifHuginDocumentId;
 
         // ==========================================
         // HARİCİ HUGIN OKC İŞLEMLERİ (YÖNETİCİ DURUM PANELİ)
@@ -135,6 +138,7 @@ namespace RalroRa
                     await huginClient.StartSaleDocumentAsync();
 
                 aktifDocumentId = startResponse.Data?.DocumentId;
+                _aktifHuginDocumentId = aktifDocumentId;
 
                 if (string.IsNullOrWhiteSpace(aktifDocumentId))
                     throw new InvalidOperationException("PC-Link çağrısında documentId dönmedi.");
@@ -190,6 +194,7 @@ namespace RalroRa
                     $"{musteriAdi} | {tahsilatTutar:N2} TL | Fiş No: {aktifDocumentId}.",
                     "Başarılı");
 
+                _aktifHuginDocumentId = null;
                 return true;
             }
             catch (Exception ex)
@@ -222,6 +227,7 @@ namespace RalroRa
 
                         using HuginPcLinkClient cancelClient = new HuginPcLinkClient(options);
                         await cancelClient.CancelDocumentAsync(aktifDocumentId);
+                        _aktifHuginDocumentId = null;
                     }
                     catch
                     {
@@ -247,28 +253,52 @@ namespace RalroRa
                     MessageBoxIcon.Warning) == DialogResult.Yes;
             }
         }
+
         // ==========================================
-        // UZAK DESTEK KODU - ÖZEL BÖLÜM
+        // SATIŞ SONU YAZARKASA RAPORU (Form1.5.cs SatisiVeritabaninaKaydet)
         // ==========================================
-        private async Task DestekOdasiniBaslatCoreAsync(string donanimKodu, bool sessiz)
+        private Task<bool> HuginHk390NakitSatisRaporuGonder(decimal tutar) => HuginPcLinkIleGupSatisAsync("Nakit", "", tutar, SepetKdvOrani());
+
+        private Task<bool> HuginHk390KartSatisRaporuGonder(decimal tutar) => HuginPcLinkIleGupSatisAsync("Kredi Kartı", "", tutar, SepetKdvOrani());
+
+        private Task<bool> HuginVeresiyeSatisRaporuGonder(decimal tutar, string musteriAdi) => HuginPcLinkIleGupSatisAsync("Veresiye", musteriAdi, tutar, SepetKdvOrani());
+
+        // Cihaza tek satır gönderilir: oranı sepette tutarı en büyük olan KDV oranıdır.
+        private int SepetKdvOrani() => aktifSepet.Count == 0 ? 1 : aktifSepet.GroupBy(k => k.SatisKdvOrani).OrderByDescending(g => g.Sum(k => k.Toplam)).First().Key;
+
+        /// <summary>Rapor başarısız kaldığında yazarkasada hâlâ açık duran belgeyi iptal eder.</summary>
+        private async Task HuginHk390SeçimlikIptalAsync(string fisNo)
         {
-            if (string.IsNullOrWhiteSpace(donanimKodu)) return;
-            var normalizedCode = donanimKodu.Trim().ToUpperInvariant();
+            MarketVeriDeposu veri = MarketVeritabani.Veri;
+            string? belgeNo = _aktifHuginDocumentId;
+            if (string.IsNullOrWhiteSpace(belgeNo))
+            {
+                MarketVeritabani.LogEkle("OKC Seçimlik İptal", $"Fiş No: {fisNo} | Yazarkasada açık belge yok.", "Uyari");
+                return;
+            }
             try
             {
-                _sabitDeskClient?.Dispose();
+                using HuginPcLinkClient iptalClient = new HuginPcLinkClient(new HuginOptions
+                {
+                    BaseUrl = veri.HuginBaseUrl.Trim(),
+                    SoftwareId = !string.IsNullOrWhiteSpace(veri.HuginSoftwareId) ? veri.HuginSoftwareId.Trim() : (veri.MarketVergiNo ?? "").Trim(),
+                    HardwareId = !string.IsNullOrWhiteSpace(veri.HuginHardwareId) ? veri.HuginHardwareId.Trim() : HuginDeviceHelper.GetPrimaryMacAddress(),
+                    SerialNo = veri.HuginSerialNo.Trim(),
+                    AllowUntrustedCertForLocalTest = true
+                });
+                await iptalClient.CancelDocumentAsync(belgeNo);
+                _aktifHuginDocumentId = null;
+                MarketVeritabani.LogEkle("OKC Seçimlik İptal", $"Fiş No: {fisNo} | Belge: {belgeNo} iptal edildi.", "Başarılı");
             }
-            catch { }
-            _sabitDeskClient = null;
-            _sabitDeskClient = new MaviDeskClient("https://relay.example");
-            await _sabitDeskClient.StartAsync(normalizedCode, 140, 38);
+            catch (Exception ex)
+            {
+                MarketVeritabani.LogEkle("OKC Seçimlik İptal Hatası", $"Fiş No: {fisNo} | {ex.Message}", "Hata");
+            }
         }
 
-        private async void UzakDestekOturumuBaslat()
-        {
-            int rastgeleKod = RandomNumberGenerator.GetInt32(100000, 999999);
-            string donanimKodu = rastgeleKod.ToString();
-            await DestekOdasiniBaslatCoreAsync(donanimKodu, true);
-        }
+        // ==========================================
+        // UZAK DESTEK KODU - ÖZEL BÖLÜM (Form1.19.UzakDestek.cs, derlemeye girmez)
+        // ==========================================
+
     }
 }

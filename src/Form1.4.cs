@@ -94,9 +94,9 @@ namespace RalroRa
                     x.Kategori != "Taş (gr)" &&
                     !x.UrunAdi.Equals("Tara da Sat Terazi", StringComparison.OrdinalIgnoreCase));
 
-            // "Tümü" means no category filter; any other value must match the product's Kategori
-            // exactly.
-            if (seciliKategori != "Tümü")
+            // "TÜMÜ" (the default of seciliKategori and the first category button) means no
+            // category filter; any other value must match the product's Kategori exactly.
+            if (seciliKategori != "TÜMÜ")
                 vitrine = vitrine.Where(x => x.Kategori == seciliKategori);
 
             // Kategori bazlı vurgu paleti — aydınlık modda sakin ve iş uygulaması görünümlü

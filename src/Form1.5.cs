@@ -120,13 +120,14 @@ namespace RalroRa
                 // 1. Satış kaydını oluştur
                 decimal toplamTutar = NetSepetTutari();
                 // With no customer the description is empty.
-                string aciklama = musteri != null ? $"Müşteri: {musteri.AdiSoyadi}" : "";
-                // The cart and the refund flag go to the database. The returned sale's FisNo is
-                // reused for the log, the selective cancel and the success message.
-                Satis yeniSatis = MarketVeritabani.SatisYap(aktifSepet, odemeTuru, aciklama, nakitPay, kartPay, veresiyePay, null, posIadeModu);
+                string aciklama = musteri != null ? $"Müşteri: {musteri.AdSoyad}" : "";
+                // The cart, the chosen credit customer, the refund flag and the change go to the
+                // database. The returned receipt's FisNo is reused for the log, the selective
+                // cancel and the success message.
+                SatisFisi yeniSatis = MarketVeritabani.SatisYap(aktifSepet, odemeTuru, aciklama, nakitPay, kartPay, veresiyePay, musteri, posIadeModu, nakitPay > 0 ? ParaUstuTutar() : 0);
                 // N2 formats the amount with two decimals and group separators, so 1234.5 becomes
                 // 1,234.50 in an invariant-style culture.
-                MarketVeritabani.LoglaKaydet("Satış yapıldı", $"Fiş No: {yeniSatis.FisNo} | Tutar: {toplamTutar:N2} TL | {odemeTuru}{(musteri != null ? $" | {musteri.AdiSoyadi}" : "")}", "Satış", toplamTutar, yeniSatis.FisNo);
+                MarketVeritabani.LoglaKaydet("Satış yapıldı", $"Fiş No: {yeniSatis.FisNo} | Tutar: {toplamTutar:N2} TL | {odemeTuru}{(musteri != null ? $" | {musteri.AdSoyad}" : "")}", "Satış", toplamTutar, yeniSatis.FisNo);
 
                 // ==========================================
                 // 2. HUGIN HK-RP330 AKTİF YAZAR KASA ENTEGRASYONU
@@ -138,7 +139,7 @@ namespace RalroRa
                     bool huginOk = false;
                     if (odemeTuru == "Nakit") huginOk = await HuginHk390NakitSatisRaporuGonder(toplamTutar);
                     else if (odemeTuru == "Kredi Kartı") huginOk = await HuginHk390KartSatisRaporuGonder(toplamTutar);
-                    else if (odemeTuru == "Veresiye") huginOk = await HuginVeresiyeSatisRaporuGonder(toplamTutar, musteri?.AdiSoyadi ?? "Bilinmeyen Müşteri");
+                    else if (odemeTuru == "Veresiye") huginOk = await HuginVeresiyeSatisRaporuGonder(toplamTutar, musteri?.AdSoyad ?? "Bilinmeyen Müşteri");
                     
                     // At this point the sale is already stored. A failed report cannot undo that,
                     // so the cashier only decides whether a selective cancel follows.
@@ -153,7 +154,7 @@ namespace RalroRa
                             // cleared without any success message.
                             await HuginHk390SeçimlikIptalAsync(yeniSatis.FisNo);
                             aktifSepet.Clear();
-                            SepetiEkranaCiz();
+                            PosSepetGuncelle();
                             txtBarkodGiris.Focus();
                             return;
                         }
@@ -164,7 +165,7 @@ namespace RalroRa
                 // the cashier declined the cancel.
                 MessageBox.Show(
                     $"Satış başarıyla kaydedildi!\n\nFiş No: {yeniSatis.FisNo}\nToplam: {toplamTutar:N2} TL\nÖdeme: {odemeTuru}" +
-                    (musteri != null ? $"\nMüşteri: {musteri.AdiSoyadi}" : ""),
+                    (musteri != null ? $"\nMüşteri: {musteri.AdSoyad}" : ""),
                     "Başarılı",
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Information);
@@ -173,8 +174,11 @@ namespace RalroRa
                 aktifSepet.Clear();
                 // The cart is cleared only on this path, so after an exception it is still there
                 // for another attempt.
-                SepetiEkranaCiz();
+                PosSepetGuncelle();
                 txtBarkodGiris.Focus();
+
+                // "Satış sonunda termal fişi otomatik aç" işaretliyse fiş önizleme/yazdırma penceresi açılır.
+                if (MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir) HtmlTermalFisYazdir(yeniSatis);
             }
             catch (Exception ex)
             {

@@ -36,7 +36,9 @@ public partial class Form1 : Form
             DateTime bitis = bitisTarihi?.Date ?? DateTime.Today;
             if (bitis < baslangic) (baslangic, bitis) = (bitis, baslangic);
 
-            if (ayar.Saglayici.Equals("EDM", StringComparison.OrdinalIgnoreCase) && hamUrl.Contains(".svc", StringComparison.OrdinalIgnoreCase))
+            // Pencerenin listesindeki Izibiz, EDM ile aynı SOAP servisini kullanır; adresi ".svc" ya da ".../SOAP" ile biter.
+            if ((ayar.Saglayici.Equals("EDM", StringComparison.OrdinalIgnoreCase) || ayar.Saglayici.Equals("Izibiz", StringComparison.OrdinalIgnoreCase))
+                && (hamUrl.Contains(".svc", StringComparison.OrdinalIgnoreCase) || hamUrl.TrimEnd('/').EndsWith("/SOAP", StringComparison.OrdinalIgnoreCase)))
             {
                 string soapUser = System.Security.SecurityElement.Escape(ayar.KullaniciAdi.Trim()) ?? "";
                 string soapPass = System.Security.SecurityElement.Escape(ayar.SifreOrToken) ?? "";
@@ -134,7 +136,8 @@ public partial class Form1 : Form
 
             string baseUrl = hamUrl.TrimEnd('/');
 
-            if (ayar.Saglayici.Equals("Luca", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(ayar.KullaniciAdi) && !string.IsNullOrWhiteSpace(ayar.SifreOrToken))
+            // Pencerenin listesindeki Uyumsoft, Luca gibi JSON girişle jeton alır.
+            if ((ayar.Saglayici.Equals("Luca", StringComparison.OrdinalIgnoreCase) || ayar.Saglayici.Equals("Uyumsoft", StringComparison.OrdinalIgnoreCase)) && !string.IsNullOrWhiteSpace(ayar.KullaniciAdi) && !string.IsNullOrWhiteSpace(ayar.SifreOrToken))
             {
                 try
                 {

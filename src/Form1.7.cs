@@ -283,21 +283,21 @@ namespace RalroRa
             // Handlers are attached only after all initial values are set, so building the page
             // raises none of them. These delegates are also what keep the page object alive after
             // this method returns.
-            sayfa.dtpBas.ValueChanged += sayfa.DtpBas_ValueChanged;
-            sayfa.dtpBit.ValueChanged += sayfa.DtpBit_ValueChanged;
-            sayfa.cmbBasSaat.SelectedIndexChanged += sayfa.CmbBasSaat_SelectedIndexChanged;
-            sayfa.cmbBitSaat.SelectedIndexChanged += sayfa.CmbBitSaat_SelectedIndexChanged;
-            sayfa.cmbSiralama.SelectedIndexChanged += sayfa.CmbSiralama_SelectedIndexChanged;
-            btnGoster.Click += sayfa.BtnGoster_Click;
-            btnSecenekA.Click += sayfa.BtnSecenekA_Click;
-            btnSecenekB.Click += sayfa.BtnSecenekB_Click;
-            btnIslem.Click += sayfa.BtnIslem_Click;
-            btnIptal.Click += sayfa.BtnIptal_Click;
+            sayfa.dtpBas.ValueChanged += sayfa.BaslangicTarihi_Degisti;
+            sayfa.dtpBit.ValueChanged += sayfa.BitisTarihi_Degisti;
+            sayfa.cmbBasSaat.SelectedIndexChanged += sayfa.BaslangicSaati_Degisti;
+            sayfa.cmbBitSaat.SelectedIndexChanged += sayfa.BitisSaati_Degisti;
+            sayfa.cmbSiralama.SelectedIndexChanged += sayfa.Siralama_Degisti;
+            btnGoster.Click += sayfa.Bugun_Click;
+            btnSecenekA.Click += sayfa.Dun_Click;
+            btnSecenekB.Click += sayfa.BuAy_Click;
+            btnIslem.Click += sayfa.ZRaporuYazdir_Click;
+            btnIptal.Click += (s, e) => KasaGiderCikisiFormuAc(sayfa.RaporuYenile);
 
             // The first report is produced for the default range before the page is added to the
             // panel.
-            sayfa.RaporuHesapla();
-            sayfa.RaporuGoster();
+            new KasaRaporu { dgv = sayfa.dgv }.KolonlariOlustur();
+            sayfa.RaporuYenile();
 
             // Docking works in reverse of the add order. ustBar, added last, takes the top edge
             // first, then the cards sit below it and the totals band takes the bottom. govde,
@@ -310,8 +310,8 @@ namespace RalroRa
         }
 
         /// <summary>
-        /// Follows the same pattern as the report page; the page object lives on through the three
-        /// Click delegates wired below.
+        /// Follows the same pattern as the report page; the grid's handlers are wired by
+        /// PersonelListesiniBagla.
         /// </summary>
         private void SayfaPersonelYetkiCiz()
         {
@@ -350,12 +350,8 @@ namespace RalroRa
             sayfa.dgv.Columns.Add(va.aff.Bf(), va.aff.EF());
             sayfa.dgv.Columns[va.aff.Bf()].FillWeight = 220f;
 
-            btnEkle.Click += sayfa.BtnEkle_Click;
-            btnYetkiDuzenle.Click += sayfa.BtnYetkiDuzenle_Click;
-            btnSil.Click += sayfa.BtnSil_Click;
-
             // The grid is filled before it is added to the panel.
-            sayfa.Listele();
+            PersonelListesiniBagla(sayfa.dgv, btnEkle, btnYetkiDuzenle, btnSil);
 
             // The fill content is added before the top bar, so the bar is docked first and the
             // content takes the remaining space.

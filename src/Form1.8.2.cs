@@ -233,7 +233,7 @@ namespace RalroRa
                     foreach (DataGridViewRow sr in secGrid.SelectedRows)
                     {
                         if (sr.IsNewRow) continue;
-                        hedefGrid.Rows.Add(sr.Cells["Barkod"].Value?.ToString() ?? "", sr.Cells["Ad"].Value?.ToString() ?? "", sr.Cells["Miktar"].Value?.ToString() ?? "1", varsayilanOran.ToString("0.00"), sr.Cells["Alis"].Value?.ToString() ?? "0.00", "0.00");
+                        hedefGrid.Rows.Add(sr.Cells["Barkod"].Value?.ToString() ?? "", sr.Cells["Ad"].Value?.ToString() ?? "", sr.Cells["Miktar"].Value?.ToString() ?? "1", sr.Cells["Alis"].Value?.ToString() ?? "0.00", varsayilanOran.ToString("0.00"), "0.00");
                     }
                     hesaplaCallback();
                     secFrm.DialogResult = DialogResult.OK;

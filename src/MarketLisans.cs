@@ -68,7 +68,7 @@ namespace RalroRa
             {
                 try
                 {
-                    string b64 = temiz.Substring(5).Trim();
+                    string b64 = temiz.Substring("LSNB64:".Length).Trim();
                     string[] parcalar = Encoding.UTF8.GetString(Convert.FromBase64String(b64)).Split('|');
                     if (parcalar.Length < 4) { mesaj = "Lisans geçersiz."; return false; }
 

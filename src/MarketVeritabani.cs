@@ -147,7 +147,7 @@ namespace RalroRa
             if (Veri.Kategoriler.Count == 0) Veri.Kategoriler.AddRange(new[] { "İçecek", "Gıda", "Temel Gıda", "Temizlik", "Kozmetik", "Kırtasiye" });
             if (Veri.Kullanicilar.Count == 0)
             {
-                Veri.Kullanicilar.Add(new Kullanici { ID = 1, KullaniciAdi = "admin", Sifre = "1234", AdSoyad = "Sistem Admini", Rol = "Yönetici", YetkiIadeAlma = true, YetkiFiyatIndirim = true, YetkiStokYonetimi = true, YetkiVeresiyeDefteri = true, YetkiZRaporu = true });
+                Veri.Kullanicilar.Add(new Kullanici { ID = 1, KullaniciAdi = "admin", Sifre = "1234", AdSoyad = "Sistem Admini", Rol = "Admin", YetkiIadeAlma = true, YetkiFiyatIndirim = true, YetkiStokYonetimi = true, YetkiVeresiyeDefteri = true, YetkiZRaporu = true });
                 Veri.Kullanicilar.Add(new Kullanici { ID = 2, KullaniciAdi = "kasiyer", Sifre = "1234", AdSoyad = "Kasa Personeli", Rol = "Personel", YetkiVeresiyeDefteri = true });
             }
 
@@ -352,6 +352,61 @@ namespace RalroRa
             Veri.SistemLoglari.Add(new SistemLog { ID = yeni, Tarih = DateTime.Now, Kasiyer = aktifAd, IslemTuru = islemTuru, Detay = detay, Kritiklik = kritiklik });
             if (Veri.SistemLoglari.Count > 2500) Veri.SistemLoglari.RemoveRange(0, Veri.SistemLoglari.Count - 2500);
             Kaydet();
+        }
+
+        // Kasa satışını fiş olarak yazar: stok düşer (iadede artar), veresiye kısmı müşterinin cari hesabına işlenir.
+        // İade fişinde tutarlar eksi, kalemler artı miktarla durur (fiş iptali ve raporlar IadeMi ile işaret verir).
+        public static SatisFisi SatisYap(List<SepetKalemi> sepet, string odemeTuru, string aciklama, decimal nakit, decimal kart, decimal veresiye, VeresiyeMusteri musteri, bool iadeMi, decimal paraUstu = 0)
+        {
+            int carpan = iadeMi ? -1 : 1;
+            decimal toplam = nakit + kart + veresiye;
+            decimal iskonto = Math.Max(0, sepet.Sum(x => x.Toplam) - toplam);
+            int yeniId = Veri.SatisFisleri.Count > 0 ? Veri.SatisFisleri.Max(x => x.ID) + 1 : 1;
+
+            SatisFisi fis = new SatisFisi
+            {
+                ID = yeniId,
+                FisNo = $"F{DateTime.Now:yyMMdd}-{yeniId:D5}",
+                Tarih = DateTime.Now,
+                KasiyerAdi = Form1.AktifKullanici != null ? Form1.AktifKullanici.AdSoyad : "Sistem / Otomatik",
+                OdemeTuru = iadeMi ? "İADE (" + odemeTuru + ")" : odemeTuru,
+                MusteriID = musteri != null ? musteri.ID : 0,
+                MusteriAdi = musteri != null ? musteri.AdSoyad : "Perakende Müşteri",
+                Iskonto = iskonto,
+                NakitTutar = nakit * carpan,
+                KartTutar = kart * carpan,
+                VeresiyeTutar = veresiye * carpan,
+                ToplamTutar = toplam * carpan,
+                AlinanPara = nakit + paraUstu,
+                ParaUstu = paraUstu,
+                NetKar = (sepet.Sum(x => (x.BirimFiyat - x.AlisFiyati) * x.Miktar) - iskonto) * carpan,
+                IadeMi = iadeMi,
+                Kalemler = sepet.ToList()
+            };
+
+            foreach (SepetKalemi k in fis.Kalemler)
+            {
+                MarketUrun urun = Veri.Urunler.FirstOrDefault(x => x.ID == k.UrunID);
+                if (urun != null) urun.StokMiktari += iadeMi ? k.Miktar : -k.Miktar;
+            }
+            Veri.SatisFisleri.Add(fis);
+
+            if (musteri != null && veresiye != 0)
+            {
+                VeresiyeMusteri m = Veri.Musteriler.FirstOrDefault(x => x.ID == musteri.ID) ?? musteri;
+                fis.EskiBakiye = m.Bakiye;
+                CariHareketEkle(m.ID, m.AdSoyad, iadeMi ? "Veresiye İade" : "Veresiye Satış", fis.FisNo + (iadeMi ? " nolu iade fişi" : " nolu satış fişi"), veresiye * carpan, fis.KasiyerAdi);
+                fis.YeniBakiye = m.Bakiye;
+            }
+
+            Kaydet();
+            return fis;
+        }
+
+        // Başlık, ayrıntı ve tür sistem günlüğüne yazılır; tutar ve fiş numarası ayrıntı metninde de geçer.
+        public static void LoglaKaydet(string baslik, string detay, string tur, decimal tutar = 0, string fisNo = "")
+        {
+            LogEkle(baslik, detay, tur);
         }
     }
 }

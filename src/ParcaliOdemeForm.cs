@@ -56,9 +56,9 @@ namespace RalroRa
 
             void HesaplaKalan(object? s, EventArgs e)
             {
-                // Text that does not parse counts as zero.
-                decimal.TryParse(txtNakit.Text.Replace(",", "."), out decimal n);
-                decimal.TryParse(txtKart.Text.Replace(",", "."), out decimal c);
+                // Text that does not parse counts as zero; "50,00" and "50.00" both read as 50.
+                decimal n = MarketVeritabani.GuvenliTutarOku(txtNakit.Text);
+                decimal c = MarketVeritabani.GuvenliTutarOku(txtKart.Text);
                 // Credit is clamped at zero. Overpaying with cash plus card therefore shows 0.00
                 // credit, and the confirm check then rejects the mismatched sum.
                 decimal kalan = Math.Max(0, toplamTutar - (n + c));
@@ -70,9 +70,9 @@ namespace RalroRa
 
             AltButonlar("✅ ÖDEMEYİ ONAYLA", 0, Form1.RenkYesil).Click += (s, e) =>
             {
-                decimal.TryParse(txtNakit.Text.Replace(",", "."), out decimal n);
-                decimal.TryParse(txtKart.Text.Replace(",", "."), out decimal c); 
-                decimal.TryParse(txtVeresiye.Text.Replace(",", "."), out decimal v);
+                decimal n = MarketVeritabani.GuvenliTutarOku(txtNakit.Text);
+                decimal c = MarketVeritabani.GuvenliTutarOku(txtKart.Text); 
+                decimal v = MarketVeritabani.GuvenliTutarOku(txtVeresiye.Text);
 
                 // Both sides are rounded to 2 decimals before comparing, so sub-cent differences
                 // don't block the payment.
@@ -88,7 +88,7 @@ namespace RalroRa
             };
             // When the dialog opens with a credit part already due, focus goes straight to the
             // customer search.
-            this.Shown += (s, e) => { decimal.TryParse(txtVeresiye.Text.Replace(",", "."), out decimal v); if (v > 0 && txtMusteriAra.Visible) txtMusteriAra.Focus(); };
+            this.Shown += (s, e) => { decimal v = MarketVeritabani.GuvenliTutarOku(txtVeresiye.Text); if (v > 0 && txtMusteriAra.Visible) txtMusteriAra.Focus(); };
         }
     }
 }

@@ -32,10 +32,10 @@ namespace RalroRa
                 string doğruHash = MarketLisans.ModulSifresiUret(MarketLisans.CihazKoduAl(), modulKodu);
                 if (girilen == "MAVI-V2" || girilen == "YENI-NESIL" || girilen.ToUpperInvariant() == doğruHash)
                 {
-                    if (modulKodu == "KASA") MarketVeritabani.Veri.CokluKasaModuluAktif = true;
-                    if (modulKodu == "YAZARKASA") MarketVeritabani.Veri.YazarkasaModuluAktif = true;
-                    if (modulKodu == "TERAZI") MarketVeritabani.Veri.TeraziModuluAktif = true;
-                    if (modulKodu == "BULUT_YEDEK") MarketVeritabani.Veri.BulutYedekModuluAktif = true;
+                    if (modulKodu == "NET") MarketVeritabani.Veri.CokluKasaModuluAktif = true;
+                    if (modulKodu == "OKC") MarketVeritabani.Veri.YazarkasaModuluAktif = true;
+                    if (modulKodu == "TRZ") MarketVeritabani.Veri.TeraziModuluAktif = true;
+                    if (modulKodu == "CLD") MarketVeritabani.Veri.BulutYedekModuluAktif = true;
 
                     MarketVeritabani.Kaydet();
                     Onaylandi = true;

@@ -110,7 +110,7 @@ namespace RalroRa
                         if (string.IsNullOrWhiteSpace(docId)) continue;
                         var update = new UpdateDocumentRequest { Items = f.Kalemler.Select(k => new HuginItem { Name = k.UrunAdi, Amount = HuginPcLinkClient.FormatAmount(Math.Abs(k.Toplam)), VatRate = k.SatisKdvOrani }).ToList(), Payments = new List<HuginPayment> { new HuginPayment { Type = "CASH", Amount = HuginPcLinkClient.FormatAmount(Math.Abs(f.NakitTutar)) } } };
                         var partial = await client.SendItemsAndPaymentAsync(docId, update);
-                        if (string.Equals(partial.Data?.Status, "COMPLETED", StringComparison.OrdinalIgnoreCase) || string.Equals(partial.Status, "success", StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(partial.Data?.Status, "Closed", StringComparison.OrdinalIgnoreCase) || string.Equals(partial.Status, "success", StringComparison.OrdinalIgnoreCase))
                         {
                             f.OkcGonderildiMi = true; f.OkcDurumNotu = $"TEKRAR Başarılı API Sonrası Gönderildi: {DateTime.Now:dd.MM.yyyy HH:mm:ss}";
                             basarili++;

@@ -32,7 +32,7 @@ namespace RalroRa.Servisler
         /// </summary>
         private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
-        private const string VarsayilanSyncUrl =
+        internal const string VarsayilanSyncUrl =
             "https://sync.example/veresiye/veresiye_sync.php";
 
         private static string AyarDosyaYolu =>
@@ -264,8 +264,9 @@ namespace RalroRa.Servisler
                 string body = await response.Content.ReadAsStringAsync();
 
                 // A body that is not valid JSON throws and is reported by the catch below, so only
-                // a literal null body reaches the parsed == null branch.
-                var parsed = JsonSerializer.Deserialize<VeresiyeSyncYanit>(body);
+                // a literal null body reaches the parsed == null branch. Keys are matched without
+                // regard to case.
+                var parsed = JsonSerializer.Deserialize<VeresiyeSyncYanit>(body, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
 
                 if (parsed == null)
                 {
@@ -355,8 +356,8 @@ namespace RalroRa.Servisler
 
             // A movement matches when either its customer ID or its customer name equals this
             // customer's. The newest 25, ordered by date and then ID, are sent newest first. A
-            // negative amount is sent as BORC and zero or positive as ODEME, always as an absolute
-            // value; for example, -40 becomes BORC 40.
+            // negative amount (a payment in the ledger) is sent as ODEME and zero or positive (a
+            // debt) as BORC, always as an absolute value; for example, -40 becomes ODEME 40.
             var hareketler = MarketVeritabani.Veri.CariHareketler
                 .Where(x => x.MusteriID == m.ID || x.MusteriAdi == m.AdSoyad)
                 .OrderByDescending(x => x.Tarih)
@@ -365,7 +366,7 @@ namespace RalroRa.Servisler
                 .Select(h => new VeresiyeHareketDto
                 {
                     Tarih = h.Tarih.ToString("yyyy-MM-dd HH:mm:ss"),
-                    Tip = h.Tutar < 0 ? "BORC" : "ODEME",
+                    Tip = h.Tutar < 0 ? "ODEME" : "BORC",
                     Tutar = Math.Abs(h.Tutar),
                     Aciklama = string.IsNullOrWhiteSpace(h.Aciklama) ? h.IslemTuru : h.Aciklama,
                     FisDetay = h.IslemTuru

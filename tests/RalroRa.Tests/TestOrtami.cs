@@ -1,0 +1,92 @@
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using RalroRa;
+
+// Testler aynı statik veri deposunu (MarketVeritabani.Veri) kullanır: sırayla çalışırlar.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RalroRa.Tests
+{
+    /// <summary>Testlerin ortak ortamı: temiz veri, tr-TR kültürü, STA iş parçacığı ve açılan pencerelere yanıt.</summary>
+    internal static class TestOrtami
+    {
+        /// <summary>Boş bir veri deposu kurar (kayıt dosyası her testte silinir), tr-TR'yi ve yönetici oturumunu açar.</summary>
+        public static MarketVeriDeposu TemizVeri(bool yoneticiIleGir = true)
+        {
+            var tr = new CultureInfo("tr-TR");
+            CultureInfo.DefaultThreadCurrentCulture = tr; CultureInfo.DefaultThreadCurrentUICulture = tr;
+            Thread.CurrentThread.CurrentCulture = tr; Thread.CurrentThread.CurrentUICulture = tr;
+            foreach (var f in Directory.GetFiles(AppContext.BaseDirectory, "*.json").Concat(Directory.GetFiles(AppContext.BaseDirectory, "*.cfg")))
+                if (!f.EndsWith(".deps.json") && !f.EndsWith(".runtimeconfig.json")) File.Delete(f);
+            var yedekler = Path.Combine(AppContext.BaseDirectory, "Yedekler_5_Katmanli");
+            if (Directory.Exists(yedekler)) Directory.Delete(yedekler, true);
+            MarketVeritabani.DosyaYolu = Path.Combine(AppContext.BaseDirectory, "MarketOtomasyon_Veritabani.json");
+            MarketVeritabani.Veri = new MarketVeriDeposu();
+            MarketVeritabani.Yukle();
+            Form1.AktifKullanici = yoneticiIleGir ? MarketVeritabani.Veri.Kullanicilar.First(k => k.Rol == "Admin") : null;
+            return MarketVeritabani.Veri;
+        }
+
+        /// <summary>İşi bir STA iş parçacığında çalıştırır (WinForms bunu ister); hatayı teste geri fırlatır.</summary>
+        public static void Sta(Action is_)
+        {
+            Exception hata = null;
+            var kultur = Thread.CurrentThread.CurrentCulture;
+            var t = new Thread(() =>
+            {
+                Thread.CurrentThread.CurrentCulture = kultur; Thread.CurrentThread.CurrentUICulture = kultur;
+                try { is_(); } catch (Exception ex) { hata = ex; }
+                finally { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) { try { f.Dispose(); } catch { } } }
+            });
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            if (!t.Join(TimeSpan.FromMinutes(2))) throw new TimeoutException("STA işi 2 dakikada bitmedi (bekleyen bir pencere mi var?)");
+            if (hata != null) ExceptionDispatchInfo.Capture(hata).Throw();
+        }
+
+        /// <summary>
+        /// Kalıcı pencereler (ShowDialog, MessageBox) açıldıkça <paramref name="yanit"/> ile yanıtlanır; yanıt
+        /// pencereyi kapatmazsa pencere verilen sonuçla kapatılır. Açılan her pencerenin başlığı listeye eklenir.
+        /// STA iş parçacığında, pencereyi açacak koddan önce çağrılır; dönen zamanlayıcı durdurulabilir.
+        /// </summary>
+        public static System.Windows.Forms.Timer PencereleriYanitla(List<string> gorulenler, Action<Form> yanit = null, DialogResult sonuc = DialogResult.OK)
+        {
+            var zamanlayici = new System.Windows.Forms.Timer { Interval = 150 };
+            var islenen = new HashSet<Form>();
+            zamanlayici.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!f.Modal || !f.Visible || islenen.Contains(f)) continue;
+                    islenen.Add(f);
+                    gorulenler?.Add(f.Text + " | " + string.Join(" ", TumKontroller(f).OfType<Label>().Select(l => l.Text)));
+                    yanit?.Invoke(f);
+                    if (!f.IsDisposed && f.Visible) { f.DialogResult = sonuc; f.Close(); }
+                }
+            };
+            zamanlayici.Start();
+            return zamanlayici;
+        }
+
+        /// <summary>Bir denetimin altındaki bütün denetimler (derinlemesine).</summary>
+        public static IEnumerable<Control> TumKontroller(Control kok)
+        {
+            foreach (Control c in kok.Controls)
+            {
+                yield return c;
+                foreach (var alt in TumKontroller(c)) yield return alt;
+            }
+        }
+
+        /// <summary>127.0.0.1 üzerinde boş bir TCP portu.</summary>
+        public static int BosPort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            return port;
+        }
+    }
+}
