@@ -161,6 +161,7 @@ namespace RalroRa
         public bool SatisSonrasiOtomatikFisYazdir { get; set; }
         public bool FisteKdvGoster { get; set; }
         public string FisKagitBoyutu { get; set; } = "80mm Standart Termal Fiş";
+        public string VarsayilanYazici { get; set; } = "";
 
         // Hugin
         public string HuginBaseUrl { get; set; } = va.aff.u();

@@ -45,15 +45,17 @@ namespace RalroRa
             dgv.Columns.Add("ToplamOdenen", "Ödenen (₺)"); dgv.Columns["ToplamOdenen"].FillWeight = 85f;
             dgv.Columns.Add("Borc", "Kalan Borcumuz (₺)"); dgv.Columns["Borc"].FillWeight = 95f;
 
-            txtAra.TextChanged += (s, e) => FiltreleToptanci(dgv, txtAra.Text);
-            btnYeniTopt.Click += (s, e) => { new frmToptanciEkle().ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); };
-            btnStokluAl.Click += (s, e) => { new frmStokluFaturaGirisi().ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); };
-            btnFaturaEkle.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { new frmBorcIslem(fId, false, 0).ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); } };
-            btnOdeme.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { new frmOdemeIslem(fId, false, 0).ShowDialog(); dgv.DataSource = null; FiltreleToptanci(dgv, ""); } };
-            btnEkstre.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) new frmMusteriKartOzet(fId, false).ShowDialog(); };
-            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int fId)) new frmMusteriKartOzet(fId, false).ShowDialog(); };
+            // Liste ve toplam borç etiketi toptancı sayfasının kapanışı ay'dan (tb) gelir.
+            ay sayfa = new ay { dgv = dgv, txtAra = txtAra, lblToplamBorc = lblToplamBorc };
+            txtAra.TextChanged += (s, e) => sayfa.tb();
+            btnYeniTopt.Click += (s, e) => { new ToptanciKartForm(null).ShowDialog(); dgv.DataSource = null; sayfa.tb(); };
+            btnStokluAl.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; new ToptanciMalAlimForm(t).ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
+            btnFaturaEkle.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; new ToptanciBorcEkleForm(t).ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
+            btnOdeme.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; new ToptanciOdemeForm(t).ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
+            btnEkstre.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; new ToptanciDetayForm(t).ShowDialog(); sayfa.tb(); } };
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; new ToptanciDetayForm(t).ShowDialog(); sayfa.tb(); } };
 
-            FiltreleToptanci(dgv, "");
+            sayfa.tb();
             tableCard.Controls.Add(dgv);
             pnlContent.Controls.Add(tableCard);
             pnlContent.Controls.Add(filterBar);
@@ -90,16 +92,22 @@ namespace RalroRa
             dgv.Columns.Add("Not", "Adres ve Özel Not"); dgv.Columns["Not"].FillWeight = 150f;
             dgv.Columns.Add("Bakiye", "Güncel Veresiye Borcu (₺)"); dgv.Columns["Bakiye"].FillWeight = 95f;
 
-            btnVade.Click += (s, e) => new frmVadeTakibi().ShowDialog();
-            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int mId)) new frmVeresiyeIslem(mId).ShowDialog(); };
-            btnDetay.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int mId)) new frmVeresiyeIslem(mId).ShowDialog(); };
-            txtAra.TextChanged += (s, e) => FiltrMusteri(dgv, txtAra.Text);
-            btnYeni.Click += (s, e) => { new frmVeresiyeMusteriEkle().ShowDialog(); dgv.DataSource = null; FiltrMusteri(dgv, ""); };
+            // Liste, toplam alacak ve düğmelerin işleri veresiye sayfasının kapanışı VeresiyeSayfasi'ndan gelir.
+            Panel topBar = new Panel { Dock = DockStyle.Top, Height = 48, BackColor = RenkKoyuBar, Padding = new Padding(16, 8, 16, 8) };
+            Label lblToplamAlacak = new Label { Font = new Font("Consolas", 15f, FontStyle.Bold), ForeColor = Color.FromArgb(250, 204, 21), Dock = DockStyle.Right, AutoSize = true, TextAlign = ContentAlignment.MiddleRight };
+            topBar.Controls.Add(lblToplamAlacak);
+            VeresiyeSayfasi sayfa = new VeresiyeSayfasi { dgv = dgv, txtAra = txtAra, lblToplamAlacak = lblToplamAlacak };
+            btnVade.Click += sayfa.YaslandirmaAc;
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) sayfa.MusteriHucreCiftTik(s, e); };
+            btnDetay.Click += sayfa.DetayAc;
+            txtAra.TextChanged += sayfa.Ara;
+            btnYeni.Click += sayfa.MusteriEkle;
 
-            FiltrMusteri(dgv, "");
+            sayfa.Listele();
             tableCard.Controls.Add(dgv);
             pnlContent.Controls.Add(tableCard);
             pnlContent.Controls.Add(filterBar);
+            pnlContent.Controls.Add(topBar);
         }
     }
 }

@@ -214,7 +214,7 @@ namespace RalroRa
                     firmaId = idInt;                    if (firmaId > 0)
                     {
                         // If several suppliers share an Id, the first one in list order wins.
-                        var firma = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.Id == firmaId);
+                        var firma = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == firmaId);
                         if (firma != null)
                         {
                             // The first property name that exists is used even if its value is

@@ -190,11 +190,14 @@ namespace RalroRa
         public static void CariHareketEkle(int musId, string musAdi, string tur, string aciklama, decimal tutar, string kasiyer)
         {
             int yeni = Veri.CariHareketler.Count > 0 ? Veri.CariHareketler.Max(x => x.ID) + 1 : 1;
+            // Tahsilat ve iadeler borcu düşürür (-), öteki hareketler borç yazar (+); düzeltmeler çağıranın verdiği işaretle kalır.
             bool borcHarici = tur.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || tur.Contains("Ödeme", StringComparison.OrdinalIgnoreCase) ||
-                              tur.Contains("Nakit", StringComparison.OrdinalIgnoreCase) || tur.Contains("Kart", StringComparison.OrdinalIgnoreCase);
+                              tur.Contains("Nakit", StringComparison.OrdinalIgnoreCase) || tur.Contains("Kart", StringComparison.OrdinalIgnoreCase) ||
+                              tur.Contains("Havale", StringComparison.OrdinalIgnoreCase) || tur.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase);
 
             decimal kStup;
-            if (tur.Contains("Ana Hesap Bakiyesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase))
+            if (tur.Contains("Ana Hesap Bakiyesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase) ||
+                tur.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) || tur.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase))
             {
                 kStup = tutar;
             }
@@ -226,10 +229,15 @@ namespace RalroRa
                                   (h.IslemTuru.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || 
                                    h.IslemTuru.Contains("Ödeme", StringComparison.OrdinalIgnoreCase) || 
                                    h.IslemTuru.Contains("Nakit", StringComparison.OrdinalIgnoreCase) || 
-                                   h.IslemTuru.Contains("Kart", StringComparison.OrdinalIgnoreCase));
+                                   h.IslemTuru.Contains("Kart", StringComparison.OrdinalIgnoreCase) ||
+                                   h.IslemTuru.Contains("Havale", StringComparison.OrdinalIgnoreCase) ||
+                                   h.IslemTuru.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) ||
+                                   h.IslemTuru.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase));
 
                 if (h.IslemTuru.Contains("Ana Hesap Bakiyesi", StringComparison.OrdinalIgnoreCase) || 
-                    h.IslemTuru.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase))
+                    h.IslemTuru.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase) ||
+                    h.IslemTuru.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) ||
+                    h.IslemTuru.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase))
                 {
                     yeniBakiye += h.Tutar;
                 }

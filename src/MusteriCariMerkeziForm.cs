@@ -1,9 +1,9 @@
 /*
  * Builds a customer ledger window in the constructor and wires every button to closures over the
  * customer m and the shared MarketVeritabani.Veri lists. The local YenidenYukle is the hub. It
- * reads the customer's entries and rewrites each stored amount with a sign taken from its
- * IslemTuru text. It then recomputes the running balance into m.Bakiye, saves, pushes a background
- * cloud update and refills the labels and grid. Every handler that changes data edits the shared
+ * reads the customer's entries with the signs MarketVeritabani stored, recomputes the running
+ * balance into m.Bakiye without saving, pushes a background cloud update and refills the labels
+ * and grid. Every handler that changes data edits the shared
  * lists or m first, then calls YenidenYukle so the screen and stored balance follow. Printing and
  * the WhatsApp share only read that data; the share first awaits a cloud sync that may supply a
  * statement link.
@@ -100,17 +100,11 @@ namespace RalroRa
 
                 foreach (var row in hr)
                 {
-                    // An IslemTuru containing "Tahsilat" is never a debit, even if it also
-                    // contains "Borç". For example, "Veresiye Satış" is a debit, while "Tahsilat
-                    // (Borç)" is not.
-                    bool isDebitType = !row.IslemTuru.Contains("Tahsilat",StringComparison.OrdinalIgnoreCase) && (row.IslemTuru.Contains("Veresiye",StringComparison.OrdinalIgnoreCase) || row.IslemTuru.Contains("Borçlandırıldı",StringComparison.OrdinalIgnoreCase) || row.IslemTuru.Contains("Borç",StringComparison.OrdinalIgnoreCase) || row.IslemTuru.Contains("Toptan Nakit Çekim",StringComparison.OrdinalIgnoreCase));
-                    // "K.K. Tahsilat" and "Taksit" entries keep whatever sign is stored. Debits
-                    // become -|Tutar| and everything else +|Tutar|. For example, a stored 100 on
-                    // "Veresiye" becomes -100, and a stored -40 on "Nakit" becomes 40.
-                    decimal signed = row.IslemTuru.Contains("K.K. Tahsilat",StringComparison.OrdinalIgnoreCase) || row.IslemTuru.Contains("Taksit",StringComparison.OrdinalIgnoreCase) ? row.Tutar : (isDebitType ? -Math.Abs(row.Tutar) : Math.Abs(row.Tutar));
-                    // Writes the normalised sign back into the shared entry, so the saved data
-                    // changes on every reload, not just the display.
-                    row.Tutar = signed;
+                    // Every entry is written by MarketVeritabani.CariHareketEkle, which stores debts
+                    // as +|Tutar|, collections and returns as -|Tutar| and corrections with their
+                    // own sign, the rule MusteriBakiyesiniYenidenHesapla also reads. The stored
+                    // amount is shown as it is and never rewritten here.
+                    decimal signed = row.Tutar;
                     // totalDebit sums the non-negative amounts and totalCredit the magnitudes of
                     // the negative ones. These feed the middle summary label.
                     if (signed >= 0) totalDebit += signed; else totalCredit += Math.Abs(signed);
@@ -119,9 +113,9 @@ namespace RalroRa
                     // ends at -60.
                     runningBalance = Math.Round(runningBalance + signed, 2); processed.Add((row, signed, runningBalance));
                 }
-                // Saves because the amounts and Bakiye were just rewritten. The cloud update is
-                // then started in the background for the freshly computed balance.
-                m.Bakiye = runningBalance; MarketVeritabani.Kaydet();
+                // Opening or reloading the ledger saves nothing. The cloud update is then
+                // started in the background for the computed balance.
+                m.Bakiye = runningBalance;
                 Servisler.VeresiyeBulutServisi.CanliGuncelleArkaPlanda(m); // canlı senkron
 
                 lblAd.Text = "AdSoyad" + m.AdSoyad + "Telefon" + m.Telefon + "Adres" + m.AdresNot;
@@ -137,7 +131,7 @@ namespace RalroRa
                     // Negative amounts get the [A] tag and a green cell; zero or positive amounts
                     // get [B] and a red cell.
                     string chgTxt = item.netAmount < 0 ? $"{Math.Abs(item.netAmount):N2}₺ [A]" : $"{Math.Abs(item.netAmount):N2}₺ [B]";
-                    int r = dgv.Rows.Add(item.h.ID, item.h.Tarih.ToString("dd.MM.yyyy"), item.h.KasiyerAdi, item.h.IslemTuru, item.h.Aciklama, chgTxt, $"{item.balance:N2} ₺");
+                    int r = dgv.Rows.Add(item.h.ID, item.h.Tarih.ToString("dd.MM.yyyy"), item.h.Tarih.ToString("HH:mm"), item.h.IslemTuru, item.h.Aciklama, chgTxt, $"{item.balance:N2} ₺");
                     dgv.Rows[r].Cells["Tutar"].Style.ForeColor = item.netAmount < 0 ? Form1.RenkYesil : Form1.RenkKirmizi;
                     dgv.Rows[r].Cells["Meblağ"].Style.ForeColor = Form1.RenkKoyuBar;
                 }
@@ -195,7 +189,7 @@ namespace RalroRa
                 decimal typedTotal = MarketVeritabani.GuvenliTutarOku(input); decimal diff = Math.Round(typedTotal - m.Bakiye, 2); if (diff == 0) { MessageBox.Show("Hesaptaki tutar ile girilen tutar aynı olduğu için borçlandırılmadı.", "Bildiri", MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
                 // The note box is not checked, so a cancelled or empty note still records the
                 // entry. The description keeps both the old and the new totals for reference.
-                string entryNote = Microsoft.VisualBasic.Interaction.InputBox("Yapılan amprik işlemin koşullarını, ticari hatlarını (Örn: Toptan Mal Teslimi - Talep Mal Alımı) gibi açıklamaları elle ekleyin.", "Gelir Türü: (zorunlu)", "Yeni Alım Ekleme"); string dString = $"{entryNote} (₺{m.Bakiye:N2} -> ₺{typedTotal:N2})"; MarketVeritabani.CariHareketEkle(m.ID, m.AdSoyad, "Borç Girişi", dString, diff, Form1.AktifKullanici.AdSoyad);
+                string entryNote = Microsoft.VisualBasic.Interaction.InputBox("Yapılan amprik işlemin koşullarını, ticari hatlarını (Örn: Toptan Mal Teslimi - Talep Mal Alımı) gibi açıklamaları elle ekleyin.", "Gelir Türü: (zorunlu)", "Yeni Alım Ekleme"); string dString = $"{entryNote} (₺{m.Bakiye:N2} -> ₺{typedTotal:N2})"; MarketVeritabani.CariHareketEkle(m.ID, m.AdSoyad, "Bakiye Düzeltme", dString, diff, Form1.AktifKullanici.AdSoyad);
                 string logUN = "Borç"; MarketVeritabani.LogEkle(logUN, $"{m.AdSoyad}" + " hesabına " + $"{typedTotal:N2}" + "₺ borç kapatıldı. (Son Durum: " + $"{diff:N2}₺)", "Cari");
                 YenidenYukle(); MessageBox.Show($"{"Cari borç girişi tamamlandı. Son Borç:"} {m.Bakiye:N2} ₺", "-", MessageBoxButtons.OK, MessageBoxIcon.Information); };
 
@@ -210,11 +204,9 @@ namespace RalroRa
                 // leaves the entry unchanged.
                 if (tutar > 0)
                 {
-                    // Only "Veresiye" and "Toptan Nakit Çekim" entries are stored as negative
-                    // here. YenidenYukle then re-signs every entry by its own broader rules when
-                    // it runs below.
-                    bool borcMu = hr.IslemTuru.Contains("Veresiye", StringComparison.OrdinalIgnoreCase) || hr.IslemTuru.Contains("Toptan Nakit Çekim", StringComparison.OrdinalIgnoreCase);
-                    hr.Tutar = borcMu ? -tutar : tutar;
+                    // The entry keeps its stored sign (collections and returns negative, debts
+                    // positive); only the amount changes.
+                    hr.Tutar = hr.Tutar < 0 ? -tutar : tutar;
                     // Recomputes the stored balance and saves before logging and reloading, so the
                     // change is persisted even though the grid refresh happens later.
                     MarketVeritabani.MusteriBakiyesiniYenidenHesapla(m.ID); MarketVeritabani.Kaydet();

@@ -31,7 +31,7 @@ namespace RalroRa
                 } else { 
                     mevcut.FirmaAdi = tFirma.Text.Trim(); mevcut.Yetkili = tYetkili.Text.Trim(); mevcut.Telefon = tTel.Text.Trim(); mevcut.Notlar = tNot.Text.Trim(); mevcut.Borcumuz = brc; 
                 } 
-                MarketVeritabani.Kaydet(); Close(); 
+                MarketVeritabani.Kaydet(); DialogResult = DialogResult.OK; Close(); 
             };
         }
     }

@@ -67,10 +67,11 @@ namespace RalroRa
             // does not read this label.
             void TopluHesap()
             {
-                // Dots are turned into commas before parsing. When a parse fails, the value is
-                // zero, so the preview shows ₺ 0.00 instead of throwing.
+                // Dots are turned into commas before parsing the quantity; the price is read with
+                // GuvenliTutarOku, which also takes the N2 text "1.234,50". When a parse fails, the
+                // value is zero, so the preview shows ₺ 0.00 instead of throwing.
                 decimal.TryParse(tMiktar.Text.Replace(".", ","), out decimal m);
-                decimal.TryParse(tAlis.Text.Replace(".", ","), out decimal a);
+                decimal a = MarketVeritabani.GuvenliTutarOku(tAlis.Text);
                 lblToplamMaliyet.Text = "₺ " + (m * a).ToString("N2");
             }
             tMiktar.TextChanged += (s, e) => TopluHesap();
@@ -124,8 +125,10 @@ namespace RalroRa
             {
                 if (seciliUrun == null) { MessageBox.Show("Lütfen alınan malı listeden seçin!", "Uyarı", MessageBoxButtons.OK, MessageBoxIcon.Warning); return; }
                 decimal.TryParse(tMiktar.Text.Replace(".", ","), out decimal girilenMiktar);
-                decimal.TryParse(tAlis.Text.Replace(".", ","), out decimal yeniAlis);
-                decimal.TryParse(tSatis.Text.Replace(".", ","), out decimal yeniSatis);
+                // The price boxes are pre-filled with N2 text ("1.234,50"), so they are read with
+                // GuvenliTutarOku.
+                decimal yeniAlis = MarketVeritabani.GuvenliTutarOku(tAlis.Text);
+                decimal yeniSatis = MarketVeritabani.GuvenliTutarOku(tSatis.Text);
                 // A quantity that fails to parse becomes zero and is rejected here together with
                 // negative values. The prices have no such check: zero or invalid prices simply
                 // leave the stored prices unchanged.
@@ -147,7 +150,7 @@ namespace RalroRa
                 if (yeniSatis > 0) seciliUrun.SatisFiyati = yeniSatis;
 
                 // The debt uses the typed buy price, not the stored one. For example, 3.5 units at
-                // 12.345 give 43.2075, which rounds to 43.21.
+                // 12.35 give 43.225, which rounds to 43.22.
                 decimal toplamAlisDebt = Math.Round(girilenMiktar * yeniAlis, 2);
                 string lokasyonText = isDepoyaSakla ? "Depo" : "Stok";
 

@@ -4,7 +4,8 @@
 //     Yedekleri cihaz koduna göre saklar, geri yüklemede en sonuncusunu verir; abonelik sorgusunu kendi kaydından
 //     (Abonelikler: cihaz kodu -> "yyyy-MM-dd" bitiş tarihi ya da "IPTAL") yanıtlar; sinyalleri kaydeder.
 //  2) VeresiyeBulutServisi (veresiye_bulut.json'daki sync_url): veresiye müşteri eşitleme gönderileri
-//     (yerel_musteri_id ...), bakiyeyi kendi aldığı hareketlerden hesaplayıp döner; kasa durumu gönderilerini kaydeder.
+//     (yerel_musteri_id ...), bakiyeyi kendi aldığı hareketlerden hesaplayıp döner (GET /ekstre/<jeton> ekstreyi
+//     verir); kasa durumu gönderilerini kaydeder.
 // Elle çalıştırma: Sunucular.exe bulut <port>; abonelikler çalışma klasöründeki bulut_abonelikler.txt'den
 // ("CIHAZKODU=2026-12-31" satırları) okunur.
 using System;
@@ -85,8 +86,26 @@ namespace Sunucular
         private static decimal Sayi(string s) =>
             decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : 0m;
 
+        private static string Jeton(string kimlik) => Convert.ToBase64String(Encoding.UTF8.GetBytes(kimlik)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+        // Borç (BORC/BORÇ/SATIS) bakiyeyi artırır, ödeme (ODEME/ALACAK) azaltır.
+        private static decimal Bakiye(VeresiyeMusterisi m) => m.Hareketler.Count == 0 ? m.BildirilenBakiye
+            : m.Hareketler.Sum(x => x.Tip == "ODEME" || x.Tip == "ÖDEME" || x.Tip == "ALACAK" ? -x.Tutar : x.Tutar);
+
         private void Isle(HttpListenerContext ctx)
         {
+            if (ctx.Request.HttpMethod == "GET" && ctx.Request.Url.AbsolutePath.StartsWith("/ekstre/"))
+            {
+                lock (_kilit)
+                {
+                    string jeton = ctx.Request.Url.AbsolutePath.Substring(8);
+                    var mus = VeresiyeMusterileri.Values.FirstOrDefault(x => Jeton(x.MarketKodu + "/" + x.MusteriId) == jeton);
+                    if (mus == null) { Yaz(ctx, 404, new { ok = false, hata = "Ekstre bulunamadı." }); return; }
+                    Yaz(ctx, 200, new { ok = true, ad_soyad = mus.AdSoyad, guncel_bakiye = Bakiye(mus), hareketler = mus.Hareketler.Select(h => new { h.Anahtar, h.Tip, h.Tutar }) });
+                    return;
+                }
+            }
+
             string metin;
             using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) metin = r.ReadToEnd();
             if (string.IsNullOrWhiteSpace(metin)) metin = "{}";
@@ -180,10 +199,8 @@ namespace Sunucular
                         m.Hareketler.Add(new VeresiyeHareketi { Anahtar = hAnahtar, Tip = tip, Tutar = tutar });
                     }
 
-                // Borç (BORC/BORÇ/SATIS) bakiyeyi artırır, ödeme (ODEME/ALACAK) azaltır.
-                decimal bakiye = m.Hareketler.Count == 0 ? m.BildirilenBakiye
-                    : m.Hareketler.Sum(x => x.Tip == "ODEME" || x.Tip == "ÖDEME" || x.Tip == "ALACAK" ? -x.Tutar : x.Tutar);
-                string jeton = Convert.ToBase64String(Encoding.UTF8.GetBytes(kimlik)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                decimal bakiye = Bakiye(m);
+                string jeton = Jeton(kimlik);
                 Yaz(ctx, 200, new
                 {
                     ok = true,

@@ -71,7 +71,7 @@ namespace RalroRa.Tests
                 {
                     var gorulen = new List<string>();
                     var form = AyarlarSayfasiAc(gorulen);
-                    var z = TestOrtami.PencereleriYanitla(gorulen, f => { if (f.GetType().FullName.Contains("FileDialog")) DosyaSec(f, yedek); });
+                    var z = TestOrtami.PencereleriYanitla(gorulen, f => { if (TestOrtami.TumKontroller(f).OfType<ComboBox>().Any(c => c.DropDownStyle == ComboBoxStyle.DropDown)) DosyaSec(f, yedek); });
                     Dugme(form, "💾 VERİTABANINI").PerformClick();
                     Assert.True(File.Exists(yedek));
 

@@ -1,3 +1,4 @@
+using System.Threading;
 using RalroRa;
 using RalroRa.Servisler;
 using Sunucular;
