@@ -45,18 +45,19 @@ namespace RalroRa
             dgvList.Columns.Add("SatisKdv", "Satış KDV"); dgvList.Columns["SatisKdv"].FillWeight = 52f;
             dgvList.Columns.Add("Stok", "Stok Miktarı"); dgvList.Columns["Stok"].FillWeight = 80f;
 
-            bool sadeceKritik = false;
-            btnKritik.Click += (s, e) => { sadeceKritik = !sadeceKritik; btnKritik.BackColor = sadeceKritik ? Color.FromArgb(5, 150, 105) : Color.FromArgb(190, 18, 60); SayfaUrunStokCiz(); };
-            dgvList.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) new frmHizliUrunDuzenle(e.RowIndex).ShowDialog(); };
-            txtAra.TextChanged += (s, e) => FiltreleUrunler(dgvList, txtAra.Text, sadeceKritik);
-            btnYeni.Click += (s, e) => new frmUrunEkle().ShowDialog();
+            // Liste, azalanlar süzgeci (bayrak kapanışta durur) ve açılan pencereler ürün sayfasının kapanışı au'dan gelir.
+            au sayfa = new au { dgv = dgvList, txtAra = txtAra, btnKritik = btnKritik, rn = this };
+            btnKritik.Click += sayfa.rs;
+            dgvList.CellDoubleClick += sayfa.rt;
+            txtAra.TextChanged += sayfa.ru;
+            btnYeni.Click += sayfa.rv;
             btnDuzenle.Click += (s, e) => {
                 if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Lütfen düzenlenecek üründen birine tıklayın.", "Uyarı"); return; }
-                new frmHizliUrunDuzenle(dgvList.SelectedRows[0].Index).ShowDialog();
+                sayfa.rw(s, e);
             };
-            btnReyon.Click += (s, e) => new frmReyonlar().ShowDialog();
-            btnToplu.Click += (s, e) => new frmTopluFiyat().ShowDialog();
-            btnIceriAktar.Click += (s, e) => new frmExcelAktar().ShowDialog();
+            btnReyon.Click += sayfa.rx;
+            btnToplu.Click += sayfa.ry;
+            btnIceriAktar.Click += sayfa.rz;
             btnExcel.Click += (s, e) => {
                 SaveFileDialog sfd = new SaveFileDialog { Filter = "Excel CSV (*.csv)|*.csv", FileName = $"UrunListesi_{DateTime.Now:yyyyMMdd}.csv" };
                 if (sfd.ShowDialog() == DialogResult.OK) {
@@ -68,15 +69,15 @@ namespace RalroRa
             };
             btnSil.Click += (s, e) => {
                 if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Silmek için ürün seçin.", "Uyarı"); return; }
-                int idx = dgvList.SelectedRows[0].Index;
+                MarketUrun silinecek = sayfa.rq();
                 if (MessageBox.Show("Seçili ürünü kalıcı olarak silmek istiyor musunuz?", "Onay", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
-                    MarketVeritabani.Veri.Urunler.RemoveAt(idx);
+                    MarketVeritabani.Veri.Urunler.Remove(silinecek);
                     MarketVeritabani.Kaydet();
-                    SayfaUrunStokCiz();
+                    sayfa.ro();
                 }
             };
 
-            FiltreleUrunler(dgvList, "", false);
+            sayfa.ro();
             tableCard.Controls.Add(dgvList);
             pnlContent.Controls.Add(tableCard);
             pnlContent.Controls.Add(altToolbar);
@@ -112,6 +113,8 @@ namespace RalroRa
             CheckBox chkKdvGoster = new CheckBox { Text = "Birim ve Tarih Göster (Raf Etiketi)", Location = new Point(235, 168), AutoSize = true, Checked = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold) };
 
             MarketUrun? seciliUrunEtiket = MarketVeritabani.Veri.Urunler.FirstOrDefault();
+            // Liste ve yazdırma etiket sayfasının kapanışı av'dan gelir (renk kodları ProfesyonelEtiketCiz'inkilerle aynı).
+            av sayfa = new av { seciliUrun = seciliUrunEtiket, cmbRenk = cmbRenk, cmbSablon = cmbSablon, sb = this, chkBarkodCizgi = chkBarkodCizgi, chkKdvGoster = chkKdvGoster, dgv = dgvUrun, txtAra = txtAra, nudAdet = nudAdet };
 
             Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = Color.FromArgb(241, 245, 249), BorderStyle = BorderStyle.FixedSingle };
             pnlOnizleme.Paint += (s, e) =>
@@ -133,12 +136,12 @@ namespace RalroRa
             };
 
             // Eventlar
-            dgvUrun.SelectionChanged += (s, e) => { if (dgvUrun.CurrentRow != null) { int rIdx = int.Parse(dgvUrun.CurrentRow.Cells["ID"].Value?.ToString() ?? "0") - 1; seciliUrunEtiket = MarketVeritabani.Veri.Urunler[rIdx]; pnlOnizleme.Invalidate(); } };
+            dgvUrun.SelectionChanged += (s, e) => { if (dgvUrun.CurrentRow != null) { int rId = int.Parse(dgvUrun.CurrentRow.Cells["ID"].Value?.ToString() ?? "0"); seciliUrunEtiket = sayfa.seciliUrun = MarketVeritabani.Veri.Urunler.FirstOrDefault(x => x.ID == rId); pnlOnizleme.Invalidate(); } };
             cmbRenk.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             cmbSablon.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             chkBarkodCizgi.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
             chkKdvGoster.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
-            txtAra.TextChanged += (s, e) => FiltrUrunEtiket(dgvUrun, txtAra.Text);
+            txtAra.TextChanged += sayfa.sm;
 
             Button btnYazdirSecili = new Button
             {
@@ -152,7 +155,7 @@ namespace RalroRa
             btnYazdirSecili.FlatStyle = FlatStyle.Flat;
             btnYazdirSecili.Cursor = Cursors.Hand;
             btnYazdirSecili.FlatAppearance.BorderSize = 0;
-            btnYazdirSecili.Click += (s, e) => BarkodYazdirmaMotoru.BarkodBas(seciliUrunEtiket, cmbSablon.SelectedIndex, cmbRenk.SelectedIndex, (int)nudAdet.Value, chkBarkodCizgi.Checked, chkKdvGoster.Checked);
+            btnYazdirSecili.Click += sayfa.sn;
 
             Button btnToplu = new Button
             {
@@ -166,9 +169,9 @@ namespace RalroRa
             btnToplu.FlatStyle = FlatStyle.Flat;
             btnToplu.Cursor = Cursors.Hand;
             btnToplu.FlatAppearance.BorderSize = 0;
-            btnToplu.Click += (s, e) => BarkodYazdirmaMotoru.BarkodBas(null, cmbSablon.SelectedIndex, cmbRenk.SelectedIndex, (int)nudAdet.Value, chkBarkodCizgi.Checked, chkKdvGoster.Checked);
+            btnToplu.Click += sayfa.so;
 
-            FiltrUrunEtiket(dgvUrun, "");
+            sayfa.sf("");
 
             leftPanel.Controls.Add(dgvUrun);
             leftPanel.Controls.Add(txtAra);

@@ -143,11 +143,11 @@ namespace RalroRa
                         y += 10;
 
                         foreach (var k in f.Kalemler) {
-                            string raw = (k.Urun.UrunAdi ?? "Urun").ToUpper();
+                            string raw = (k.UrunAdi ?? "Urun").ToUpper();
                             string raw1 = raw.Length > 15 ? raw.Substring(0, 15) : raw;
                             gK.DrawString(raw1, fNormal, System.Drawing.Brushes.Black, margin, y);
                             gK.DrawString($"{k.BirimFiyat:N2}", fNormal, System.Drawing.Brushes.Black, 180, y);
-                            gK.DrawString($"{k.NetTutar:N2}", fNormal, System.Drawing.Brushes.Black, 230, y);
+                            gK.DrawString($"{k.Toplam:N2}", fNormal, System.Drawing.Brushes.Black, 230, y);
                             y += 18;
 
                             if (raw.Length > 15) {
@@ -239,12 +239,12 @@ namespace RalroRa
 
                 using var fKalem = new System.Drawing.Font("Segoe UI", 8f, System.Drawing.FontStyle.Bold);
                 foreach (var k in f.Kalemler) {
-                    string tamUrunAdi = (k.Urun.UrunAdi ?? "Urun").ToUpper();
+                    string tamUrunAdi = (k.UrunAdi ?? "Urun").ToUpper();
                     string urunAdi1Satir = tamUrunAdi.Length > 15 ? tamUrunAdi.Substring(0, 15) : tamUrunAdi;
                     
                     gr.DrawString(urunAdi1Satir, fKalem, System.Drawing.Brushes.Black, baseX, y);
                     gr.DrawString($"{k.BirimFiyat:N2}", fKalem, System.Drawing.Brushes.Black, baseX + 160, y);
-                    gr.DrawString($"{k.NetTutar:N2}", fKalem, System.Drawing.Brushes.Black, baseX + 235, y);
+                    gr.DrawString($"{k.Toplam:N2}", fKalem, System.Drawing.Brushes.Black, baseX + 235, y);
                     y += 18;
                     
                     if (tamUrunAdi.Length > 15) {

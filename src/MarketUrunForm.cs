@@ -15,6 +15,10 @@ namespace RalroRa
 {
     public class MarketUrunForm : MarketDialogBase
     {
+        // Yazı aileleri: F rakam kutuları (eş aralıklı), FB etiket ve düğmeler.
+        private const string F = "Consolas";
+        private const string FB = "Segoe UI";
+
         /// <summary>
         /// A null product means create mode; otherwise the same object is edited in place, so the
         /// caller's reference holds the new values after OK. The scanned barcode is used only when

@@ -9,12 +9,17 @@ namespace RalroRa.Tests
         /// <summary>Giriş penceresini yönetici ile geçip ana formu kurar ve Ayarlar sayfasını açar.</summary>
         internal static Form1 AyarlarSayfasiAc(List<string> gorulenler)
         {
-            var admin = Form1.AktifKullanici;
-            var z = TestOrtami.PencereleriYanitla(gorulenler, f => { if (f is LoginForm) Form1.AktifKullanici = admin; });
+            var z = TestOrtami.PencereleriYanitla(gorulenler, f =>
+            {
+                if (f is not LoginForm giris) return;
+                TestOrtami.TumKontroller(giris).OfType<TextBox>().First(t => t.PasswordChar != '\0').Text = "1234";
+                Dugme(giris, "✓ SİSTEME GİRİŞ").PerformClick();
+            });
             var form = new Form1();
             z.Stop();
             form.Show();
             form.SayfaGoster("Ayarlar");
+            gorulenler.Clear();
             return form;
         }
 

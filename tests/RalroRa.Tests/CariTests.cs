@@ -101,7 +101,7 @@ namespace RalroRa.Tests
                 var dgv = CariAdimlari.Tablo(f, "AdSoyad");
                 var lbl = TestOrtami.TumKontroller(f).OfType<Label>().First(l => l.Text.Contains("Alacağımız"));
                 tumu = CariAdimlari.Sutun(dgv, "AdSoyad"); toplam = lbl.Text;
-                TestOrtami.TumKontroller(f).OfType<TextBox>().First(t => t.Parent is TableLayoutPanel).Text = "532111";
+                CariAdimlari.Dugme(f, "➕ Yeni Veresiye").Parent.Controls.OfType<TextBox>().Single().Text = "532111";
                 arama = CariAdimlari.Sutun(dgv, "AdSoyad"); bulunan = lbl.Text;
             });
             Assert.Equal(new[] { "Ayşe Yılmaz", "Ali Demir", "Mehmet Kaya" }, tumu);
@@ -192,7 +192,7 @@ namespace RalroRa.Tests
             var m = Musteri(v, 1, "Ayşe Yılmaz");
             MarketVeritabani.CariHareketEkle(1, m.AdSoyad, "Veresiye Satış", "F1", 200m, "Kasa");
             var once = File.GetLastWriteTimeUtc(MarketVeritabani.DosyaYolu);
-            Thread.Sleep(50);
+            System.Threading.Thread.Sleep(50);
             CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => { });
             Assert.Equal(once, File.GetLastWriteTimeUtc(MarketVeritabani.DosyaYolu));
             Assert.Equal(200m, v.CariHareketler.Single().Tutar);
@@ -277,8 +277,16 @@ namespace RalroRa.Tests
             var v = TestOrtami.TemizVeri();
             var m = Musteri(v, 1, "Ayşe Yılmaz");
             MarketVeritabani.CariHareketEkle(1, m.AdSoyad, "Veresiye Satış", "F1", 200m, "Kasa");
-            var gorulen = CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => CariAdimlari.Dugme(f, "Yazdır/PDF").PerformClick());
-            Assert.Contains(gorulen, g => g.Length > 0);
+            bool onizleme = false;
+            CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => CariAdimlari.Dugme(f, "Yazdır/PDF").PerformClick(), yanit: d =>
+            {
+                if (d is not PrintPreviewDialog) return;
+                onizleme = true;
+                // Önizleme sayfaları çizilmeden kapatılırsa Mono hata kutusu açar: önce çizilmesi beklenir.
+                var bitis = DateTime.Now.AddSeconds(1);
+                while (DateTime.Now < bitis) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            });
+            Assert.True(onizleme);
         }
 
         // ---------------------------------------------------------------- yaşlandırma ve müşteri seçimi
@@ -326,7 +334,7 @@ namespace RalroRa.Tests
                 var g = CariAdimlari.Tablo(f, "Whatsapp");
                 CariAdimlari.Olay(g, "OnCellContentClick", new DataGridViewCellEventArgs(g.Columns["Whatsapp"].Index, 0));
             });
-            Assert.Contains(gorulen, g => g.Contains("telefon numarası kayıtlı değil"));
+            Assert.Contains(gorulen, g => g.StartsWith("Telefon Eksik"));
         }
 
         [Fact]
@@ -339,7 +347,7 @@ namespace RalroRa.Tests
             {
                 CariAdimlari.Kutular(f).First().Text = "mehmet";
                 var g = CariAdimlari.Tablo(f, "AdSoyad");
-                Assert.Equal(1, g.Rows.Count);
+                Assert.Single(g.Rows.Cast<DataGridViewRow>());
                 CariAdimlari.Sec(g, 0);
                 CariAdimlari.KaydetDugmesi(f).PerformClick();
                 secilen = ((VeresiyeMusteriSecForm)f).SecilenMusteri; sonuc = f.DialogResult;

@@ -314,6 +314,17 @@ namespace RalroRa.Tests
         }
 
         [Fact]
+        public void Veresiye_iadesi_musteri_borcunu_dusurur()
+        {
+            Kasada(f => { Alan<Button>(f, "btnIadeModu").PerformClick(); Okut(f, Ayran); Tus(f, Keys.F3); }, MusteriSec, v => Musteri(v, 5));
+            var v = MarketVeritabani.Veri;
+            var fis = Assert.Single(v.SatisFisleri);
+            Assert.Equal(-10m, fis.VeresiyeTutar);
+            Assert.Equal("Veresiye İade", Assert.Single(v.CariHareketler).IslemTuru);
+            Assert.Equal(-10m, v.Musteriler[0].Bakiye);
+        }
+
+        [Fact]
         public void Veresiye_limiti_asilinca_satis_ancak_onayla_yapilir()
         {
             bool devam = false;

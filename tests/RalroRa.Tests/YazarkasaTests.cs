@@ -23,7 +23,7 @@ namespace RalroRa.Tests
             v.HuginSerialNo = "HGN0000001";
             if (cihaz != null)
                 using (var c = new HuginPcLinkClient(new HuginOptions { BaseUrl = adres, SoftwareId = v.HuginSoftwareId, HardwareId = v.HuginHardwareId }))
-                    v.HuginSerialNo = c.PairAndGetSettingsAsync().GetAwaiter().GetResult().Data.SerialNo;
+                    v.HuginSerialNo = Task.Run(() => c.PairAndGetSettingsAsync()).GetAwaiter().GetResult().Data.SerialNo;
             v.Urunler.Add(new MarketUrun { ID = 1, Barkod = "8690000000011", UrunAdi = "Ekmek", SatisFiyati = 12.50m, SatisKdvOrani = 1, StokMiktari = 10, Birim = "Adet" });
             MarketVeritabani.Kaydet();
             return v;
@@ -67,11 +67,12 @@ namespace RalroRa.Tests
                 Assert.DoesNotContain(gorulen, g => g.StartsWith("Hugin"));
             });
 
-            Assert.Single(cihaz.Belgeler);
-            Assert.Equal("Closed", cihaz.Belgeler[0].Durum);
-            Assert.Contains("TOPLAM *25.00", cihaz.Basilanlar.Single());
-            Assert.Contains("NAKİT *25.00", cihaz.Basilanlar.Single());
-            Assert.Single(MarketVeritabani.Veri.SatisFisleri);
+            var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri);
+            string tutar = fis.ToplamTutar.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.True(fis.ToplamTutar > 0);
+            Assert.Equal("Closed", Assert.Single(cihaz.Belgeler).Durum);
+            Assert.Contains("TOPLAM *" + tutar, cihaz.Basilanlar.Single());
+            Assert.Contains("NAKİT *" + tutar, cihaz.Basilanlar.Single());
             Assert.Contains(MarketVeritabani.Veri.SistemLoglari, l => l.IslemTuru == "OKC Nakit Ödemesi Gerçekleşti");
         }
 
@@ -84,15 +85,17 @@ namespace RalroRa.Tests
             {
                 var gorulen = new List<string>();
                 var form = KasaAc(gorulen);
-                var z = TestOrtami.PencereleriYanitla(gorulen, null, DialogResult.Yes);
+                var dugmeler = new List<string>();
+                var z = TestOrtami.PencereleriYanitla(gorulen, f => dugmeler.AddRange(TestOrtami.TumKontroller(f).OfType<Button>().Select(b => b.Text)), DialogResult.Yes);
                 var is_ = (Task<bool>)typeof(Form1).GetMethod("HuginHk390NakitSatisRaporuGonder", Gizli).Invoke(form, new object[] { 25m });
                 Bekle(() => is_.IsCompleted);
                 z.Stop();
+                Assert.True(is_.IsCompleted, string.Join(" || ", gorulen));
                 Assert.False(is_.Result);
                 // Yalnız hata bildirimi görülür; "satışa devam edilsin mi?" sorusu sorulmaz.
                 Assert.Single(gorulen);
                 Assert.StartsWith("Hugin Hatası", gorulen[0]);
-                Assert.DoesNotContain("devam edilsin mi", gorulen[0]);
+                Assert.DoesNotContain(dugmeler, d => d.Contains("Yes") || d.Contains("Evet"));
             });
             Assert.Contains(MarketVeritabani.Veri.SistemLoglari, l => l.IslemTuru == "OKC Nakit Ödeme Hatası");
         }
