@@ -272,21 +272,26 @@ namespace RalroRa.Tests
         }
 
         [Fact]
-        public void Ekstre_yazdir_onizleme_penceresini_acar()
+        public void Ekstre_yazdir_onizlemeyi_acar_ve_sayfayi_cizer()
         {
             var v = TestOrtami.TemizVeri();
             var m = Musteri(v, 1, "Ayşe Yılmaz");
             MarketVeritabani.CariHareketEkle(1, m.AdSoyad, "Veresiye Satış", "F1", 200m, "Kasa");
-            bool onizleme = false;
+            System.Drawing.Printing.PrintDocument belge = null; bool cizildi = false;
             CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => CariAdimlari.Dugme(f, "Yazdır/PDF").PerformClick(), yanit: d =>
             {
-                if (d is not PrintPreviewDialog) return;
-                onizleme = true;
-                // Önizleme sayfaları çizilmeden kapatılırsa Mono hata kutusu açar: önce çizilmesi beklenir.
-                var bitis = DateTime.Now.AddSeconds(1);
-                while (DateTime.Now < bitis) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                if (d is not PrintPreviewDialog p) return;
+                // Yazıcısız makinede Mono önizlemeyi çizerken hata kutusu açar: belge önizlemeden alınıp sayfası bir resme çizilir.
+                belge = p.Document; p.Document = null;
+                using var resim = new Bitmap(315, 1000);
+                using var g = Graphics.FromImage(resim);
+                var sayfa = new System.Drawing.Printing.PrintPageEventArgs(g, new Rectangle(10, 10, 295, 980), new Rectangle(0, 0, 315, 1000), belge.DefaultPageSettings);
+                typeof(System.Drawing.Printing.PrintDocument).GetMethod("OnPrintPage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(belge, new object[] { sayfa });
+                cizildi = true;
             });
-            Assert.True(onizleme);
+            Assert.NotNull(belge);
+            Assert.Equal(315, belge.DefaultPageSettings.PaperSize.Width);
+            Assert.True(cizildi);
         }
 
         // ---------------------------------------------------------------- yaşlandırma ve müşteri seçimi
