@@ -250,6 +250,8 @@ namespace RalroRa
             m.Bakiye = Math.Round(yeniBakiye, 2);
         }
 
+        public static string LokalBugunTarihi() => DateTime.Now.ToString("dd.MM.yyyy");
+
         public static decimal GuvenliTutarOku(string giris)
         {
             if (string.IsNullOrWhiteSpace(giris)) return 0;

@@ -77,9 +77,9 @@ namespace RalroRa.Tests
         public void Urun_ekle_demo_surumde_besinci_urunden_sonra_lisans_penceresinde_durur()
         {
             var gorulen = CariAdimlari.Sayfada("Urunler", v => { UcUrun(v); Urun(v, 11, "Un", 40m); Urun(v, 12, "Tuz", 10m); },
-                f => CariAdimlari.Dugme(f, "➕ Ürün Ekle").PerformClick());
-            Assert.Contains(gorulen, g => g.Contains("5 ÜRÜN SINIRINA"));
-            Assert.DoesNotContain(gorulen, g => g.StartsWith("YENİ ÜRÜN KARTI"));
+                f => { CariAdimlari.Dugme(f, "➕ Ürün Ekle").PerformClick(); CariAdimlari.Dugme(f, "📥 İçeri Aktar").PerformClick(); });
+            Assert.Equal(2, gorulen.Count(g => g.StartsWith("DerinPOS Kurumsal Lisanslama")));
+            Assert.DoesNotContain(gorulen, g => g.StartsWith("YENİ ÜRÜN KARTI") || g.StartsWith("nF"));
             Assert.Equal(5, MarketVeritabani.Veri.Urunler.Count);
         }
 
@@ -151,10 +151,10 @@ namespace RalroRa.Tests
 
         static List<string> IceriAktar(string dosya, Action<Form> esle)
         {
-            return CariAdimlari.Sayfada("Urunler", v => { v.Urunler.Clear(); Urun(v, 3, "Eski Ad", 10m, 5, "111"); }, f => CariAdimlari.Dugme(f, "📥 İçeri Aktar").PerformClick(), p =>
+            var veri = TestOrtami.TemizVeri(); veri.Urunler.Clear(); Urun(veri, 3, "Eski Ad", 10m, 5, "111");
+            return CariAdimlari.Pencerede(() => new DisaridanUrunAktarForm(), p => { esle(p); AktarDugmesi(p).PerformClick(); }, p =>
             {
-                if (p is DisaridanUrunAktarForm) { esle(p); AktarDugmesi(p).PerformClick(); }
-                else if (p.Text == "tz") DosyaPenceresi(p, dosya);
+                if (p.Text == "tz") DosyaPenceresi(p, dosya);
             });
         }
 

@@ -16,6 +16,9 @@ namespace RalroRa.Tests
         /// <summary>Boş bir veri deposu kurar (kayıt dosyası her testte silinir), tr-TR'yi ve yönetici oturumunu açar.</summary>
         public static MarketVeriDeposu TemizVeri(bool yoneticiIleGir = true)
         {
+            // Önceki bir test bu iş parçacığında denetim kurduysa WinForms eşitleme bağlamı kalmıştır; zaman uyumsuz
+            // çağrıları beklerken kilitlenmemek için temizlenir.
+            SynchronizationContext.SetSynchronizationContext(null);
             var tr = new CultureInfo("tr-TR");
             CultureInfo.DefaultThreadCurrentCulture = tr; CultureInfo.DefaultThreadCurrentUICulture = tr;
             Thread.CurrentThread.CurrentCulture = tr; Thread.CurrentThread.CurrentUICulture = tr;
@@ -38,6 +41,10 @@ namespace RalroRa.Tests
             var t = new Thread(() =>
             {
                 Thread.CurrentThread.CurrentCulture = kultur; Thread.CurrentThread.CurrentUICulture = kultur;
+                // Mono: WindowsFormsSynchronizationContext posts through ONE static control made on the first UI thread;
+                // a fresh STA thread needs its own, or await continuations go to a dead thread.
+                var kontrol = new Control(); kontrol.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, kontrol);
                 try { is_(); } catch (Exception ex) { hata = ex; }
                 finally { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) { try { f.Dispose(); } catch { } } }
             });

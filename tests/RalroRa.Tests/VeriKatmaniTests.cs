@@ -28,7 +28,7 @@ namespace RalroRa.Tests
         {
             TestOrtami.TemizVeri();
             var duz = new MarketVeriDeposu { MarketAdi = "Düz Market" };
-            File.WriteAllText(MarketVeritabani.DosyaYolu, JsonSerializer.Serialize(duz), Encoding.UTF8);
+            File.WriteAllText(MarketVeritabani.DosyaYolu, JsonSerializer.Serialize(duz), new UTF8Encoding(false));
 
             MarketVeritabani.Yukle();
 
@@ -87,7 +87,7 @@ namespace RalroRa.Tests
             TestOrtami.TemizVeri();
             string ortak = Path.Combine(Path.GetTempPath(), "ralrora_ortak_" + Guid.NewGuid().ToString("N"), "ortak.json");
             Directory.CreateDirectory(Path.GetDirectoryName(ortak));
-            File.WriteAllText(ortak, JsonSerializer.Serialize(new MarketVeriDeposu { MarketAdi = "Ortak Kasa" }), Encoding.UTF8);
+            File.WriteAllText(ortak, JsonSerializer.Serialize(new MarketVeriDeposu { MarketAdi = "Ortak Kasa" }), new UTF8Encoding(false));
             try
             {
                 MarketVeritabani.VeritabaniYolunuDegistir(ortak);

@@ -1,0 +1,124 @@
+using System.Diagnostics;
+using System.Reflection;
+using RalroRa;
+
+namespace RalroRa.Tests
+{
+    /// <summary>
+    /// Etiket sayfası (av kapanışı), etiket ve fiş baskısı (CUPS üzerinden PDF yazıcısına), etiket ölçü ayarı ve para
+    /// çekmecesi (winspool yer tutucusu). Baskı denetimleri varsayılan bir CUPS yazıcısı (cups-pdf) ister: README.
+    /// </summary>
+    public class EtiketTests
+    {
+        static void UcUrun(MarketVeriDeposu v)
+        {
+            v.Urunler.Clear(); v.MarketAdi = "DENEME MARKET";
+            v.Urunler.Add(new MarketUrun { ID = 3, Barkod = "8690000000003", UrunAdi = "Çay 1 kg", Kategori = "İÇECEK", Birim = "Adet", SatisFiyati = 100m });
+            v.Urunler.Add(new MarketUrun { ID = 7, Barkod = "8690000000007", UrunAdi = "Kahve 100 g", Kategori = "İÇECEK", Birim = "Adet", SatisFiyati = 64.5m });
+            v.Urunler.Add(new MarketUrun { ID = 9, Barkod = "8690000000009", UrunAdi = "Şeker 5 kg", Kategori = "GIDA", Birim = "Paket", SatisFiyati = 150m });
+        }
+
+        /// <summary>
+        /// CUPS-PDF'in bu kullanıcı için yazdığı, verilen andan sonraki ilk PDF'in metni (pdftotext). Mono'nun PostScript
+        /// çıktısında Latin-1 dışı harfler (ş, ğ, İ, ₺) metin olarak geri okunamaz; denetimler bu yüzden onlardan kaçınır.
+        /// </summary>
+        static string BasilanPdfMetni(DateTime sonra)
+        {
+            var dizinler = new[] { Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF"), "/var/spool/cups-pdf" };
+            for (int i = 0; i < 120; i++)
+            {
+                var pdf = dizinler.Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "*.pdf", SearchOption.AllDirectories))
+                    .Where(f => File.GetLastWriteTime(f) >= sonra.AddSeconds(-1)).OrderBy(File.GetLastWriteTime).FirstOrDefault();
+                if (pdf != null)
+                {
+                    System.Threading.Thread.Sleep(500);
+                    var p = Process.Start(new ProcessStartInfo("pdftotext", $"-layout \"{pdf}\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+                    string metin = p.StandardOutput.ReadToEnd(); p.WaitForExit();
+                    File.Delete(pdf);
+                    return metin;
+                }
+                System.Threading.Thread.Sleep(250);
+            }
+            throw new Exception("Baskı PDF'i gelmedi: varsayılan CUPS yazıcısı (cups-pdf) kurulu mu?");
+        }
+
+        [Fact]
+        public void Etiket_sayfasi_arar_urunu_IDsiyle_secer_ve_secili_urunun_etiketlerini_basar()
+        {
+            List<string> arama = null; var bas = DateTime.Now;
+            var gorulen = CariAdimlari.Sayfada("Etiket", UcUrun, f =>
+            {
+                var dgv = CariAdimlari.Tablo(f, "Fiyat");
+                TestOrtami.TumKontroller(f).OfType<TextBox>().First(t => t.Parent.Controls.Contains(dgv)).Text = "kahve";
+                arama = CariAdimlari.Sutun(dgv, "ID");
+                CariAdimlari.Sec(dgv, 0);
+                TestOrtami.TumKontroller(f).OfType<ComboBox>().First(c => c.Items.Count == 4).SelectedIndex = 2; // 80x40 raf etiketi
+                TestOrtami.TumKontroller(f).OfType<NumericUpDown>().Single().Value = 3;
+                CariAdimlari.Dugme(f, "🖨️ SEÇİLİ ÜRÜN").PerformClick();
+            }, p => CariAdimlari.Dugme(p, "🖨️ ETİKETLERİ YAZDIR").PerformClick());
+            Assert.Equal(new[] { "7" }, arama);
+            Assert.Contains(gorulen, g => g.Contains("Basılacak Çeşit: 1 Ürün\nHer Üründen: 3 Adet\nToplam Etiket: 3 Adet"));
+            string pdf = BasilanPdfMetni(bas);
+            Assert.Equal(3, pdf.Split(new[] { "8690000000007" }, StringSplitOptions.None).Length - 1);
+            foreach (var s in new[] { "KAHVE 100 G", "64,50", "DENEME MARKET", "Birim Fiyat: 64,50", "/ 1 Adet" }) Assert.Contains(s, pdf);
+            Assert.DoesNotContain("ÇAY", pdf);
+        }
+
+        [Fact]
+        public void Toplu_raf_etiketi_butun_urunleri_A4_sayfaya_basar()
+        {
+            var bas = DateTime.Now;
+            var gorulen = CariAdimlari.Sayfada("Etiket", UcUrun, f => CariAdimlari.Dugme(f, "📋 STOKTAKİ TÜM").PerformClick(),
+                p => CariAdimlari.Dugme(p, "🖨️ ETİKETLERİ YAZDIR").PerformClick());
+            Assert.Contains(gorulen, g => g.Contains("Basılacak Çeşit: 3 Ürün\nHer Üründen: 1 Adet"));
+            string pdf = BasilanPdfMetni(bas);
+            foreach (var s in new[] { "ÇAY 1 KG", "KAHVE 100 G", "150,00", "/ 1 Paket", "8690000000003", "8690000000007", "8690000000009" }) Assert.Contains(s, pdf);
+        }
+
+        [Fact]
+        public void Fis_yazdirma_kalemleri_ve_toplami_termal_fise_basar()
+        {
+            var fis = new SatisFisi { FisNo = "F-000042", Tarih = new DateTime(2026, 3, 5, 14, 30, 0), KasiyerAdi = "Ayşe Kasa", ToplamTutar = 229m };
+            fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Kahve 100 g", Miktar = 2, BirimFiyat = 64.5m });
+            fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Tam Yağlı Beyaz Peynir 1 kg", Miktar = 1, BirimFiyat = 100m });
+            var bas = DateTime.Now;
+            CariAdimlari.Sayfada("Fisler", UcUrun,
+                f => typeof(Form1).GetMethod("HtmlTermalFisYazdir", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { fis }),
+                p => { if (p.Text.Contains("F-000042")) CariAdimlari.Dugme(p, "🖨️ TERMAL FİŞİ YAZDIR").PerformClick(); });
+            string pdf = BasilanPdfMetni(bas);
+            foreach (var s in new[] { "DENEME MARKET", "F-000042", "05.03.2026 14:30:00", "Personel: Ay", "KAHVE 100 G", "64,50", "TAM YA", "100,00", "TOPLAM TUTAR" })
+                Assert.Contains(s, pdf);
+        }
+
+        [Fact]
+        public void Etiket_olcu_ayari_kucuk_olcuyu_reddeder_gecerli_degerleri_yazar_aralik_disi_puntoyu_atlar()
+        {
+            var v = TestOrtami.TemizVeri();
+            var gorulen = CariAdimlari.Pencerede(() => new EtiketOlcuAyarForm(), f =>
+            {
+                var k = CariAdimlari.Kutular(f);
+                Assert.Equal("60", k[0].Text);
+                k[0].Text = "12"; CariAdimlari.Dugme(f, "Ayarları Kaydet").PerformClick();
+                Assert.Equal(60.0, v.EtiketGenislikMm);
+                k[0].Text = "50,5"; k[1].Text = "30"; k[2].Text = "3"; k[3].Text = "-2"; k[4].Text = "60"; k[5].Text = "11";
+                TestOrtami.TumKontroller(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                CariAdimlari.Dugme(f, "Ayarları Kaydet").PerformClick();
+            });
+            Assert.Contains(gorulen, g => g.StartsWith("Uyarı"));
+            Assert.Equal(50.5, v.EtiketGenislikMm); Assert.Equal(30.0, v.EtiketYukseklikMm); Assert.Equal(90, v.EtiketAciDerece);
+            Assert.Equal(3, v.EtiketKaydirX); Assert.Equal(-2, v.EtiketKaydirY); Assert.Equal(16f, v.EtiketFiyatPunt); Assert.Equal(11f, v.EtiketAdPunt);
+        }
+
+        [Fact]
+        public void Para_cekmecesi_ESC_p_komutunu_ham_yaziciya_gonderir()
+        {
+            var dizin = Path.Combine(Path.GetTempPath(), "ralrora-ham-yazici-test");
+            if (Directory.Exists(dizin)) Directory.Delete(dizin, true);
+            Environment.SetEnvironmentVariable("RALRORA_HAM_YAZICI_DIZINI", dizin);
+            Form1.ParaCekmecesiAc();
+            var dosya = Assert.Single(Directory.GetFiles(dizin, "*.bin"));
+            Assert.Equal(new System.Drawing.Printing.PrinterSettings().PrinterName + ".bin", Path.GetFileName(dosya));
+            Assert.Equal(new byte[] { 0x1B, 0x70, 0x00, 0x19, 0xFA }, File.ReadAllBytes(dosya));
+        }
+    }
+}
