@@ -140,6 +140,9 @@ namespace RalroRa
                     if (odemeTuru == "Nakit") huginOk = await HuginHk390NakitSatisRaporuGonder(toplamTutar);
                     else if (odemeTuru == "Kredi Kartı") huginOk = await HuginHk390KartSatisRaporuGonder(toplamTutar);
                     else if (odemeTuru == "Veresiye") huginOk = await HuginVeresiyeSatisRaporuGonder(toplamTutar, musteri?.AdSoyad ?? "Bilinmeyen Müşteri");
+                    else if (odemeTuru == "ParcaliOdeme") huginOk = (nakitPay <= 0 || await HuginHk390NakitSatisRaporuGonder(nakitPay)) && (kartPay <= 0 || await HuginHk390KartSatisRaporuGonder(kartPay)) && (veresiyePay <= 0 || await HuginVeresiyeSatisRaporuGonder(veresiyePay, musteri?.AdSoyad ?? "Bilinmeyen Müşteri"));
+                    // A receipt the register printed is marked, so "resend pending receipts" skips it.
+                    if (huginOk) { yeniSatis.OkcGonderildiMi = true; MarketVeritabani.Kaydet(); }
                     
                     // At this point the sale is already stored. A failed report cannot undo that,
                     // so the cashier only decides whether a selective cancel follows.

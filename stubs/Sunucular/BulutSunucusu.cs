@@ -13,10 +13,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.Json;
-using System.Threading;
 
 namespace Sunucular
 {
@@ -33,7 +31,7 @@ namespace Sunucular
         public readonly Dictionary<string, VeresiyeMusterisi> VeresiyeMusterileri = new Dictionary<string, VeresiyeMusterisi>();
         public readonly int Port;
 
-        private readonly HttpListener _dinleyici = new HttpListener();
+        private readonly KucukHttpSunucusu _dinleyici;
         private readonly object _kilit = new object();
 
         public static IDisposable Baslat(int port) => new BulutSunucusu(port);
@@ -47,33 +45,13 @@ namespace Sunucular
                     int i = satir.IndexOf('=');
                     if (i > 0) Abonelikler[satir.Substring(0, i).Trim()] = satir.Substring(i + 1).Trim();
                 }
-            _dinleyici.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _dinleyici.Start();
-            new Thread(Dongu) { IsBackground = true }.Start();
+            // Ortak küçük HTTP çekirdeği (KucukHttpSunucusu.cs): HttpListener Mono'da istek almaz.
+            _dinleyici = new KucukHttpSunucusu(port, "BulutSunucusu", Isle, (ctx, ex) => Yaz(ctx, 500, new { ok = false, mesaj = ex.Message }));
         }
 
-        public void Dispose() { try { _dinleyici.Stop(); _dinleyici.Close(); } catch { } }
+        public void Dispose() => _dinleyici.Dispose();
 
-        private void Dongu()
-        {
-            while (_dinleyici.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _dinleyici.GetContext(); } catch { return; }
-                try { Isle(ctx); }
-                catch (Exception ex) { try { Yaz(ctx, 500, new { ok = false, mesaj = ex.Message }); } catch { } }
-            }
-        }
-
-        private static void Yaz(HttpListenerContext ctx, int kod, object govde)
-        {
-            byte[] b = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(govde));
-            ctx.Response.StatusCode = kod;
-            ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.ContentLength64 = b.Length;
-            ctx.Response.OutputStream.Write(b, 0, b.Length);
-            ctx.Response.Close();
-        }
+        private static void Yaz(KucukHttpIstegi ctx, int kod, object govde) => ctx.Yanitla(kod, "application/json", JsonSerializer.Serialize(govde));
 
         private static string Oku(JsonElement e, string ad)
         {
@@ -92,13 +70,13 @@ namespace Sunucular
         private static decimal Bakiye(VeresiyeMusterisi m) => m.Hareketler.Count == 0 ? m.BildirilenBakiye
             : m.Hareketler.Sum(x => x.Tip == "ODEME" || x.Tip == "ÖDEME" || x.Tip == "ALACAK" ? -x.Tutar : x.Tutar);
 
-        private void Isle(HttpListenerContext ctx)
+        private void Isle(KucukHttpIstegi ctx)
         {
-            if (ctx.Request.HttpMethod == "GET" && ctx.Request.Url.AbsolutePath.StartsWith("/ekstre/"))
+            if (ctx.Yontem == "GET" && ctx.Yol.StartsWith("/ekstre/"))
             {
                 lock (_kilit)
                 {
-                    string jeton = ctx.Request.Url.AbsolutePath.Substring(8);
+                    string jeton = ctx.Yol.Substring(8);
                     var mus = VeresiyeMusterileri.Values.FirstOrDefault(x => Jeton(x.MarketKodu + "/" + x.MusteriId) == jeton);
                     if (mus == null) { Yaz(ctx, 404, new { ok = false, hata = "Ekstre bulunamadı." }); return; }
                     Yaz(ctx, 200, new { ok = true, ad_soyad = mus.AdSoyad, guncel_bakiye = Bakiye(mus), hareketler = mus.Hareketler.Select(h => new { h.Anahtar, h.Tip, h.Tutar }) });
@@ -106,12 +84,11 @@ namespace Sunucular
                 }
             }
 
-            string metin;
-            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) metin = r.ReadToEnd();
+            string metin = ctx.Govde;
             if (string.IsNullOrWhiteSpace(metin)) metin = "{}";
             using var doc = JsonDocument.Parse(metin);
             var kok = doc.RootElement;
-            string islem = ctx.Request.QueryString["islem"];
+            string islem = ctx.Sorgu["islem"];
 
             lock (_kilit)
             {

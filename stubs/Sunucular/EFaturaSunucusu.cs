@@ -13,11 +13,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Security;
 using System.Text;
 using System.Text.Json;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace Sunucular
@@ -33,7 +31,7 @@ namespace Sunucular
         public readonly List<string> Istekler = new List<string>();
 
         private readonly HashSet<string> _oturumlar = new HashSet<string>();
-        private readonly HttpListener _dinleyici = new HttpListener();
+        private readonly KucukHttpSunucusu _dinleyici;
         private readonly object _kilit = new object();
 
         public static IDisposable Baslat(int port) => new EFaturaSunucusu(port);
@@ -52,33 +50,13 @@ namespace Sunucular
                 Faturalar.Add(new Fatura { FaturaNo = "TMZ2026000000044", Tarih = bugun, GonderenUnvan = "Marmara Temizlik Ltd.", GonderenVkn = "9876543210",
                     Kalemler = { new Kalem { Barkod = "8690000000041", UrunAdi = "Deterjan 3 kg", Miktar = 10, BirimFiyat = 138.50m } } });
             }
-            _dinleyici.Prefixes.Add($"http://127.0.0.1:{port}/");
-            _dinleyici.Start();
-            new Thread(Dongu) { IsBackground = true }.Start();
+            // Ortak küçük HTTP çekirdeği (KucukHttpSunucusu.cs): HttpListener Mono'da istek almaz.
+            _dinleyici = new KucukHttpSunucusu(port, "EFaturaSunucusu", Isle, (ctx, ex) => Yaz(ctx, 500, "text/plain", ex.Message));
         }
 
-        public void Dispose() { try { _dinleyici.Stop(); _dinleyici.Close(); } catch { } }
+        public void Dispose() => _dinleyici.Dispose();
 
-        private void Dongu()
-        {
-            while (_dinleyici.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _dinleyici.GetContext(); } catch { return; }
-                try { Isle(ctx); }
-                catch (Exception ex) { try { Yaz(ctx, 500, "text/plain", ex.Message); } catch { } }
-            }
-        }
-
-        private static void Yaz(HttpListenerContext ctx, int kod, string tur, string govde)
-        {
-            byte[] b = Encoding.UTF8.GetBytes(govde);
-            ctx.Response.StatusCode = kod;
-            ctx.Response.ContentType = tur + "; charset=utf-8";
-            ctx.Response.ContentLength64 = b.Length;
-            ctx.Response.OutputStream.Write(b, 0, b.Length);
-            ctx.Response.Close();
-        }
+        private static void Yaz(KucukHttpIstegi ctx, int kod, string tur, string govde) => ctx.Yanitla(kod, tur, govde);
 
         private static string Zarf(string icerik) =>
             "<?xml version=\"1.0\" encoding=\"utf-8\"?><s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + icerik + "</s:Body></s:Envelope>";
@@ -113,18 +91,17 @@ namespace Sunucular
             return new XDocument(kok).ToString();
         }
 
-        private void Isle(HttpListenerContext ctx)
+        private void Isle(KucukHttpIstegi ctx)
         {
-            string govde;
-            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) govde = r.ReadToEnd();
-            string yol = ctx.Request.Url.AbsolutePath;
-            string eylem = (ctx.Request.Headers["SOAPAction"] ?? "").Trim('"');
+            string govde = ctx.Govde;
+            string yol = ctx.Yol;
+            string eylem = (ctx.Basliklar["SOAPAction"] ?? "").Trim('"');
 
             lock (_kilit)
             {
-                Istekler.Add(ctx.Request.HttpMethod + " " + yol + (eylem.Length > 0 ? " " + eylem : ""));
+                Istekler.Add(ctx.Yontem + " " + yol + (eylem.Length > 0 ? " " + eylem : ""));
 
-                if (ctx.Request.HttpMethod == "POST" && eylem.Length > 0)
+                if (ctx.Yontem == "POST" && eylem.Length > 0)
                 {
                     var doc = XDocument.Parse(govde);
                     string Deger(string ad) => doc.Descendants().FirstOrDefault(x => x.Name.LocalName == ad)?.Value ?? "";
@@ -158,7 +135,7 @@ namespace Sunucular
                     return;
                 }
 
-                if (ctx.Request.HttpMethod == "POST" && yol.TrimEnd('/').EndsWith("/login", StringComparison.OrdinalIgnoreCase))
+                if (ctx.Yontem == "POST" && yol.TrimEnd('/').EndsWith("/login", StringComparison.OrdinalIgnoreCase))
                 {
                     using var doc = JsonDocument.Parse(string.IsNullOrWhiteSpace(govde) ? "{}" : govde);
                     string Alan(string ad) => doc.RootElement.TryGetProperty(ad, out var d) ? d.GetString() ?? "" : "";
@@ -169,12 +146,12 @@ namespace Sunucular
                     return;
                 }
 
-                if (ctx.Request.HttpMethod == "GET")
+                if (ctx.Yontem == "GET")
                 {
-                    string yetki = ctx.Request.Headers["Authorization"] ?? "";
+                    string yetki = ctx.Basliklar["Authorization"] ?? "";
                     string jeton = yetki.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? yetki.Substring(7).Trim() : "";
                     if (jeton != Parola && !_oturumlar.Contains(jeton)) { Yaz(ctx, 401, "application/json", "{\"hata\":\"Yetkisiz.\"}"); return; }
-                    var kalemler = Aralikta(ctx.Request.QueryString["baslangic"], ctx.Request.QueryString["bitis"])
+                    var kalemler = Aralikta(ctx.Sorgu["baslangic"], ctx.Sorgu["bitis"])
                         .SelectMany(f => f.Kalemler)
                         .Select(k => new { barkod = k.Barkod, urunAdi = k.UrunAdi, miktar = k.Miktar, birimFiyat = k.BirimFiyat });
                     Yaz(ctx, 200, "application/json", JsonSerializer.Serialize(new { kalemler }));

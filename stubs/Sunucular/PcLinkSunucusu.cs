@@ -16,8 +16,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -36,11 +34,10 @@ namespace Sunucular
 
         private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { PropertyNamingPolicy = JsonNamingPolicy.CamelCase };
 
-        private readonly TcpListener _dinleyici;
+        private readonly KucukHttpSunucusu _dinleyici;
         private readonly object _kilit = new object();
         private readonly HashSet<string> _eslesenler = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private int _sonBelge, _sonFis;
-        private volatile bool _calisiyor = true;
 
         public string SeriNo { get; }
         public List<Belge> Belgeler { get; } = new List<Belge>();
@@ -49,81 +46,21 @@ namespace Sunucular
 
         public static IDisposable Baslat(int port) => new PcLinkSunucusu(port);
 
-        // HttpListener yerine küçük bir HTTP/1.1 dinleyicisi: Mono'da süreçte CodePagesEncodingProvider
-        // kayıtlıyken (program bunu açılışta yapar) HttpListener istek almaz; testler sunucuyu süreç içinde başlatır.
+        // Ortak küçük HTTP çekirdeği (KucukHttpSunucusu.cs) üzerinde: HttpListener Mono'da istek almaz.
         private PcLinkSunucusu(int port)
         {
             SeriNo = "HGN" + port.ToString("D5", CultureInfo.InvariantCulture) + "01";
-            _dinleyici = new TcpListener(IPAddress.Loopback, port);
-            _dinleyici.Start();
-            new Thread(Dinle) { IsBackground = true, Name = "PcLinkSunucusu" }.Start();
+            _dinleyici = new KucukHttpSunucusu(port, "PcLinkSunucusu", Isle, (c, ex) => Yanitla(c, Hata(400, "İstek okunamadı: " + ex.Message, null)));
         }
 
-        private void Dinle()
+        private void Isle(KucukHttpIstegi c)
         {
-            while (_calisiyor)
-            {
-                TcpClient baglanti;
-                try { baglanti = _dinleyici.AcceptTcpClient(); }
-                catch { return; }
-                new Thread(() => Isle(baglanti)) { IsBackground = true }.Start();
-            }
+            (int, object) yanit;
+            lock (_kilit) yanit = Yonlendir(c.Yontem, c.Yol, c.Basliklar, c.Govde);
+            Yanitla(c, yanit);
         }
 
-        private void Isle(TcpClient baglanti)
-        {
-            using (baglanti)
-            {
-                int kod; object zarf;
-                NetworkStream akis = baglanti.GetStream();
-                try
-                {
-                    akis.ReadTimeout = 10000;
-                    // İstek satırı ve başlıklar (ASCII), ardından Content-Length kadar gövde (UTF-8)
-                    string[] istek = SatirOku(akis).Split(' ');
-                    var basliklar = new System.Collections.Specialized.NameValueCollection(StringComparer.OrdinalIgnoreCase);
-                    for (string satir = SatirOku(akis); satir.Length > 0; satir = SatirOku(akis))
-                    {
-                        int i = satir.IndexOf(':');
-                        if (i > 0) basliklar[satir.Substring(0, i).Trim()] = satir.Substring(i + 1).Trim();
-                    }
-                    if (string.Equals(basliklar["Expect"], "100-continue", StringComparison.OrdinalIgnoreCase))
-                    {
-                        byte[] devam = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-                        akis.Write(devam, 0, devam.Length);
-                    }
-                    int uzunluk = int.TryParse(basliklar["Content-Length"], out int u) ? u : 0;
-                    byte[] govde = new byte[uzunluk];
-                    for (int okunan = 0; okunan < uzunluk;)
-                    {
-                        int n = akis.Read(govde, okunan, uzunluk - okunan);
-                        if (n <= 0) break;
-                        okunan += n;
-                    }
-                    string yol = istek.Length > 1 ? istek[1].Split('?')[0] : "/";
-                    lock (_kilit) (kod, zarf) = Yonlendir(istek[0], yol, basliklar, Encoding.UTF8.GetString(govde));
-                }
-                catch (Exception ex) { (kod, zarf) = Hata(400, "İstek okunamadı: " + ex.Message, null); }
-
-                try
-                {
-                    byte[] cikti = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(zarf, Json));
-                    byte[] bas = Encoding.ASCII.GetBytes($"HTTP/1.1 {kod} {(kod == 200 ? "OK" : "Error")}\r\nContent-Type: application/json; charset=utf-8\r\nContent-Length: {cikti.Length}\r\nConnection: close\r\n\r\n");
-                    akis.Write(bas, 0, bas.Length);
-                    akis.Write(cikti, 0, cikti.Length);
-                    akis.Flush();
-                }
-                catch { }
-            }
-        }
-
-        private static string SatirOku(Stream akis)
-        {
-            var sb = new StringBuilder();
-            for (int b = akis.ReadByte(); b >= 0 && b != '\n'; b = akis.ReadByte())
-                if (b != '\r') sb.Append((char)b);
-            return sb.ToString();
-        }
+        private static void Yanitla(KucukHttpIstegi c, (int Kod, object Zarf) y) => c.Yanitla(y.Kod, "application/json", JsonSerializer.Serialize(y.Zarf, Json));
 
         private (int, object) Yonlendir(string yontem, string yol, System.Collections.Specialized.NameValueCollection basliklar, string govde)
         {
@@ -222,10 +159,6 @@ namespace Sunucular
             return decimal.TryParse(v.GetString(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal t) ? t : 0;
         }
 
-        public void Dispose()
-        {
-            _calisiyor = false;
-            try { _dinleyici.Stop(); } catch { }
-        }
+        public void Dispose() => _dinleyici.Dispose();
     }
 }
