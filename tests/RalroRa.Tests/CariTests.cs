@@ -11,33 +11,7 @@ namespace RalroRa.Tests
         /// pencereler <paramref name="yanit"/> ile yanıtlanır. Görülen pencere başlıkları döner.
         /// </summary>
         public static List<string> Sayfada(string menuKodu, Action<MarketVeriDeposu> hazirla, Action<Form1> is_, Action<Form> yanit = null)
-        {
-            var veri = TestOrtami.TemizVeri(yoneticiIleGir: false);
-            hazirla(veri); MarketVeritabani.Kaydet();
-            var gorulenler = new List<string>();
-            TestOrtami.Sta(() =>
-            {
-                var z = TestOrtami.PencereleriYanitla(gorulenler, f =>
-                {
-                    if (f is LoginForm giris)
-                    {
-                        TestOrtami.TumKontroller(giris).OfType<TextBox>().First(t => t.PasswordChar != '\0').Text = "1234";
-                        TestOrtami.TumKontroller(giris).OfType<Button>().First(b => b.Text.StartsWith("✓ SİSTEME GİRİŞ")).PerformClick();
-                    }
-                    else yanit?.Invoke(f);
-                });
-                using var form = new Form1();
-                form.Show();
-                Application.DoEvents();
-                TestOrtami.TumKontroller(form).OfType<Button>().First(b => (b.Tag as string) == menuKodu).PerformClick();
-                Application.DoEvents();
-                is_(form);
-                z.Stop();
-                Form1.MusteriEkrani?.Close(); Form1.MusteriEkrani = null;
-                form.Close();
-            });
-            return gorulenler;
-        }
+            => TestOrtami.AnaPencerede(is_, yanit, hazirla, menuKodu);
 
         /// <summary>Bir iletişim penceresini kalıcı olmadan gösterir (düğmeler ancak görünürken tıklanır), işi yapar, kapatır.</summary>
         public static List<string> Pencerede(Func<Form> olustur, Action<Form> is_, Action<Form> yanit = null, DialogResult sonuc = DialogResult.OK)

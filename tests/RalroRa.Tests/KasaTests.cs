@@ -10,33 +10,7 @@ namespace RalroRa.Tests
 
         // Ana pencere yönetici PIN'iyle açılır (kasa sayfası başlangıç sayfasıdır); açılan pencereler yanit ile yanıtlanır.
         static List<string> Kasada(Action<Form1> is_, Action<Form> yanit = null, Action<MarketVeriDeposu> hazirla = null)
-        {
-            var veri = TestOrtami.TemizVeri(yoneticiIleGir: false);
-            if (hazirla != null) { hazirla(veri); MarketVeritabani.Kaydet(); }
-            var gorulenler = new List<string>();
-            TestOrtami.Sta(() =>
-            {
-                var z = TestOrtami.PencereleriYanitla(gorulenler, f =>
-                {
-                    // Mono'nun MessageBox'ı metni etiket yerine kendisi çizer: metin listeye ayrıca yazılır.
-                    if (f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) is string mesaj) gorulenler.Add(mesaj);
-                    if (f is LoginForm giris)
-                    {
-                        TestOrtami.TumKontroller(giris).OfType<TextBox>().First(t => t.PasswordChar != '\0').Text = "1234";
-                        TestOrtami.TumKontroller(giris).OfType<Button>().First(b => b.Text.StartsWith("✓ SİSTEME GİRİŞ")).PerformClick();
-                    }
-                    else yanit?.Invoke(f);
-                });
-                using var form = new Form1();
-                form.Show();
-                Application.DoEvents();
-                is_(form);
-                z.Stop();
-                Form1.MusteriEkrani?.Close(); Form1.MusteriEkrani = null;
-                form.Close();
-            });
-            return gorulenler;
-        }
+            => TestOrtami.AnaPencerede(is_, yanit, hazirla);
 
         static T Alan<T>(Form1 f, string ad) => (T)typeof(Form1).GetField(ad, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
         static List<SepetKalemi> Sepet(Form1 f) => Alan<List<SepetKalemi>>(f, "aktifSepet");

@@ -78,6 +78,45 @@ namespace RalroRa.Tests
             return zamanlayici;
         }
 
+        /// <summary>
+        /// Veri hazırlanıp kaydedilir, program yönetici PIN'iyle giriş ekranından geçilerek açılır, istenirse menüden
+        /// sayfa seçilir ve iş ana pencerede yapılır. Açılan kalıcı pencereler <paramref name="yanit"/> ile yanıtlanır;
+        /// görülen pencerelerin başlıkları ve ileti metinleri döner.
+        /// </summary>
+        public static List<string> AnaPencerede(Action<Form1> is_, Action<Form> yanit = null, Action<MarketVeriDeposu> hazirla = null, string menuKodu = null)
+        {
+            var veri = TemizVeri(yoneticiIleGir: false);
+            if (hazirla != null) { hazirla(veri); MarketVeritabani.Kaydet(); }
+            var gorulenler = new List<string>();
+            Sta(() =>
+            {
+                var z = PencereleriYanitla(gorulenler, f =>
+                {
+                    // Mono'nun MessageBox'ı metni etiket yerine kendisi çizer: metin listeye ayrıca yazılır.
+                    if (f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f) is string mesaj) gorulenler.Add(mesaj);
+                    if (f is LoginForm giris)
+                    {
+                        TumKontroller(giris).OfType<TextBox>().First(t => t.PasswordChar != '\0').Text = "1234";
+                        TumKontroller(giris).OfType<Button>().First(b => b.Text.StartsWith("✓ SİSTEME GİRİŞ")).PerformClick();
+                    }
+                    else yanit?.Invoke(f);
+                });
+                using var form = new Form1();
+                form.Show();
+                Application.DoEvents();
+                if (menuKodu != null)
+                {
+                    TumKontroller(form).OfType<Button>().First(b => (b.Tag as string) == menuKodu).PerformClick();
+                    Application.DoEvents();
+                }
+                is_(form);
+                z.Stop();
+                Form1.MusteriEkrani?.Close(); Form1.MusteriEkrani = null;
+                form.Close();
+            });
+            return gorulenler;
+        }
+
         /// <summary>Bir denetimin altındaki bütün denetimler (derinlemesine).</summary>
         public static IEnumerable<Control> TumKontroller(Control kok)
         {
