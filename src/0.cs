@@ -171,7 +171,6 @@ namespace RalroRa
 
         // Ekran ve Etiket Ayarları
         public string PosEkranModu { get; set; } = va.aff.hI();
-        public bool PosKarGoster { get; set; } = false; // Satış Kâr Hesabı (varsayılan kapalı)
         public double EtiketGenislikMm { get; set; } = 60.0;
         public double EtiketYukseklikMm { get; set; } = 40.0;
         public int EtiketAciDerece { get; set; } = 0;

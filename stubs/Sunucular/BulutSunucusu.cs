@@ -6,8 +6,7 @@
 //  2) VeresiyeBulutServisi (veresiye_bulut.json'daki sync_url): veresiye müşteri eşitleme gönderileri
 //     (yerel_musteri_id ...), bakiyeyi kendi aldığı hareketlerden hesaplayıp döner (GET /ekstre/<jeton> ekstreyi
 //     verir); kasa durumu gönderilerini kaydeder.
-// Elle çalıştırma: Sunucular.exe bulut <port>; abonelikler çalışma klasöründeki bulut_abonelikler.txt'den
-// ("CIHAZKODU=2026-12-31" satırları) okunur.
+// Elle çalıştırma: Sunucular.exe bulut <port>. Abonelik kaydı boş başlar (ödenmemiş); yalnızca testler kayıt ekler.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,12 +38,6 @@ namespace Sunucular
         public BulutSunucusu(int port)
         {
             Port = port;
-            if (File.Exists("bulut_abonelikler.txt"))
-                foreach (var satir in File.ReadAllLines("bulut_abonelikler.txt"))
-                {
-                    int i = satir.IndexOf('=');
-                    if (i > 0) Abonelikler[satir.Substring(0, i).Trim()] = satir.Substring(i + 1).Trim();
-                }
             // Ortak küçük HTTP çekirdeği (KucukHttpSunucusu.cs): HttpListener Mono'da istek almaz.
             _dinleyici = new KucukHttpSunucusu(port, "BulutSunucusu", Isle, (ctx, ex) => Yaz(ctx, 500, new { ok = false, mesaj = ex.Message }));
         }

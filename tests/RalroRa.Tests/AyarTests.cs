@@ -144,7 +144,7 @@ namespace RalroRa.Tests
         public void LisansPaketi_OkunurAmaImzasiHataliysaReddedilir()
         {
             TestOrtami.TemizVeri();
-            // Cihaz kodu doğru, imza yanlış: paket artık çözülür (7 harflik önek) ve imza yüzünden reddedilir.
+            // Cihaz kodu doğru, imza yanlış: paket çözülür ve imza yüzünden reddedilir.
             string paket = "LSNB64:" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"{MarketLisans.CihazKoduAl()}|Deneme Market|1234567890|Adres|0000-0000"));
             Assert.False(MarketLisans.PaketiCozVeLisansla(paket, out string mesaj));
             Assert.Contains("İmzası Hatalı", mesaj);

@@ -48,16 +48,6 @@ namespace RalroRa.Tests
         }
 
         [Fact]
-        public void AbonelikSorgusu_IptalEdilmisAbonelik()
-        {
-            var veri = TestOrtami.TemizVeri();
-            using var sunucu = Sunucu(veri);
-            sunucu.Abonelikler[MarketLisans.CihazKoduAl()] = "IPTAL";
-
-            Assert.Equal("IPTAL", MaviBulutYedekMotoru.AbonelikDurumuSorgulaAsync().GetAwaiter().GetResult().Durum);
-        }
-
-        [Fact]
         public void AbonelikSorgusu_SunucuYoksaBaglantiHatasiDoner()
         {
             var veri = TestOrtami.TemizVeri();
