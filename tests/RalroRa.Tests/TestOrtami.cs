@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using RalroRa;
+using RalroRa.Servisler;
 
 // Testler aynı statik veri deposunu (MarketVeritabani.Veri) kullanır: sırayla çalışırlar.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,6 +30,13 @@ namespace RalroRa.Tests
             MarketVeritabani.DosyaYolu = Path.Combine(AppContext.BaseDirectory, "MarketOtomasyon_Veritabani.json");
             MarketVeritabani.Veri = new MarketVeriDeposu();
             MarketVeritabani.Yukle();
+            // Kodda yazılı dış adresler (yazarkasa IP'si, bulut ve eşitleme sunucuları) bu makineye, kapalı bir porta
+            // yöneltilir: hiçbir test onlara gitmez. Yer tutucu sunucu kullanan testler kendi adreslerini yazar.
+            MarketVeritabani.Veri.YazarkasaIpPort = "127.0.0.1:9";
+            MarketVeritabani.Veri.HuginBaseUrl = "http://127.0.0.1:9/backend/v1";
+            MarketVeritabani.Veri.BulutSunucuUrl = "http://127.0.0.1:9/bulut/yedek_api.php";
+            MarketVeritabani.Kaydet();
+            VeresiyeBulutServisi.AyarlariKaydet(new VeresiyeBulutAyarModel { SyncUrl = "http://127.0.0.1:9/veresiye/veresiye_sync.php" });
             Form1.AktifKullanici = yoneticiIleGir ? MarketVeritabani.Veri.Kullanicilar.First(k => k.Rol == "Admin") : null;
             return MarketVeritabani.Veri;
         }
