@@ -1,24 +1,4 @@
 // Form1.10.2.cs'ten taşındı: ürün ve etiket sayfalarının kapanışları.
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Drawing;
-using System.Drawing.Printing;
-using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Xml.Linq;
-using System.Windows.Forms;
-using Microsoft.VisualBasic;
-using Microsoft.Win32;
-using Color = System.Drawing.Color;
-using Font = System.Drawing.Font;
-using Image = System.Drawing.Image;
-using Label = System.Windows.Forms.Label;
-using MessageBox = System.Windows.Forms.MessageBox;
-using ProgressBar = System.Windows.Forms.ProgressBar;
-using SystemIO = System.IO.File;
 
 namespace RalroRa
 {

@@ -1,14 +1,4 @@
 // Form1.3.2.cs'ten taşındı: veresiye ve toptancı sayfaları.
-using Microsoft.Win32;
-using System;
-using System.Linq;
-using System.Net.Sockets;
-using System.Text;
-using System.Windows.Forms;
-using System.Net.NetworkInformation;
-using System.Net.Http;
-using System.Text.Json;
-using System.Drawing;
 
 namespace RalroRa
 {
