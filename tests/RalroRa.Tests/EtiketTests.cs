@@ -21,6 +21,7 @@ namespace RalroRa.Tests
         /// <summary>
         /// CUPS-PDF'in bu kullanıcı için yazdığı, verilen andan sonraki ilk PDF'in metni (pdftotext). Mono'nun PostScript
         /// çıktısında Latin-1 dışı harfler (ş, ğ, İ, ₺) metin olarak geri okunamaz; denetimler bu yüzden onlardan kaçınır.
+        /// Boşluk dizileri teke indirilir: aralıklar makinenin yazı tiplerine göre değişir.
         /// </summary>
         static string BasilanPdfMetni(DateTime sonra)
         {
@@ -35,7 +36,7 @@ namespace RalroRa.Tests
                     var p = Process.Start(new ProcessStartInfo("pdftotext", $"-layout \"{pdf}\" -") { RedirectStandardOutput = true, UseShellExecute = false });
                     string metin = p.StandardOutput.ReadToEnd(); p.WaitForExit();
                     File.Delete(pdf);
-                    return metin;
+                    return System.Text.RegularExpressions.Regex.Replace(metin, " {2,}", " ");
                 }
                 System.Threading.Thread.Sleep(250);
             }
