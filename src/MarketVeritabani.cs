@@ -197,7 +197,7 @@ namespace RalroRa
 
             decimal kStup;
             if (tur.Contains("Ana Hesap Bakiyesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase) ||
-                tur.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) || tur.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase))
+                tur.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase))
             {
                 kStup = tutar;
             }
@@ -236,8 +236,7 @@ namespace RalroRa
 
                 if (h.IslemTuru.Contains("Ana Hesap Bakiyesi", StringComparison.OrdinalIgnoreCase) || 
                     h.IslemTuru.Contains("Devir Bakiyesi", StringComparison.OrdinalIgnoreCase) ||
-                    h.IslemTuru.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) ||
-                    h.IslemTuru.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase))
+                    h.IslemTuru.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase))
                 {
                     yeniBakiye += h.Tutar;
                 }

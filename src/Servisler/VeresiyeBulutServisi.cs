@@ -264,9 +264,8 @@ namespace RalroRa.Servisler
                 string body = await response.Content.ReadAsStringAsync();
 
                 // A body that is not valid JSON throws and is reported by the catch below, so only
-                // a literal null body reaches the parsed == null branch. Keys are matched without
-                // regard to case.
-                var parsed = JsonSerializer.Deserialize<VeresiyeSyncYanit>(body, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                // a literal null body reaches the parsed == null branch.
+                var parsed = JsonSerializer.Deserialize<VeresiyeSyncYanit>(body);
 
                 if (parsed == null)
                 {

@@ -57,22 +57,9 @@ namespace RalroRa.Servisler
         [JsonPropertyName("link")] public string Link { get; set; }
         /// <summary>
         /// Typed as a string, unlike the request's decimal balance, so callers must parse it before
-        /// doing any arithmetic. The server may send it as a JSON number or as text.
+        /// doing any arithmetic.
         /// </summary>
-        [JsonPropertyName("guncel_bakiye")][JsonConverter(typeof(SayiVeyaMetinDonusturucu))] public string GuncelBakiye { get; set; }
-    }
-
-    /// <summary>Bir JSON sayısını ya da metnini metin olarak okur.</summary>
-    public class SayiVeyaMetinDonusturucu : JsonConverter<string>
-    {
-        public override string Read(ref Utf8JsonReader okuyucu, Type tur, JsonSerializerOptions ayar)
-        {
-            if (okuyucu.TokenType == JsonTokenType.Number)
-                return System.Text.Encoding.UTF8.GetString(okuyucu.ValueSpan.ToArray());
-            return okuyucu.TokenType == JsonTokenType.Null ? null : okuyucu.GetString();
-        }
-
-        public override void Write(Utf8JsonWriter yazici, string deger, JsonSerializerOptions ayar) => yazici.WriteStringValue(deger);
+        [JsonPropertyName("guncel_bakiye")] public string GuncelBakiye { get; set; }
     }
 
     public class VeresiyeBulutAyarModel

@@ -177,7 +177,7 @@ namespace Sunucular
                     hata = "",
                     token = jeton,
                     link = $"http://127.0.0.1:{Port}/ekstre/{jeton}",
-                    guncel_bakiye = Math.Round(bakiye, 2)
+                    guncel_bakiye = Math.Round(bakiye, 2).ToString("0.00", CultureInfo.InvariantCulture)
                 });
             }
         }

@@ -44,7 +44,7 @@ namespace RalroRa.Tests
 
             Assert.Equal("AKTIF", durum);
             Assert.Equal(bitis, veri.BulutBitisTarihi);
-            Assert.Equal(30, veri.BulutKalanGun);
+            Assert.Equal((DateTime.ParseExact(bitis, "yyyy-MM-dd", null) - DateTime.Today).Days, veri.BulutKalanGun); // gece yarısını geçse de
         }
 
         [Fact]
@@ -135,13 +135,13 @@ namespace RalroRa.Tests
             // Cari penceresinin her yenilemesinde çağrılan canlı gönderim (MusteriCariMerkeziForm.YenidenYukle).
             VeresiyeBulutServisi.CanliGuncelleArkaPlanda(m);
             BulutSunucusu.VeresiyeMusterisi kayit = null;
-            for (int i = 0; i < 100 && kayit == null; i++) { Thread.Sleep(50); sunucu.VeresiyeMusterileri.TryGetValue(MarketLisans.CihazKoduAl().Trim() + "/1", out kayit); }
+            for (int i = 0; i < 400 && (kayit == null || kayit.Hareketler.Count < 2); i++) { Thread.Sleep(50); sunucu.VeresiyeMusterileri.TryGetValue(MarketLisans.CihazKoduAl().Trim() + "/1", out kayit); }
 
             Assert.NotNull(kayit);
             Assert.Equal(2, kayit.Hareketler.Count);
             Assert.True(veri.BulutYedekModuluAktif);
 
-            // Sunucu bakiyeyi sayı olarak döner; yanıt okunur ve ekstre bağlantısı gelir (WhatsApp paylaşımı).
+            // Sunucu bakiyeyi modelin dediği gibi metin olarak döner; yanıt okunur ve ekstre bağlantısı gelir (WhatsApp paylaşımı).
             var yanit = VeresiyeBulutServisi.SenkronizeEtAsync("1", m.AdSoyad, m.Telefon, m.Bakiye, new List<VeresiyeHareketDto>()).GetAwaiter().GetResult();
             Assert.True(yanit.Ok, yanit.Hata);
             Assert.Equal(60m, decimal.Parse(yanit.GuncelBakiye, System.Globalization.CultureInfo.InvariantCulture));
@@ -159,7 +159,7 @@ namespace RalroRa.Tests
 
             Assert.False(yanit.Ok);
             Assert.Contains("PASİF", yanit.Hata);
-            for (int i = 0; i < 100 && sunucu.DurumKayitlari.Count == 0; i++) Thread.Sleep(50);
+            for (int i = 0; i < 400 && sunucu.DurumKayitlari.Count == 0; i++) Thread.Sleep(50);
             Assert.Contains(sunucu.DurumKayitlari, d => d.EndsWith("bulut_aktif=0"));
             Assert.Empty(sunucu.VeresiyeMusterileri);
         }

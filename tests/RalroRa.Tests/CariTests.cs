@@ -165,8 +165,9 @@ namespace RalroRa.Tests
             var v = TestOrtami.TemizVeri();
             var m = Musteri(v, 1, "Ayşe Yılmaz");
             MarketVeritabani.CariHareketEkle(1, m.AdSoyad, "Veresiye Satış", "F1", 200m, "Kasa");
-            var once = File.GetLastWriteTimeUtc(MarketVeritabani.DosyaYolu);
-            System.Threading.Thread.Sleep(50);
+            // Dosya saati eskiye çekilir: dosya sisteminin saat çözünürlüğü ne olursa olsun yeniden yazılması görünür.
+            var once = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(MarketVeritabani.DosyaYolu, once);
             CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => { });
             Assert.Equal(once, File.GetLastWriteTimeUtc(MarketVeritabani.DosyaYolu));
             Assert.Equal(200m, v.CariHareketler.Single().Tutar);

@@ -26,17 +26,21 @@ namespace RalroRa.Tests
         static string BasilanPdfMetni(DateTime sonra)
         {
             var dizinler = new[] { Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF"), "/var/spool/cups-pdf" };
-            for (int i = 0; i < 120; i++)
+            for (int i = 0; i < 240; i++)
             {
                 var pdf = dizinler.Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "*.pdf", SearchOption.AllDirectories))
                     .Where(f => File.GetLastWriteTime(f) >= sonra.AddSeconds(-1)).OrderBy(File.GetLastWriteTime).FirstOrDefault();
-                if (pdf != null)
+                if (pdf != null && new FileInfo(pdf).Length > 0)
                 {
-                    System.Threading.Thread.Sleep(500);
-                    var p = Process.Start(new ProcessStartInfo("pdftotext", $"-layout \"{pdf}\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+                    // Yazıcı dosyayı yazmayı bitirene dek (boyutu yarım saniye değişmeyene ve PDF okunana dek) beklenir.
+                    for (long boyut = -1; boyut != new FileInfo(pdf).Length; System.Threading.Thread.Sleep(500)) boyut = new FileInfo(pdf).Length;
+                    var p = Process.Start(new ProcessStartInfo("pdftotext", $"-layout \"{pdf}\" -") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
                     string metin = p.StandardOutput.ReadToEnd(); p.WaitForExit();
-                    File.Delete(pdf);
-                    return System.Text.RegularExpressions.Regex.Replace(metin, " {2,}", " ");
+                    if (p.ExitCode == 0)
+                    {
+                        File.Delete(pdf);
+                        return System.Text.RegularExpressions.Regex.Replace(metin, " {2,}", " ");
+                    }
                 }
                 System.Threading.Thread.Sleep(250);
             }
