@@ -199,7 +199,7 @@ namespace RalroRa
                 {
                     // Products sold by the kilogram ask for a weight, with "1" as the default; any
                     // other unit adds one piece.
-                    if (u.Birim == "Kg")
+                    if (u.Birim.Equals("Kg", StringComparison.OrdinalIgnoreCase))
                     {
                         // A dot is turned into a comma so that "0.5" parses like "0,5"; cancelling
                         // the box gives an empty string, which fails to parse, so nothing is

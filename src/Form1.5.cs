@@ -174,7 +174,7 @@ namespace RalroRa
                     MessageBoxIcon.Information);
 
                 // Sepeti temizle
-                aktifSepet.Clear();
+                aktifSepet.Clear(); txtIskonto.Text = "0"; txtAlinanPara.Text = "0";
                 // The cart is cleared only on this path, so after an exception it is still there
                 // for another attempt.
                 PosSepetGuncelle();

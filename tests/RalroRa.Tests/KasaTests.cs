@@ -90,9 +90,12 @@ namespace RalroRa.Tests
                 Assert.Equal(4, vitrin.Controls.Count);   // "TÜMÜ": bütün vitrin ürünleri
                 Dugme(f, "İçecek").PerformClick();
                 Assert.Equal(1, vitrin.Controls.Count);
-                ((Button)vitrin.Controls[0]).PerformClick();
-                Assert.Equal("Ayran 290 ml", Assert.Single(Sepet(f)).UrunAdi);
-            });
+                ((Button)vitrin.Controls[0]).PerformClick();   // ürün kartının kaydettiği "KG": ağırlık sorulur
+                var k = Assert.Single(Sepet(f));
+                Assert.Equal("Ayran 290 ml", k.UrunAdi);
+                Assert.Equal(0.5m, k.Miktar);
+            }, yanit: p => TestOrtami.TumKontroller(p).OfType<TextBox>().First().Text = "0,5",
+               hazirla: v => v.Urunler.First(u => u.Barkod == Ayran).Birim = "KG");
         }
 
         [Fact]
@@ -259,10 +262,17 @@ namespace RalroRa.Tests
         }
 
         [Fact]
-        public void F2_kart_satisi_tutari_karta_yazar()
+        public void F2_kart_satisi_tutari_karta_yazar_iskonto_ve_alinan_sonraki_satisa_gecmez()
         {
-            Kasada(f => { Okut(f, Sut); Tus(f, Keys.F2); });
-            var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri);
+            Kasada(f =>
+            {
+                Okut(f, Ayran); Alan<TextBox>(f, "txtIskonto").Text = "5"; Alan<TextBox>(f, "txtAlinanPara").Text = "200"; Tus(f, Keys.F1);
+                Assert.Equal("0", Alan<TextBox>(f, "txtIskonto").Text);
+                Assert.Equal("0", Alan<TextBox>(f, "txtAlinanPara").Text);
+                Okut(f, Sut); Tus(f, Keys.F2);
+            });
+            var fis = MarketVeritabani.Veri.SatisFisleri.Last();
+            Assert.Equal(5m, MarketVeritabani.Veri.SatisFisleri.First().ToplamTutar);
             Assert.Equal("Kredi Kartı", fis.OdemeTuru);
             Assert.Equal(15m, fis.KartTutar);
             Assert.Equal(0m, fis.NakitTutar);
