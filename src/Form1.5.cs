@@ -136,13 +136,15 @@ namespace RalroRa
                 {
                     // huginOk starts false, so a payment type that matches no branch is treated as
                     // a failed report.
-                    bool huginOk = false;
+                    bool huginOk = false; SistemLog satisKaydi = MarketVeritabani.Veri.SistemLoglari.Last();
                     if (odemeTuru == "Nakit") huginOk = await HuginHk390NakitSatisRaporuGonder(toplamTutar);
                     else if (odemeTuru == "Kredi Kartı") huginOk = await HuginHk390KartSatisRaporuGonder(toplamTutar);
                     else if (odemeTuru == "Veresiye") huginOk = await HuginVeresiyeSatisRaporuGonder(toplamTutar, musteri?.AdSoyad ?? "Bilinmeyen Müşteri");
                     else if (odemeTuru == "ParcaliOdeme") huginOk = (nakitPay <= 0 || await HuginHk390NakitSatisRaporuGonder(nakitPay)) && (kartPay <= 0 || await HuginHk390KartSatisRaporuGonder(kartPay)) && (veresiyePay <= 0 || await HuginVeresiyeSatisRaporuGonder(veresiyePay, musteri?.AdSoyad ?? "Bilinmeyen Müşteri"));
-                    // A receipt the register printed is marked, so "resend pending receipts" skips it.
-                    if (huginOk) { yeniSatis.OkcGonderildiMi = true; MarketVeritabani.Kaydet(); }
+                    // The receipt is marked (so "resend pending receipts" skips it) only when the register closed every
+                    // document sent: each close logs "Başarılı", a failure the cashier went on past "Hata", missing settings nothing.
+                    var okcKayitlari = MarketVeritabani.Veri.SistemLoglari.SkipWhile(l => l != satisKaydi).Where(l => l.IslemTuru.StartsWith("OKC")).ToList();
+                    if (huginOk && okcKayitlari.Count > 0 && okcKayitlari.All(l => l.Kritiklik == "Başarılı")) { yeniSatis.OkcGonderildiMi = true; MarketVeritabani.Kaydet(); }
                     
                     // At this point the sale is already stored. A failed report cannot undo that,
                     // so the cashier only decides whether a selective cancel follows.
@@ -311,7 +313,7 @@ namespace RalroRa
             bool kart = odemeTuru.Equals("Kredi Kartı", StringComparison.OrdinalIgnoreCase);
             Color vurgu = kart ? Color.FromArgb(37, 99, 235) : Color.FromArgb(16, 185, 129);
             Color noktaRenk = kart ? Color.FromArgb(29, 78, 216) : Color.FromArgb(5, 150, 105);
-            string yazarKasaMesaji = kart ? "Uygulama cihaza aşağıdaki değerleri gönderir:" : "Ödeme yazar kasaya kart ödemesi olarak gönderilir.";
+            string yazarKasaMesaji = kart ? "Ödeme yazar kasaya kart ödemesi olarak gönderilir." : "Uygulama cihaza aşağıdaki değerleri gönderir:";
 
             Form dlg = new Form
             {

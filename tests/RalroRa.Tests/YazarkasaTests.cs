@@ -65,15 +65,39 @@ namespace RalroRa.Tests
                 z.Stop();
                 Assert.Contains(gorulen, g => g.StartsWith("Başarılı"));
                 Assert.DoesNotContain(gorulen, g => g.StartsWith("Hugin"));
+                Assert.Contains(gorulen, g => g.StartsWith("Yazar Kasa Fiş Onayı") && g.Contains("Uygulama cihaza aşağıdaki değerleri gönderir:"));
             });
 
             var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri);
+            Assert.True(fis.OkcGonderildiMi);
             string tutar = fis.ToplamTutar.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
             Assert.True(fis.ToplamTutar > 0);
             Assert.Equal("Closed", Assert.Single(cihaz.Belgeler).Durum);
             Assert.Contains("TOPLAM *" + tutar, cihaz.Basilanlar.Single());
             Assert.Contains("NAKİT *" + tutar, cihaz.Basilanlar.Single());
             Assert.Contains(MarketVeritabani.Veri.SistemLoglari, l => l.IslemTuru == "OKC Nakit Ödemesi Gerçekleşti");
+        }
+
+        [Fact]
+        public void KartSatisi_YazarkasaYanitVermezDevamEdilirse_FisGonderilmisSayilmaz()
+        {
+            YazarkasaAyarla($"http://127.0.0.1:{TestOrtami.BosPort()}/backend/v1", katiMod: false);
+            TestOrtami.Sta(() =>
+            {
+                var gorulen = new List<string>();
+                var form = KasaAc(gorulen);
+                typeof(Form1).GetMethod("SepeteUrunEkle", Gizli).Invoke(form, new object[] { MarketVeritabani.Veri.Urunler[0], 1m });
+                // Onay penceresinde gönderilir, "satışa devam edilsin mi?" sorusuna Evet denir.
+                var z = TestOrtami.PencereleriYanitla(gorulen, f => TestOrtami.TumKontroller(f).OfType<Button>().FirstOrDefault(b => b.Text.Contains("Yazar Kasaya Gönder"))?.PerformClick(), DialogResult.Yes);
+                typeof(Form1).GetMethod("PosSatisTamamla", Gizli).Invoke(form, new object[] { "Kredi Kartı" });
+                Bekle(() => gorulen.Any(g => g.StartsWith("Başarılı")));
+                z.Stop();
+                Assert.Contains(gorulen, g => g.StartsWith("Yazar Kasa Fiş Onayı") && g.Contains("Ödeme yazar kasaya kart ödemesi olarak gönderilir."));
+                Assert.Contains(gorulen, g => g.StartsWith("Kart - Yazar Kasa Hatası"));
+                Assert.Contains(gorulen, g => g.StartsWith("Başarılı"));
+            });
+            // Cihaz belgeyi kapatmadı: fiş "bekleyen fişleri gönder" listesinde kalır.
+            Assert.False(Assert.Single(MarketVeritabani.Veri.SatisFisleri).OkcGonderildiMi);
         }
 
         [Fact]
