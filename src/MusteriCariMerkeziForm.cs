@@ -232,6 +232,7 @@ namespace RalroRa
                     string tel = new string((m.Telefon ?? "-").Where(char.IsDigit).ToArray());
                     if (tel.StartsWith("05")) tel = "9" + tel;           // 05.. → 905..
                     else if (!tel.StartsWith("90")&& tel.Length == 10)     tel = "90" + tel;      // 5xx..  → 905xx..
+                    if (string.IsNullOrWhiteSpace(tel)) { MessageBox.Show($"'{m.AdSoyad}' müşterisinin telefon numarası kayıtlı değil!", "Telefon Eksik", MessageBoxButtons.OK, MessageBoxIcon.Warning); return; }
 
                     string ozet = "Merhaba " + m.AdSoyad + ".\n" + MarketVeritabani.Veri.MarketAdi + " olarak, hesabınızın günceli şu şekildedir.\n - " + "Güncel Hesap Bakiyeniz: *" + m.Bakiye.ToString("N2") + " ₺*\n\n";
 
@@ -246,9 +247,8 @@ namespace RalroRa
                     if (sync.Ok && !string.IsNullOrWhiteSpace(sync.Link)) ozet += "📄 Hesap ekstrenizin güncel dökümünü buradan PDF olarak indirebilirsiniz:" + sync.Link;
                     else MessageBox.Show(" (Belge gönderilemedi: " + (sync.Hata ?? "problemi"), "Dikkat", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-                    // With no usable number, the message is opened without a recipient; otherwise
-                    // a wa.me address for that number is used.
-                    string waUrl = string.IsNullOrWhiteSpace(tel) ? "whatsapp" + Uri.EscapeDataString(ozet) : "https://wa.me/" + tel + "?" + Uri.EscapeDataString(ozet);
+                    // A wa.me address for that number, with the message as its text.
+                    string waUrl = "https://wa.me/" + tel + "?text=" + Uri.EscapeDataString(ozet);
                     // Shell execution hands the address to the system's default handler. A failure
                     // to launch is ignored.
                     try { Process.Start(new ProcessStartInfo(waUrl) { UseShellExecute = true }); } catch { }

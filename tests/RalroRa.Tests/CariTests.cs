@@ -268,6 +268,15 @@ namespace RalroRa.Tests
             Assert.True(cizildi);
         }
 
+        [Fact]
+        public void Cari_hesap_whatsapp_telefonu_olmayan_musteride_uyarir()
+        {
+            var v = TestOrtami.TemizVeri();
+            var m = Musteri(v, 1, "Telefonsuz", 50, tel: "");
+            var gorulen = CariAdimlari.Pencerede(() => new MusteriCariMerkeziForm(m), f => CariAdimlari.Dugme(f, "Whatsapp Paylaş").PerformClick());
+            Assert.Contains(gorulen, g => g.StartsWith("Telefon Eksik"));
+        }
+
         // ---------------------------------------------------------------- yaşlandırma ve müşteri seçimi
 
         [Fact]
