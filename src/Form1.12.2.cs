@@ -40,9 +40,11 @@ namespace RalroRa
                 sonVeresiyeSatis = fisler.Sum(x => x.VeresiyeTutar);
                 sonCiro = sonNakitSatis + sonKartSatis + sonVeresiyeSatis;
 
+                // Düzeltme hareketleri (fişin ödeme türü değişince yazılan) tahsilat değildir: fiş kendi ödeme türünde sayılır.
                 var tahsilatlar = Veri.CariHareketler
                     .Where(x => x.Tarih >= baslangic && x.Tarih <= bitis
-                                && (x.IslemTuru.Contains("Tahsilat") || x.IslemTuru.Contains("Ödeme")))
+                                && (x.IslemTuru.Contains("Tahsilat") || x.IslemTuru.Contains("Ödeme"))
+                                && !x.IslemTuru.Contains("Düzeltme"))
                     .ToList();
 
                 sonTahsilat = tahsilatlar.Sum(x => Math.Abs(x.Tutar));

@@ -165,7 +165,8 @@ namespace RalroRa.Tests
 
         /// <summary>Bugün: 3 fiş (nakit 100, kart 60, veresiye 40), tahsilatlar (nakit 30, kart 20, türsüz 5),
         /// kasa gideri 15, aynı anda aynı tutarlı toptancı kasa ödemesi 15 (çift sayılmaz), ayrı toptancı kasa
-        /// ödemesi 25, bankadan toptancı ödemesi 100 (kasayı etkilemez); dün: nakit fiş 999.</summary>
+        /// ödemesi 25, bankadan toptancı ödemesi 100 (kasayı etkilemez), veresiyeden karta çevrilmiş fiş 10 (ödeme türü
+        /// düzeltmesi tahsilat sayılmaz); dün: nakit fiş 999.</summary>
         private static void ZRaporuVerisi()
         {
             var bugun = DateTime.Today.AddHours(11);
@@ -173,12 +174,15 @@ namespace RalroRa.Tests
             Fis(2, bugun.AddMinutes(5), "Kredi Kartı", 0, 60, 0, Kalem(2, "Süt", 1, 60, 50));
             Fis(3, bugun.AddMinutes(10), "Veresiye", 0, 0, 40, Kalem(1, "Elma", 1, 40, 35));
             Fis(4, bugun.AddDays(-1), "Nakit", 999, 0, 0);
+            Fis(5, bugun.AddMinutes(15), "Kredi Kartı", 0, 10, 0);
             var v = MarketVeritabani.Veri;
             v.CariHareketler.Add(new CariHareket { ID = 1, MusteriID = 1, Tarih = bugun, IslemTuru = "Nakit Tahsilat", Tutar = -30 });
             v.CariHareketler.Add(new CariHareket { ID = 2, MusteriID = 1, Tarih = bugun, IslemTuru = "Kredi Kartı ile Tahsilat", Tutar = -20 });
             v.CariHareketler.Add(new CariHareket { ID = 3, MusteriID = 1, Tarih = bugun, IslemTuru = "Tahsilat", Tutar = -5 });
             v.CariHareketler.Add(new CariHareket { ID = 4, MusteriID = 1, Tarih = bugun, IslemTuru = "Veresiye Satış", Tutar = 40 });
             v.CariHareketler.Add(new CariHareket { ID = 5, Tarih = bugun.AddHours(1), MusteriAdi = "Kasa Masraf", IslemTuru = "Kasa Gider Çıkışı", Aciklama = "Çay", Tutar = 15 });
+            v.CariHareketler.Add(new CariHareket { ID = 6, MusteriID = 1, Tarih = bugun.AddMinutes(15), IslemTuru = "Veresiye Satış", Tutar = 10 });
+            v.CariHareketler.Add(new CariHareket { ID = 7, MusteriID = 1, Tarih = bugun.AddMinutes(20), IslemTuru = "Ödeme Türü Düzeltme", Tutar = -10 });
             v.ToptanciHareketleri.Add(new ToptanciHareket { ID = 1, Tarih = bugun.AddHours(1).AddSeconds(2), FirmaAdi = "Toptancı A", IslemTuru = "Ödeme (Aktif Kasa Çekmecesi)", Tutar = 15 });
             v.ToptanciHareketleri.Add(new ToptanciHareket { ID = 2, Tarih = bugun.AddHours(2), FirmaAdi = "Toptancı B", IslemTuru = "Ödeme (Aktif Kasa Çekmecesi)", Tutar = 25 });
             v.ToptanciHareketleri.Add(new ToptanciHareket { ID = 3, Tarih = bugun.AddHours(2), FirmaAdi = "Toptancı B", IslemTuru = "Ödeme (Banka / EFT / Kart)", Tutar = 100 });
@@ -202,8 +206,8 @@ namespace RalroRa.Tests
                 ZRaporuVerisi();
                 var icerik = SayfaAc(form, "ZRaporu");
 
-                // nakit kasa = 100 + (30 + 5) - (15 + 25); POS = 60 + 20; tahsilat 55; genel = 200 + 55
-                Assert.Equal("NAKİT KASA: 95,00₺ | TOPLAM POS: 80,00₺ | TOPLAM TAH.: 55,00₺ | GENEL TOPLAM: 255,00₺", NetToplam(icerik));
+                // nakit kasa = 100 + (30 + 5) - (15 + 25); POS = 60 + 10 + 20; tahsilat 55; genel = 210 + 55
+                Assert.Equal("NAKİT KASA: 95,00₺ | TOPLAM POS: 90,00₺ | TOPLAM TAH.: 55,00₺ | GENEL TOPLAM: 265,00₺", NetToplam(icerik));
                 Assert.Equal("40,00 ₺", KartDegeri(icerik, 2));
                 Assert.Equal("40,00 ₺", KartDegeri(icerik, 3));
                 Assert.Equal("-5,00 ₺", KartDegeri(icerik, 4)); // brüt kâr 35 - gider 40
