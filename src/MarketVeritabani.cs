@@ -148,7 +148,7 @@ namespace RalroRa
             if (Veri.Kullanicilar.Count == 0)
             {
                 Veri.Kullanicilar.Add(new Kullanici { ID = 1, KullaniciAdi = "admin", Sifre = "1234", AdSoyad = "Sistem Admini", Rol = "Admin", YetkiIadeAlma = true, YetkiFiyatIndirim = true, YetkiStokYonetimi = true, YetkiVeresiyeDefteri = true, YetkiZRaporu = true });
-                Veri.Kullanicilar.Add(new Kullanici { ID = 2, KullaniciAdi = "kasiyer", Sifre = "1234", AdSoyad = "Kasa Personeli", Rol = "Personel", YetkiVeresiyeDefteri = true });
+                Veri.Kullanicilar.Add(new Kullanici { ID = 2, KullaniciAdi = "kasiyer", Sifre = "1234", AdSoyad = "Kasa Personeli", Rol = "Kasiyer", YetkiVeresiyeDefteri = true });
             }
 
             if (!basarili && Veri.Urunler.Count == 0)

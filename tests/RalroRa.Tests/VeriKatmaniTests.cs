@@ -52,10 +52,11 @@ namespace RalroRa.Tests
         }
 
         [Fact]
-        public void Ilk_acilista_yonetici_Admin_rolunde_olusur()
+        public void Ilk_acilista_yonetici_Admin_kasiyer_Kasiyer_rolunde_olusur()
         {
             TestOrtami.TemizVeri();
             Assert.Contains(MarketVeritabani.Veri.Kullanicilar, k => k.KullaniciAdi == "admin" && k.Rol == "Admin");
+            Assert.Contains(MarketVeritabani.Veri.Kullanicilar, k => k.KullaniciAdi == "kasiyer" && k.Rol == "Kasiyer"); // personel penceresinin rol listesinde
         }
 
         [Fact]
