@@ -69,12 +69,7 @@ namespace RalroRa
             };
             btnSil.Click += (s, e) => {
                 if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Silmek için ürün seçin.", "Uyarı"); return; }
-                MarketUrun silinecek = sayfa.rq();
-                if (MessageBox.Show("Seçili ürünü kalıcı olarak silmek istiyor musunuz?", "Onay", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
-                    MarketVeritabani.Veri.Urunler.Remove(silinecek);
-                    MarketVeritabani.Kaydet();
-                    sayfa.ro();
-                }
+                sayfa.sa(s, e);
             };
 
             sayfa.ro();

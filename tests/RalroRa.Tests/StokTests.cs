@@ -86,6 +86,7 @@ namespace RalroRa.Tests
         [Fact]
         public void Duzenle_ve_sil_suzulmus_listede_secili_urunu_IDsiyle_bulur()
         {
+            string rozet = null;
             var gorulen = CariAdimlari.Sayfada("Urunler", UcUrun, f =>
             {
                 var dgv = Tablo(f);
@@ -95,6 +96,7 @@ namespace RalroRa.Tests
                 Arama(f).Text = "şeker";
                 CariAdimlari.Sec(dgv, 0);
                 CariAdimlari.Dugme(f, "🗑️ Sil").PerformClick();
+                rozet = TestOrtami.TumKontroller(f).OfType<Label>().Single(l => l.Text.Contains("DEMO (")).Text;
             }, p =>
             {
                 if (p is MarketUrunForm) { CariAdimlari.Kutular(p)[3].Text = "65"; CariAdimlari.Dugme(p, "GÜNCELLE").PerformClick(); }
@@ -105,6 +107,8 @@ namespace RalroRa.Tests
             Assert.Equal(100m, Bul(3).SatisFiyati);
             Assert.Null(Bul(9));
             Assert.Equal(new[] { 3, 7 }, MarketVeritabani.Veri.Urunler.Select(u => u.ID));
+            Assert.EndsWith("DEMO (2/5)", rozet); // silme lisans rozetini yeniler ve loga yazılır
+            Assert.Contains(MarketVeritabani.Veri.SistemLoglari, l => l.IslemTuru == "Stoktan Ürün Silindi" && l.Detay.Contains("Şeker 5 kg"));
         }
 
         [Fact]
