@@ -112,23 +112,8 @@ namespace RalroRa
             av sayfa = new av { seciliUrun = seciliUrunEtiket, cmbRenk = cmbRenk, cmbSablon = cmbSablon, sb = this, chkBarkodCizgi = chkBarkodCizgi, chkKdvGoster = chkKdvGoster, dgv = dgvUrun, txtAra = txtAra, nudAdet = nudAdet };
 
             Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = Color.FromArgb(241, 245, 249), BorderStyle = BorderStyle.FixedSingle };
-            pnlOnizleme.Paint += (s, e) =>
-            {
-                if (seciliUrunEtiket == null) return;
-                e.Graphics.Clear(ColorTranslator.FromHtml(cmbRenk.SelectedIndex == 0 ? "#FFFFFF" : cmbRenk.SelectedIndex == 1 ? "#FEF08A" : "#FED7AA"));
-                e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                using (Font fEtAd = new Font("Segoe UI Variable", 15f, FontStyle.Bold)) e.Graphics.DrawString(seciliUrunEtiket.UrunAdi, fEtAd, Brushes.Black, new Rectangle(12, 12, 270, 140));
-                using (Font fEtFiyat = new Font("Consolas", 34f, FontStyle.Bold)) e.Graphics.DrawString($"₺{seciliUrunEtiket.SatisFiyati:0.00}", fEtFiyat, new SolidBrush(Color.FromArgb(185, 28, 28)), new PointF(12, 80));
-
-                if (chkBarkodCizgi.Checked)
-                {
-                    string dBarkodRakam = seciliUrunEtiket.Barkod; char dStart = '\u00EC'; int dChecksum = 104;
-                    for (int i = 0; i < dBarkodRakam.Length; i++) { char c = dBarkodRakam[i]; char patInt = c == '0' ? '\u00F2' : c == '1' ? '\u00E3' : c == '2' ? '\u00E4' : c == '3' ? '\u00E5' : c == '4' ? '\u00E6' : c == '5' ? '\u00E7' : c == '6' ? '\u00E8' : c == '7' ? '\u00E9' : c == '8' ? '\u00EA' : '\u00EB'; dStart += patInt; dChecksum += (i + 1) * (c - '0'); }
-                    dStart += (char)(dChecksum % 103);
-                    using (Font fBar = new Font("X-Barcode", 32f)) e.Graphics.DrawString("" + dStart + dBarkodRakam + '\u00EE', fBar, Brushes.Black, new PointF(12, 130));
-                    using (Font fText = new Font("Segoe UI", 9f, FontStyle.Bold)) e.Graphics.DrawString(dBarkodRakam, fText, Brushes.Black, new PointF(150, 168));
-                }
-            };
+            sayfa.pnlOnizleme = pnlOnizleme;
+            pnlOnizleme.Paint += sayfa.sd;
 
             // Eventlar
             dgvUrun.SelectionChanged += (s, e) => { if (dgvUrun.CurrentRow != null) { int rId = int.Parse(dgvUrun.CurrentRow.Cells["ID"].Value?.ToString() ?? "0"); seciliUrunEtiket = sayfa.seciliUrun = MarketVeritabani.Veri.Urunler.FirstOrDefault(x => x.ID == rId); pnlOnizleme.Invalidate(); } };

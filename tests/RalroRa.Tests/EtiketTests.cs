@@ -53,7 +53,15 @@ namespace RalroRa.Tests
                 TestOrtami.TumKontroller(f).OfType<TextBox>().First(t => t.Parent.Controls.Contains(dgv)).Text = "kahve";
                 arama = CariAdimlari.Sutun(dgv, "ID");
                 CariAdimlari.Sec(dgv, 0);
+                // Önizleme şablonu ve "Birim ve Tarih" kutusunu izler.
+                var onizleme = TestOrtami.TumKontroller(f).OfType<Panel>().Single(p => p.BorderStyle == BorderStyle.FixedSingle && p.Height == 215);
+                string Ciz() { using var b = new Bitmap(onizleme.Width, onizleme.Height); onizleme.DrawToBitmap(b, new Rectangle(Point.Empty, b.Size)); using var m = new MemoryStream(); b.Save(m, System.Drawing.Imaging.ImageFormat.Png); return Convert.ToBase64String(m.ToArray()); }
+                string kucuk = Ciz();
                 TestOrtami.TumKontroller(f).OfType<ComboBox>().First(c => c.Items.Count == 4).SelectedIndex = 2; // 80x40 raf etiketi
+                string raf = Ciz();
+                var birimTarih = TestOrtami.TumKontroller(f).OfType<CheckBox>().Single(c => c.Text.StartsWith("Birim ve Tarih"));
+                birimTarih.Checked = false; string rafYalin = Ciz(); birimTarih.Checked = true;
+                Assert.NotEqual(kucuk, raf); Assert.NotEqual(raf, rafYalin);
                 TestOrtami.TumKontroller(f).OfType<NumericUpDown>().Single().Value = 3;
                 CariAdimlari.Dugme(f, "🖨️ SEÇİLİ ÜRÜN").PerformClick();
             }, p => CariAdimlari.Dugme(p, "🖨️ ETİKETLERİ YAZDIR").PerformClick());
