@@ -34,6 +34,8 @@ namespace RalroRa
             internal void sf(string f)
             {
                 dgv.Rows.Clear(); foreach (var d in MarketVeritabani.Veri.Urunler.Where(x => x.UrunAdi.ToLower().Contains(f.ToLower()) || x.Barkod.Contains(f)).Take(100)) dgv.Rows.Add(d.ID, d.Barkod, d.UrunAdi, $"{d.SatisFiyati:N2} ₺");
+                // Mono seçimi ilk satır eklenirken, hücreleri dolmadan bildirir: seçili ürün liste dolunca yeniden okunur.
+                sg(null, System.EventArgs.Empty);
             }
             internal void sg(object s, System.EventArgs e)
             {

@@ -116,7 +116,7 @@ namespace RalroRa
             pnlOnizleme.Paint += sayfa.sd;
 
             // Eventlar
-            dgvUrun.SelectionChanged += (s, e) => { if (dgvUrun.CurrentRow != null) { int rId = int.Parse(dgvUrun.CurrentRow.Cells["ID"].Value?.ToString() ?? "0"); seciliUrunEtiket = sayfa.seciliUrun = MarketVeritabani.Veri.Urunler.FirstOrDefault(x => x.ID == rId); pnlOnizleme.Invalidate(); } };
+            dgvUrun.SelectionChanged += sayfa.sg;
             cmbRenk.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             cmbSablon.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             chkBarkodCizgi.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();

@@ -51,8 +51,7 @@ namespace RalroRa.Tests
             {
                 var dgv = CariAdimlari.Tablo(f, "Fiyat");
                 TestOrtami.TumKontroller(f).OfType<TextBox>().First(t => t.Parent.Controls.Contains(dgv)).Text = "kahve";
-                arama = CariAdimlari.Sutun(dgv, "ID");
-                CariAdimlari.Sec(dgv, 0);
+                arama = CariAdimlari.Sutun(dgv, "ID"); // aramanın seçili bıraktığı satır, tıklanmadan basılır
                 // Önizleme şablonu ve "Birim ve Tarih" kutusunu izler.
                 var onizleme = TestOrtami.TumKontroller(f).OfType<Panel>().Single(p => p.BorderStyle == BorderStyle.FixedSingle && p.Height == 215);
                 string Ciz() { using var b = new Bitmap(onizleme.Width, onizleme.Height); onizleme.DrawToBitmap(b, new Rectangle(Point.Empty, b.Size)); using var m = new MemoryStream(); b.Save(m, System.Drawing.Imaging.ImageFormat.Png); return Convert.ToBase64String(m.ToArray()); }
