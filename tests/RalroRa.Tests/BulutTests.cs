@@ -85,6 +85,9 @@ namespace RalroRa.Tests
             Assert.Equal("Bulut Deneme Ürünü", u.UrunAdi);
             Assert.Equal(7, u.StokMiktari);
             Assert.DoesNotContain(MarketVeritabani.Veri.Urunler, x => x.ID == 51);
+            // Son yedek tarihi geri yüklenen yedeğinkidir (dosyası o tarih yazılmadan önce okunmuştu).
+            var yedekTarihi = DateTime.ParseExact(sunucu.Yedekler.Single().Tarih, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(yedekTarihi.ToString("dd.MM.yyyy HH:mm"), MarketVeritabani.Veri.SonBulutYedekTarihi);
         }
 
         [Fact]
