@@ -111,7 +111,7 @@ namespace RalroRa
                 var chkKoru = new CheckBox
                 {
                     Text = "Elle Eklenen Satırların Fiyatını Koru",
-                    Location = new Point(150, yr1 + 3), AutoSize = true, Checked = ayar.ElleFiyatiKoru, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold)
+                    Location = new Point(14, yr1 + 27), AutoSize = true, Checked = ayar.ElleFiyatiKoru, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold)
                 };
                 var lblT = new Label
                 {
