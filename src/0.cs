@@ -162,6 +162,10 @@ namespace RalroRa
         public bool FisteKdvGoster { get; set; }
         public string FisKagitBoyutu { get; set; } = "80mm Standart Termal Fiş";
         public string VarsayilanYazici { get; set; } = "";
+        public string FisYazicisi { get; set; } = "";
+        public int FisKopya { get; set; } = 1;
+        public bool FisDirektBas { get; set; }
+        public string EtiketYazicisi { get; set; } = "";
 
         // Hugin
         public string HuginBaseUrl { get; set; } = va.aff.u();

@@ -152,7 +152,7 @@ namespace RalroRa
                     SatisFisi fis = MarketVeritabani.Veri.SatisFisleri.FirstOrDefault(x => x.ID == Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value));
                     if (fis != null)
                     {
-                        form.HtmlTermalFisYazdir(fis);
+                        form.FisTasarimiOlustur(fis);
                     }
                 }
             }

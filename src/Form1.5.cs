@@ -181,7 +181,7 @@ namespace RalroRa
                 txtBarkodGiris.Focus();
 
                 // "Satış sonunda termal fişi otomatik aç" işaretliyse fiş önizleme/yazdırma penceresi açılır.
-                if (MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir) HtmlTermalFisYazdir(yeniSatis);
+                if (MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir) FisTasarimiOlustur(yeniSatis);
             }
             catch (Exception ex)
             {

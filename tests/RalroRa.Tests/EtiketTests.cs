@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Reflection;
 using RalroRa;
 
 namespace RalroRa.Tests
@@ -23,7 +22,7 @@ namespace RalroRa.Tests
         /// çıktısında Latin-1 dışı harfler (ş, ğ, İ, ₺) metin olarak geri okunamaz; denetimler bu yüzden onlardan kaçınır.
         /// Boşluk dizileri teke indirilir: aralıklar makinenin yazı tiplerine göre değişir.
         /// </summary>
-        static string BasilanPdfMetni(DateTime sonra)
+        internal static string BasilanPdfMetni(DateTime sonra)
         {
             var dizinler = new[] { Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF"), "/var/spool/cups-pdf" };
             for (int i = 0; i < 120; i++)
@@ -76,18 +75,42 @@ namespace RalroRa.Tests
             foreach (var s in new[] { "ÇAY 1 KG", "KAHVE 100 G", "150,00", "/ 1 Paket", "8690000000003", "8690000000007", "8690000000009" }) Assert.Contains(s, pdf);
         }
 
-        [Fact]
-        public void Fis_yazdirma_kalemleri_ve_toplami_termal_fise_basar()
+        // Fiş önizlemesi (FisTasarimiOlustur): başlığı ve YAZDIR düğmesi gizli metinlerdir (Es, kG). YAZDIR'ın açtığı
+        // yazıcı penceresi ayrı bir zamanlayıcıyla Tamam'la kapatılır (yanıtlayan zamanlayıcı bu çağrı bitmeden çalışmaz);
+        // başlığı listeye yazılır.
+        internal static void FisiYazdir(Form p, List<string> yaziciPencereleri)
         {
-            var fis = new SatisFisi { FisNo = "F-000042", Tarih = new DateTime(2026, 3, 5, 14, 30, 0), KasiyerAdi = "Ayşe Kasa", ToplamTutar = 229m };
-            fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Kahve 100 g", Miktar = 2, BirimFiyat = 64.5m });
-            fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Tam Yağlı Beyaz Peynir 1 kg", Miktar = 1, BirimFiyat = 100m });
-            var bas = DateTime.Now;
-            CariAdimlari.Sayfada("Fisler", UcUrun,
-                f => typeof(Form1).GetMethod("HtmlTermalFisYazdir", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { fis }),
-                p => { if (p.Text.Contains("F-000042")) CariAdimlari.Dugme(p, "🖨️ TERMAL FİŞİ YAZDIR").PerformClick(); });
+            if (p.Text != "Es") return;
+            var z = new System.Windows.Forms.Timer { Interval = 150 };
+            z.Tick += (s, e) =>
+            {
+                foreach (var d in Application.OpenForms.Cast<Form>().Where(d => d != p && d.Modal && d.Visible).ToList())
+                {
+                    yaziciPencereleri.Add(d.Text); d.DialogResult = DialogResult.OK; d.Close();
+                }
+            };
+            z.Start();
+            CariAdimlari.Dugme(p, "kG").PerformClick();
+            z.Stop();
+        }
+
+        [Fact]
+        public void Fisler_sayfasi_fisi_alt_not_ve_KDV_ile_yazicisina_dogrudan_basar()
+        {
+            var bas = DateTime.Now; var yaziciPencereleri = new List<string>();
+            CariAdimlari.Sayfada("Fisler", v =>
+            {
+                UcUrun(v); v.FisAltNotu = "Yine bekleriz"; v.FisteKdvGoster = true; v.FisDirektBas = true;
+                var fis = new SatisFisi { ID = 42, FisNo = "F-000042", Tarih = DateTime.Today.AddHours(9), KasiyerAdi = "Kasa Bir", OdemeTuru = "Nakit", ToplamTutar = 229m, NakitTutar = 229m };
+                fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Kahve 100 g", Miktar = 2, BirimFiyat = 64.5m, SatisKdvOrani = 20 });
+                fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Tam Yağlı Beyaz Peynir 1 kg", Miktar = 1, BirimFiyat = 100m, SatisKdvOrani = 10 });
+                v.SatisFisleri.Add(fis);
+            }, f => { CariAdimlari.Dugme(f, "🖨️ Bilgi Fişi Bas").PerformClick(); Application.DoEvents(); },
+                p => FisiYazdir(p, yaziciPencereleri));
+            Assert.Empty(yaziciPencereleri); // doğrudan basım
             string pdf = BasilanPdfMetni(bas);
-            foreach (var s in new[] { "DENEME MARKET", "F-000042", "05.03.2026 14:30:00", "Personel: Ay", "KAHVE 100 G", "64,50", "TAM YA", "100,00", "TOPLAM TUTAR" })
+            foreach (var s in new[] { "DENEME MARKET", "LyF-000042", "LZKasa Bir", "lANakit", "Kahve 100 g", "2cCAdetlC64,5cdlb20aP 129,0cd",
+                "Tam Ya", "1cCAdetlC100cdlb10aP 100cd", "lD 229cd", "lH", "Yine bekleriz", "Jp2lh3lI" })
                 Assert.Contains(s, pdf);
         }
 

@@ -288,6 +288,22 @@ namespace RalroRa.Tests
         }
 
         [Fact]
+        public void Veresiye_satis_sonrasi_fis_yazici_penceresinden_iki_kopya_bakiye_kutusuyla_basilir()
+        {
+            var bas = DateTime.Now; var yaziciPencereleri = new List<string>();
+            Kasada(f => { Okut(f, Ayran); Dugme(f, "📒 VERESİYE YAZ").PerformClick(); },
+                p => { MusteriSec(p); EtiketTests.FisiYazdir(p, yaziciPencereleri); },
+                v =>
+                {
+                    Musteri(v, 0); MarketVeritabani.CariHareketEkle(1, "Ayşe Yılmaz", "Veresiye Satış", "Devir", 40m, "Kasa");
+                    v.SatisSonrasiOtomatikFisYazdir = true; v.FisKopya = 2;
+                });
+            Assert.Single(yaziciPencereleri);
+            string pdf = EtiketTests.BasilanPdfMetni(bas);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdf, @"le\s+lF 40cd\s+lf bG10,0cd\s+lg 50,0cd").Count);
+        }
+
+        [Fact]
         public void Veresiye_iadesi_musteri_borcunu_dusurur()
         {
             Kasada(f => { Alan<Button>(f, "btnIadeModu").PerformClick(); Okut(f, Ayran); Tus(f, Keys.F3); }, MusteriSec, v => Musteri(v, 5));
