@@ -228,7 +228,9 @@ namespace RalroRa
                 {
                     // Far alignment with a point anchor makes text end at that x, which is how
                     // every amount is right-aligned to sagSınır.
-                    StringFormat ortala = new StringFormat { Alignment = StringAlignment.Center };
+                    // NoClip: Mono's printout places text in points but clips it in 1/100 inch, so clipped
+                    // centred text (footer, receipt number) fell off the printed receipt.
+                    StringFormat ortala = new StringFormat { Alignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoClip };
                     StringFormat sag = new StringFormat { Alignment = StringAlignment.Far };
 
                     // The name and address are drawn in fixed-height rectangles so they centre and
