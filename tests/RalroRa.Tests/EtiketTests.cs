@@ -105,7 +105,7 @@ namespace RalroRa.Tests
                 fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Kahve 100 g", Miktar = 2, BirimFiyat = 64.5m, SatisKdvOrani = 20 });
                 fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Tam Yağlı Beyaz Peynir 1 kg", Miktar = 1, BirimFiyat = 100m, SatisKdvOrani = 10 });
                 v.SatisFisleri.Add(fis);
-            }, f => { CariAdimlari.Dugme(f, "🖨️ Bilgi Fişi Bas").PerformClick(); Application.DoEvents(); },
+            }, f => CariAdimlari.Dugme(f, "🖨️ Bilgi Fişi Bas").PerformClick(),
                 p => FisiYazdir(p, yaziciPencereleri));
             Assert.Empty(yaziciPencereleri); // doğrudan basım
             string pdf = BasilanPdfMetni(bas);

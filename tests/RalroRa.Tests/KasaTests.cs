@@ -291,13 +291,13 @@ namespace RalroRa.Tests
         public void Veresiye_satis_sonrasi_fis_yazici_penceresinden_iki_kopya_bakiye_kutusuyla_basilir()
         {
             var bas = DateTime.Now; var yaziciPencereleri = new List<string>();
-            Kasada(f => { Okut(f, Ayran); Dugme(f, "📒 VERESİYE YAZ").PerformClick(); },
-                p => { MusteriSec(p); EtiketTests.FisiYazdir(p, yaziciPencereleri); },
-                v =>
-                {
-                    Musteri(v, 0); MarketVeritabani.CariHareketEkle(1, "Ayşe Yılmaz", "Veresiye Satış", "Devir", 40m, "Kasa");
-                    v.SatisSonrasiOtomatikFisYazdir = true; v.FisKopya = 2;
-                });
+            Kasada(f =>
+            {
+                Alan<CheckBox>(f, "chkPosFisYazdir").Checked = true;
+                Okut(f, Ayran); Dugme(f, "📒 VERESİYE YAZ").PerformClick();
+            }, p => { MusteriSec(p); EtiketTests.FisiYazdir(p, yaziciPencereleri); },
+                v => { Musteri(v, 0); MarketVeritabani.CariHareketEkle(1, "Ayşe Yılmaz", "Veresiye Satış", "Devir", 40m, "Kasa"); v.FisKopya = 2; });
+            Assert.True(MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir);
             Assert.Single(yaziciPencereleri);
             string pdf = EtiketTests.BasilanPdfMetni(bas);
             Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdf, @"le\s+lF 40cd\s+lf bG10,0cd\s+lg 50,0cd").Count);
@@ -367,20 +367,6 @@ namespace RalroRa.Tests
             Assert.Equal(5.25m, fis.NakitTutar);
             Assert.Equal(9.75m, fis.KartTutar);
             Assert.Equal(15m, fis.ToplamTutar);
-        }
-
-        [Fact]
-        public void Fis_yazdir_isaretliyse_satistan_sonra_termal_fis_acilir()
-        {
-            var gorulen = Kasada(f =>
-            {
-                Alan<CheckBox>(f, "chkPosFisYazdir").Checked = true;
-                Okut(f, Ayran);
-                Tus(f, Keys.F1);
-            });
-            var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri);
-            Assert.True(MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir);
-            Assert.Contains(gorulen, g => g.Contains("Termal Bilgi Fişi") && g.Contains(fis.FisNo));
         }
 
         [Fact]

@@ -98,24 +98,6 @@ namespace RalroRa.Tests
         }
 
         [Fact]
-        public void Fis_bilgi_fisi_yeniden_basim_penceresini_acar()
-        {
-            TestOrtami.TemizVeri();
-            var gorulenler = new List<string>();
-            TestOrtami.Sta(() =>
-            {
-                using var form = AnaPencere();
-                Fis(1, DateTime.Now, "Nakit", 12, 0, 0, Kalem(1, "Su", 2, 6, 4));
-                var icerik = SayfaAc(form, "Fisler");
-                SatirSec(TestOrtami.TumKontroller(icerik).OfType<DataGridView>().Single(), r => true);
-                var zamanlayici = TestOrtami.PencereleriYanitla(gorulenler, sonuc: DialogResult.Cancel);
-                Dugme(icerik, "🖨️ Bilgi Fişi Bas").PerformClick();
-                zamanlayici.Stop();
-            });
-            Assert.Contains(gorulenler, g => g.Contains("Termal Bilgi Fişi") && g.Contains("[F1]"));
-        }
-
-        [Fact]
         public void Fis_iadesi_stogu_ve_musteri_bakiyesini_geri_alir_ve_fisi_siler()
         {
             var veri = TestOrtami.TemizVeri();
