@@ -193,7 +193,7 @@ namespace RalroRa
                 }
             };
 
-            frm.Controls.AddRange([pnlFisKagidi, btnYazdir, chkDirektBas, btnIptal, cmbYazicilar, nudKopya]);
+            frm.Controls.AddRange([btnYazdir, chkDirektBas, btnIptal, cmbYazicilar, nudKopya, pnlFisKagidi]); // added last, the paper lies behind the buttons
 
             // Blocks until the preview closes. The local function below can be called from the
             // handlers above because local functions are in scope for the whole method.
