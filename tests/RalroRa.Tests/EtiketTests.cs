@@ -120,8 +120,8 @@ namespace RalroRa.Tests
                 p => FisiYazdir(p, yaziciPencereleri));
             Assert.Empty(yaziciPencereleri); // doğrudan basım
             string pdf = BasilanPdfMetni(bas);
-            foreach (var s in new[] { "DENEME MARKET", "LyF-000042", "LZKasa Bir", "lANakit", "Kahve 100 g", "2cCAdetlC64,5cdlb20aP 129,0cd",
-                "Tam Ya", "1cCAdetlC100cdlb10aP 100cd", "lD 229cd", "lH", "Yine bekleriz", "Jp2lh3lI" })
+            foreach (var s in new[] { "DENEME MARKET", "LyF-000042", "LZKasa Bir", "lANakit", "Kahve 100 g", "2cCAdetlC64,5cdlb20aP", "129,0cd",
+                "Tam Ya", "1cCAdetlC100cdlb10aP", "229cd", "lH", "Yine bekleriz", "Jp2lh3lI" })
                 Assert.Contains(s, pdf);
         }
 

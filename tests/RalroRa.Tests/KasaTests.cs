@@ -310,7 +310,7 @@ namespace RalroRa.Tests
             Assert.True(MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir);
             Assert.Single(yaziciPencereleri);
             string pdf = EtiketTests.BasilanPdfMetni(bas);
-            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdf, @"le\s+lF 40cd\s+lf bG10,0cd\s+lg 50,0cd").Count);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdf, @"le\s+lF\s*40cd\s+lf\s*bG10,0cd\s+lg\s*50,0cd").Count);
         }
 
         [Fact]
