@@ -50,8 +50,8 @@ namespace RalroRa
                     Bul();
                 }
             };
-            // The bottom button runs the same lookup as Enter.
-            AltButonlar(Dil.T("Kapat"), 0, Form1.RenkTeal).Click += (s, e) => Bul();
+            // The bottom button closes the dialog.
+            AltButonlar(Dil.T("Kapat"), 0, Form1.RenkTeal).Click += (s, e) => Close();
         }
     }
 
