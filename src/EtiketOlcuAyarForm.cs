@@ -146,10 +146,12 @@ namespace RalroRa
                         g.DrawString(GenelGorunumAyarlari.BarkodEtiketi + barkod, fBarkod, br, new RectangleF(gx, gy + 48, cW * 0.52f, 18));
 
                     string tm = kiloMu ? $"{fiyat.ToString(GenelGorunumAyarlari.ParaBicimi)}{GenelGorunumAyarlari.KiloSimge}" : $"{fiyat.ToString(GenelGorunumAyarlari.ParaBicimi)}{GenelGorunumAyarlari.TL}";
-                    var sfSag = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
-                    // The price box is anchored 34 above the content bottom and inset 4 from the
-                    // right edge.
-                    g.DrawString(tm, fFiyat, bf, new RectangleF(gx, gy + cH - 34, cW - 4, 32), sfSag);
+                    using (var sfSag = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center })
+                    {
+                        // The price box is anchored 34 above the content bottom and inset 4 from the
+                        // right edge.
+                        g.DrawString(tm, fFiyat, bf, new RectangleF(gx, gy + cH - 34, cW - 4, 32), sfSag);
+                    }
                 }
             }
             finally
