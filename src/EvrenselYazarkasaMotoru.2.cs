@@ -251,7 +251,17 @@ namespace RalroRa
                         };
                         File.WriteAllText(Path.Combine(KopruKlasoru, fis.FisNo + ".json"), JsonSerializer.Serialize(mp, new JsonSerializerOptions { WriteIndented = true }), Encoding.UTF8);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        pb.Style = ProgressBarStyle.Continuous;
+                        pb.Value = 0;
+                        lblSatir1.ForeColor = Color.FromArgb(248, 113, 113);
+                        lblSatir1.Text = "✕ MALİ FİŞ VERİSİ KÖPRÜ KLASÖRÜNE YAZILAMADI!";
+                        lblSatir3.Text = ex.Message;
+                        MarketVeritabani.LogEkle("ÖKC Bağlantı Hatası", fis.FisNo + " için mali fiş verisi yazılamadı: " + ex.Message, "Uyari");
+                        btnTekrar.Visible = btnBilgiFisi.Visible = btnKapat.Visible = true;
+                        return;
+                    }
 
                     // 2. YAZARKASA POS SERİ PORT / ETHERNET TESTİ
                     bool aktifCihaz = await Task.Run(() =>
