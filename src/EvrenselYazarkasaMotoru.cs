@@ -207,6 +207,7 @@ namespace RalroRa
 
                 // Short pause so the in-progress state is visible before the work begins.
                 await Task.Delay(700);
+                bool fisYazildi = false;
 
                 try
                 {
@@ -228,12 +229,13 @@ namespace RalroRa
                     // WriteAllText overwrites, so a retry replaces the earlier file for the same
                     // receipt number instead of adding another.
                     File.WriteAllText(Path.Combine(KopruKlasoru, fis.FisNo + ".json"), JsonSerializer.Serialize(obj, new JsonSerializerOptions() { WriteIndented = true }), System.Text.Encoding.UTF8);
+                    fisYazildi = true;
                 }
                 catch { }
 
                 // The connection test blocks for up to 1.5 seconds, so it runs on the thread pool
                 // to keep the window painting; its message is discarded.
-                bool donanimBasariliMi = await Task.Run(() =>
+                bool donanimBasariliMi = fisYazildi && await Task.Run(() =>
                 {
                     string asimHata;
                     return BaglantiTestiYap(MarketVeritabani.Veri.YazarkasaBaglantiTuru, MarketVeritabani.Veri.YazarkasaIpPort, out asimHata);
