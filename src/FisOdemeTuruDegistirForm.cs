@@ -39,12 +39,14 @@ namespace RalroRa
                 VeresiyeMusteri musteriSecimi = null;
                 if (yeniTur == "Veresiye")
                 {
-                    VeresiyeMusteriSecForm mForm = new VeresiyeMusteriSecForm(mutlakTutar, fis.IadeMi);
-                    if (mForm.ShowDialog() != DialogResult.OK || mForm.SecilenMusteri == null)
+                    using (VeresiyeMusteriSecForm mForm = new VeresiyeMusteriSecForm(mutlakTutar, fis.IadeMi))
                     {
-                        return; // müşteri seçilmedi, iptal
+                        if (mForm.ShowDialog() != DialogResult.OK || mForm.SecilenMusteri == null)
+                        {
+                            return; // müşteri seçilmedi, iptal
+                        }
+                        musteriSecimi = mForm.SecilenMusteri;
                     }
-                    musteriSecimi = mForm.SecilenMusteri;
                 }
 
                 // Eğer eski durumda veresiye varsa eski müşterinin cari ekstresini düzelt
