@@ -507,8 +507,9 @@ namespace RalroRa
                 dgvKalem.Columns.Add("Toplam", "Tutar");
                 dgvKalem.Columns["Toplam"]!.FillWeight = 90;
 
-                // Rows are added in the same order as Kalemler. The add button relies on this to
-                // map a grid row index back to its line.
+                // Each row's Tag holds its position in Kalemler. The add button relies on this to
+                // map a grid row back to its line.
+                int sira = 0;
                 foreach (var k in fatura.Kalemler)
                 {
                     // A line starts unticked when it has no barcode and its name is exactly
@@ -516,17 +517,18 @@ namespace RalroRa
                     // Bedeli starts unticked, but the same name with a barcode stays ticked.
                     bool atla = string.IsNullOrWhiteSpace(k.Barkod)
                         && (k.UrunAdi.Equals("İskonto", StringComparison.OrdinalIgnoreCase)
+                            || k.UrunAdi.Equals("Iskonto", StringComparison.OrdinalIgnoreCase)
                             || k.UrunAdi.Contains("Nakliye", StringComparison.OrdinalIgnoreCase));
                     // Quantity keeps up to three decimals and drops trailing zeros, so 2.500 shows
                     // as 2.5 and 3 as 3, with the current culture's separator. Tutar is quantity
                     // times unit price, so 3 at 12.50 gives 37.50 with the currency sign.
-                    dgvKalem.Rows.Add(
+                    dgvKalem.Rows[dgvKalem.Rows.Add(
                         !atla,
                         k.Barkod,
                         k.UrunAdi,
                         k.Miktar.ToString("0.###"),
                         $"{k.AlisFiyat:N2}",
-                        $"{k.Miktar * k.AlisFiyat:N2} ₺");
+                        $"{k.Miktar * k.AlisFiyat:N2} ₺")].Tag = sira++;
                 }
 
                 // Toggles the checkbox on any click in the Sec column. A null value counts as
@@ -550,17 +552,21 @@ namespace RalroRa
                     foreach (DataGridViewRow r in dgvKalem.Rows)
                         r.Cells["Sec"].Value = false;
                 };
-                // Collects the ticked lines by row index into Kalemler, skipping the new row and
-                // any index past the list so the lookup stays in range. OK is set even when
-                // nothing is ticked, and the caller then gets an empty list.
+                // Collects the ticked lines by each row's stored position in Kalemler, skipping the
+                // new row and any index past the list so the lookup stays in range. OK is set even
+                // when nothing is ticked, and the caller then gets an empty list.
                 btnEkle.Click += (_, _) =>
                 {
+                    var isaretli = new List<int>();
                     foreach (DataGridViewRow r in dgvKalem.Rows)
                     {
-                        if (r.IsNewRow || r.Index >= fatura.Kalemler.Count) continue;
+                        if (r.IsNewRow || r.Tag is not int i || i >= fatura.Kalemler.Count) continue;
                         if (r.Cells["Sec"].Value is true)
-                            sonuc.Add(fatura.Kalemler[r.Index]);
+                            isaretli.Add(i);
                     }
+                    isaretli.Sort();
+                    foreach (int i in isaretli)
+                        sonuc.Add(fatura.Kalemler[i]);
                     detayFrm.DialogResult = DialogResult.OK;
                     detayFrm.Close();
                 };
