@@ -419,7 +419,7 @@ namespace RalroRa
                 // matched by row index. If the user closes the window without confirming, the list
                 // is empty.
                 var sonuc = new List<FaturaSatirDto>();
-                Form detayFrm = new MarketDialogBase(va.aff.nj() + fatura.FaturaNumarasi + va.aff.VD(), new Size(850, 420));
+                using Form detayFrm = new MarketDialogBase(va.aff.nj() + fatura.FaturaNumarasi + va.aff.VD(), new Size(850, 420));
                 
                 var lblBilgi = new Label { Text = va.aff.nk() + fatura.Tedarikci + va.aff.nl() + fatura.Tarih + va.aff.nm(), Font = new Font(va.aff.bP(), 11, FontStyle.Regular), Location = new Point(15, 55), AutoSize = true, ForeColor = Color.FromArgb(80, 80, 80) };
 
@@ -526,7 +526,7 @@ namespace RalroRa
             public static List<FaturaSatirDto> CekilenFaturaSecVeDetayAc(List<CekilenFaturaDto> faturalar)
             {
                 var eklenecekler = new List<FaturaSatirDto>();
-                Form listeFrm = new MarketDialogBase(va.aff.nu(), new Size(850, 440));
+                using Form listeFrm = new MarketDialogBase(va.aff.nu(), new Size(850, 440));
                 
                 var lblBilgi = new Label { Text = va.aff.nv(), Font = new Font(va.aff.bP(), 11, FontStyle.Regular), Location = new Point(15, 55), AutoSize = true, ForeColor = Color.FromArgb(80, 80, 80) };
 
@@ -606,7 +606,7 @@ namespace RalroRa
             /// </summary>
             public static void FisVeUrunSecPenceresiAc(DataGridView hedefGrid, decimal varsayilanOran, Action hesaplaCallback)
             {
-                Form secFrm = new MarketDialogBase(va.aff.oe(), new Size(600, 420));
+                using Form secFrm = new MarketDialogBase(va.aff.oe(), new Size(600, 420));
                 
                 var cmbFis = new ComboBox { Location = new Point(15, 65), Size = new Size(555, 30), DropDownStyle = ComboBoxStyle.DropDownList, Font = new Font(va.aff.bP(), 10) };
                 cmbFis.Items.AddRange(new object[] { va.aff.my(), va.aff.mz(), va.aff.na() });
