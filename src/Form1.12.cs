@@ -111,12 +111,12 @@ namespace RalroRa
 
                     if (string.IsNullOrEmpty(barkod)) return;
 
-                    // The first product in list order wins when its barcode equals the input
-                    // ignoring case or its name contains the input. A short fragment can therefore
-                    // match an earlier product by name before a later product with that exact
-                    // barcode.
+                    // A product whose barcode equals the input ignoring case wins. Only when none
+                    // matches does the first product in list order whose name contains the input
+                    // get used.
                     var urun = MarketVeritabani.Veri.Urunler.FirstOrDefault(x =>
-                        x.Barkod.Equals(barkod, StringComparison.OrdinalIgnoreCase) ||
+                        x.Barkod.Equals(barkod, StringComparison.OrdinalIgnoreCase)) ??
+                        MarketVeritabani.Veri.Urunler.FirstOrDefault(x =>
                         x.UrunAdi.Contains(barkod, StringComparison.OrdinalIgnoreCase));
 
                     if (urun == null)
@@ -161,7 +161,6 @@ namespace RalroRa
 
                     GuncelleListe();
                     AnlikHesapla(false);
-                    txtBarkod.Focus();
                 }
 
                 // Rereads the system stock for every line already counted, leaving counted amounts
@@ -201,7 +200,7 @@ namespace RalroRa
                 };
 
                 txtSayilanAdet.TextChanged += (s, e) => MiktariKaydet();
-                txtSayilanAdet.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { e.SuppressKeyPress = true; MiktariKaydet(); } };
+                txtSayilanAdet.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { e.SuppressKeyPress = true; MiktariKaydet(); txtBarkod.Focus(); } };
 
                 Button btnSil = new() { Text = va.aff.BK(), Width = 118, Height = 38 };
                 btnSil.Click += (s, e) =>
