@@ -126,10 +126,12 @@ namespace RalroRa
 
             // The dialog receives the stored receipt object, and the grid is reloaded only when it
             // returns OK.
-            FisOdemeTuruDegistirForm frm = new FisOdemeTuruDegistirForm(fis);
-            if (frm.ShowDialog() == DialogResult.OK)
+            using (FisOdemeTuruDegistirForm frm = new FisOdemeTuruDegistirForm(fis))
             {
-                SatisRaporlariGetir();
+                if (frm.ShowDialog() == DialogResult.OK)
+                {
+                    SatisRaporlariGetir();
+                }
             }
         }
 
