@@ -18,6 +18,8 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
+        private Font raporSatirKalinFont;
+
         /// <summary>
         /// Filters every source by the same inclusive range, dt1 &lt;= Tarih &lt;= dt2, so a record
         /// stamped exactly at either bound is included.
@@ -100,6 +102,7 @@ namespace RalroRa
 
             // Cards are placed in columns 0 to 4 of row 0 after clearing, so the panel always
             // shows exactly five cards.
+            foreach (Control eskiKart in tlpKartlar.Controls.Cast<Control>().ToArray()) eskiKart.Dispose();
             tlpKartlar.Controls.Clear();
             tlpKartlar.Controls.Add(OzetKart("NET KASA TUTARI", $"{sonNetKasa:N2}₺", $"Nakit Satış: {sonNakitSatis:N2}₺\nGelen Nakit: {nakitTahsilat:N2}", Form1.RenkYesil), 0, 0);
             tlpKartlar.Controls.Add(OzetKart("KART / POS TUTARI", $"{sonKartSatis:N2}₺", $"Gelen Kart: {kartTahsilat:N2}", Form1.RenkAktifTab), 1, 0);
@@ -233,7 +236,7 @@ namespace RalroRa
                     );
                     dgv.Rows[r2].Cells[FormYardimcisi.FisTuru()].Style.ForeColor = parcaliOdeme ? Form1.RenkMor : Color.FromArgb(13, 148, 136);
                     dgv.Rows[r2].Cells[FormYardimcisi.TamamyaditaMiktar()].Style.ForeColor = Color.FromArgb(37, 99, 235);
-                    dgv.Rows[r2].Cells[FormYardimcisi.TamamyaditaMiktar()].Style.Font = new Font(FormYardimcisi.UiFontName(), 9.0f, FontStyle.Bold);
+                    dgv.Rows[r2].Cells[FormYardimcisi.TamamyaditaMiktar()].Style.Font = raporSatirKalinFont ?? (raporSatirKalinFont = new Font(FormYardimcisi.UiFontName(), 9.0f, FontStyle.Bold));
                     dgv.Rows[r2].Cells[FormYardimcisi.NetSatis()].Style.ForeColor = Form1.RenkYesil;
                 }
             }
@@ -282,9 +285,9 @@ namespace RalroRa
             // The KG part is shown only when some KG quantity was sold; otherwise the helper's
             // piece-only text is used.
             string birimBilgi = kgToplam > 0 ? $"+ {kgToplam:N3} KG" : FormYardimcisi.SadeceAdetSatisi();
-            lblSagBaslik.Text = $"TABLO ÖZETİ:  • Fiş: {urunGruplari.Count} adet  • Ürün: {m1Toplam:N3} {birimBilgi})";
+            lblSagBaslik.Text = $"TABLO ÖZETİ:  • Fiş: {sonFisSayisi} adet  • Ürün: {m1Toplam:N3} {birimBilgi})";
             lblTabloOzetBilgi.Text = $"• ÖZET: {sonFisSayisi} Fiş, {m1Toplam:N3} {birimBilgi} ÜRÜN  |  Cari Tahsilat: {tahsilatCariHareketleri.Count} işlem ";
-            lblTabloNetToplam.Text = $"   🔴 SADECE KASA NAKİT (Fiş Nakit + Kasa Tahsilat):   {sonNetKasa:N2}₺       |       🔵 KART/POS TAKSİTLERİ (Fiş Kart + Gelen Tahsilat):   {toplamKartGelen:N2}₺       |       🟠 DİĞER ÖDEMELER (Veresiye/Açık Hesap):   {sonTahsilat:N2}₺       |       ⭐ GÜNLÜK TOPLAM:   {toplamSirkette:N2}₺   ";
+            lblTabloNetToplam.Text = $"   🔴 SADECE KASA NAKİT (Fiş Nakit + Kasa Tahsilat):   {sonNetKasa:N2}₺       |       🔵 KART/POS TAKSİTLERİ (Fiş Kart + Gelen Tahsilat):   {toplamKartGelen:N2}₺       |       🟠 DİĞER ÖDEMELER (Veresiye/Açık Hesap):   {sonVeresiyeSatis:N2}₺       |       ⭐ GÜNLÜK TOPLAM:   {toplamSirkette:N2}₺   ";
         }
     }
 }
