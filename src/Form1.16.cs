@@ -308,12 +308,12 @@ namespace RalroRa
             /// Passing null opens the staff form with no existing user; the grid is rebuilt
             /// afterwards whatever the dialog returned.
             /// </summary>
-            internal void beg(object s, System.EventArgs e) { PersonelYetkiForm frm = new PersonelYetkiForm(null); frm.ShowDialog(); bef(); }
+            internal void beg(object s, System.EventArgs e) { using (PersonelYetkiForm frm = new PersonelYetkiForm(null)) frm.ShowDialog(); bef(); }
             /// <summary>
             /// Looks up the selected row's ID from the va.aff.cX() column and opens that user's
             /// form; nothing happens with no selection or when no user has that ID.
             /// </summary>
-            internal void beh(object s, System.EventArgs e) { if (dgv.SelectedRows.Count > 0) { Kullanici u = System.Linq.Enumerable.FirstOrDefault(MarketVeritabani.Veri.Kullanicilar, bee ?? (bee = (x => x.ID == System.Convert.ToInt32(dgv.SelectedRows[0].Cells[va.aff.cX()].Value)))); if (u != null) { PersonelYetkiForm frm = new PersonelYetkiForm(u); frm.ShowDialog(); bef(); } } }
+            internal void beh(object s, System.EventArgs e) { if (dgv.SelectedRows.Count > 0) { Kullanici u = System.Linq.Enumerable.FirstOrDefault(MarketVeritabani.Veri.Kullanicilar, bee ?? (bee = (x => x.ID == System.Convert.ToInt32(dgv.SelectedRows[0].Cells[va.aff.cX()].Value)))); if (u != null) { using (PersonelYetkiForm frm = new PersonelYetkiForm(u)) frm.ShowDialog(); bef(); } } }
             /// <summary>
             /// Same test as the cached bee lambda; Convert.ToInt32 throws if the cell holds a value
             /// that is not a number.
@@ -367,7 +367,7 @@ namespace RalroRa
             /// reloads it with Yukle, then runs bel's checks and shows the va.aff.aF() page, in
             /// that order; cancelling the picker changes nothing.
             /// </summary>
-            internal void ben(object s, System.EventArgs e) { System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog { Filter = va.aff.Kq() }; if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK) { System.IO.File.Copy(ofd.FileName, MarketVeritabani.DosyaYolu, true); MarketVeritabani.Yukle(); bel.KopyaKorumaKontrol(); bel.SayfaGoster(va.aff.aF()); } }
+            internal void ben(object s, System.EventArgs e) { using (System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog { Filter = va.aff.Kq() }) { if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK) { System.IO.File.Copy(ofd.FileName, MarketVeritabani.DosyaYolu, true); MarketVeritabani.Yukle(); bel.KopyaKorumaKontrol(); bel.SayfaGoster(va.aff.aF()); } } }
             internal async void beo(object s, System.EventArgs e)
             {
                 // async void lets the click handler await the upload without blocking the UI
