@@ -210,7 +210,7 @@ public partial class Form1
                 // Changing the price needs discount permission. The new price is kept only if the
                 // dialog returns OK.
                 if (!AktifKullanici.YetkiFiyatIndirim) { YetkiUyarisi(va.aff.MB()); return; }
-                var f = new OzelFiyatDegistirForm(k);
+                using var f = new OzelFiyatDegistirForm(k);
                 if (f.ShowDialog() == DialogResult.OK) k.BirimFiyat = f.YeniFiyat;
             }
             else if (col == va.aff.bj()) form.aktifSepet.Remove(k);
@@ -547,7 +547,8 @@ public partial class Form1
                 SizeF sizeS = g.MeasureString(stokTxt, fS);
                 // Right-aligns the stock text 8 pixels from the button's right edge, using its
                 // measured width.
-                g.DrawString(stokTxt, fS, new SolidBrush(stokRenk), btn.Width - sizeS.Width - 8, 6);
+                using (SolidBrush bS = new SolidBrush(stokRenk))
+                    g.DrawString(stokTxt, fS, bS, btn.Width - sizeS.Width - 8, 6);
             }
 
             Rectangle rName = new Rectangle(9, 21, btn.Width - 18, 33);
