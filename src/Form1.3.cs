@@ -596,7 +596,8 @@ public partial class Form1 : Form
 			"1", "2", "3", "⌫", "4", "5", "6", "💾 ", "7", "8",
 			"9", "SEPET KAYDET", "0", ".", "AYIR", "NAKİT"
 		};
-		// Each key appends its own label to the barcode box and refocuses it. Placement uses n % 4
+		// Digit, point and AYIR keys append their label to the barcode box, ⌫ deletes the last
+		// character, NAKİT and the save keys run their actions, and every key refocuses the box. Placement uses n % 4
 		// and n / 4: n = 7 goes to column 3, row 1, and n = 14 (AYIR) goes to column 2, row 3.
 		for (int n = 0; n < array2.Length; n++)
 		{
@@ -616,7 +617,25 @@ public partial class Form1 : Form
 			// text2 is declared inside the loop, so each handler captures its own key label.
 			val23.Click += delegate(object s, EventArgs e)
 			{
-				txtBarkodGiris.Text += text2;
+				if (text2 == "⌫")
+				{
+					if (txtBarkodGiris.Text.Length > 0)
+					{
+						txtBarkodGiris.Text = txtBarkodGiris.Text.Substring(0, txtBarkodGiris.Text.Length - 1);
+					}
+				}
+				else if (text2 == "NAKİT")
+				{
+					PosOdemeSonucla();
+				}
+				else if (text2 == "SEPET KAYDET" || text2 == "💾 ")
+				{
+					SepetiKaydetVePusulayaYaz();
+				}
+				else
+				{
+					txtBarkodGiris.Text += text2;
+				}
 				txtBarkodGiris.Focus();
 			};
 			val22.Controls.Add(val23, n % 4, n / 4);
@@ -724,6 +743,7 @@ public partial class Form1 : Form
 			Padding = new Padding(8)
 		};
 		FlowLayoutPanel flpKartlar = val35;
+		pnlKartlar = val35;
 		// The POPÜLER entry comes first, followed by the stored categories in their order,
 		// excluding TÜMÜ and şarküteri.
 		List<string> list = new List<string> { "⭐ POPÜLER" };
