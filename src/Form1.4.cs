@@ -164,7 +164,8 @@ namespace RalroRa
 
                     // Ürün adı: üstte sarıyor, max 2 satır
                     var ad = u.UrunAdi;
-                    var fAd = new Font("Segoe UI", 8.5f, FontStyle.Bold);
+                    using var fAd = new Font("Segoe UI", 8.5f, FontStyle.Bold);
+                    using var brAd = new SolidBrush(Color.FromArgb(51,65,85));
                     var szAd = g.MeasureString(ad, fAd, (int)rect.Width);
                     // If the wrapped name is taller than about 2.4 lines, it is cut to its first
                     // 17 characters plus an ellipsis; names of 18 characters or fewer are drawn
@@ -172,25 +173,27 @@ namespace RalroRa
                     if (szAd.Height > fAd.Height * 2.4f)
                     {
                         var kisalt = ad.Length > 18 ? ad.Substring(0, 17).TrimEnd() + "…" : ad;
-                        g.DrawString(kisalt, fAd, new SolidBrush(Color.FromArgb(51,65,85)), rect);
+                        g.DrawString(kisalt, fAd, brAd, rect);
                     }
                     else
                     {
-                        g.DrawString(ad, fAd, new SolidBrush(Color.FromArgb(51,65,85)), rect);
+                        g.DrawString(ad, fAd, brAd, rect);
                     }
 
                     // Fiyat (büyük, vurgu rengi)
-                    var fFiyat = new Font("Segoe UI", 13.5f, FontStyle.Bold);
+                    using var fFiyat = new Font("Segoe UI", 13.5f, FontStyle.Bold);
+                    using var brFiyat = new SolidBrush(vurgu);
                     // The price is right-aligned by measuring the string, so a longer price grows
                     // to the left; it sits above the unit line at the bottom.
                     var fiyatStr = u.SatisFiyati.ToString("N2") + " ₺";
                     var szF = g.MeasureString(fiyatStr, fFiyat);
-                    g.DrawString(fiyatStr, fFiyat, new SolidBrush(vurgu),
+                    g.DrawString(fiyatStr, fFiyat, brFiyat,
                         btn.Width - szF.Width - 10, btn.Height - szF.Height - 22);
 
                     // Birim (alt sol, yumuşak gri)
-                    g.DrawString(u.Birim, new Font("Segoe UI", 7.5f),
-                        new SolidBrush(Color.FromArgb(100,116,139)), 16, btn.Height - 22);
+                    using var fBirim = new Font("Segoe UI", 7.5f);
+                    using var brBirim = new SolidBrush(Color.FromArgb(100,116,139));
+                    g.DrawString(u.Birim, fBirim, brBirim, 16, btn.Height - 22);
                 };
 
                 // Each click handler captures its own product u, so every button adds the product
@@ -476,7 +479,8 @@ namespace RalroRa
                 // Only the first match gets highlighted, which is the newest line since rows go
                 // top-down in reverse order.
                 if (!oneCikarildi && !string.IsNullOrWhiteSpace(sonOkunan) &&
-                    string.Equals(k.Barkod, sonOkunan, StringComparison.OrdinalIgnoreCase))
+                    (string.Equals(k.Barkod, sonOkunan, StringComparison.OrdinalIgnoreCase) ||
+                     sonOkunan.StartsWith($"{k.UrunAdi} → ", StringComparison.Ordinal)))
                 {
                     dgvPosSepet.Rows[idx].DefaultCellStyle.BackColor = Color.FromArgb(219, 234, 254);
                     dgvPosSepet.Rows[idx].DefaultCellStyle.Font =
@@ -594,8 +598,10 @@ namespace RalroRa
         {
             // With nothing held, the current cart is left as it is.
             if (bekleyenSepetler.Count == 0) return;
-            aktifSepet = bekleyenSepetler[0];
+            var cagrilan = bekleyenSepetler[0];
             bekleyenSepetler.RemoveAt(0);
+            if (aktifSepet.Count > 0) bekleyenSepetler.Add(aktifSepet);
+            aktifSepet = cagrilan;
             if (btnBekleyenCagir != null && !btnBekleyenCagir.IsDisposed) btnBekleyenCagir.Text = $"Bekleyen ({bekleyenSepetler.Count})";
             PosSepetGuncelle();
             txtBarkodGiris?.Focus();
