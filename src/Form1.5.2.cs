@@ -82,16 +82,16 @@ namespace RalroRa
                     if (servisForm.ShowDialog() != DialogResult.OK || !servisForm.Onaylandi) return;
                 }
 
-                BulutYedekMerkeziForm bulutForm = new BulutYedekMerkeziForm();
+                using BulutYedekMerkeziForm bulutForm = new BulutYedekMerkeziForm();
                 bulutForm.ShowDialog();
                 SayfaGoster("Ayarlar");
             };
 
             Button btnYedekle = new Button { Text = "💾 VERİTABANINI (.BAK) BİLGİSAYARA YEDEKLE", Location = new Point(20, 126), Size = new Size(430, 33), BackColor = RenkKoyuBar, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnYedekle.FlatAppearance.BorderSize = 0;
-            btnYedekle.Click += (s, e) => { SaveFileDialog sf = new SaveFileDialog { Filter = "Yedek (*.bak)|*.bak", FileName = $"SolteTec_Market_{DateTime.Now:yyyyMMdd_HHmm}.bak" }; if (sf.ShowDialog() == DialogResult.OK) { File.Copy(MarketVeritabani.DosyaYolu, sf.FileName, true); MessageBox.Show("Yedek alındı!"); } };
+            btnYedekle.Click += (s, e) => { using SaveFileDialog sf = new SaveFileDialog { Filter = "Yedek (*.bak)|*.bak", FileName = $"SolteTec_Market_{DateTime.Now:yyyyMMdd_HHmm}.bak" }; if (sf.ShowDialog() == DialogResult.OK) { File.Copy(MarketVeritabani.DosyaYolu, sf.FileName, true); MessageBox.Show("Yedek alındı!"); } };
             
             Button btnGeriYukle = new Button { Text = "📂 .BAK YEDEK DOSYASINDAN GERİ YÜKLE", Location = new Point(20, 163), Size = new Size(430, 33), BackColor = RenkTuruncu, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnGeriYukle.FlatAppearance.BorderSize = 0;
-            btnGeriYukle.Click += (s, e) => { OpenFileDialog of = new OpenFileDialog { Filter = "Yedek (*.bak)|*.bak" }; if (of.ShowDialog() == DialogResult.OK) { File.Copy(of.FileName, MarketVeritabani.DosyaYolu, true); MarketVeritabani.Yukle(); KopyaKorumaKontrol(); SayfaGoster("POS"); } };
+            btnGeriYukle.Click += (s, e) => { using OpenFileDialog of = new OpenFileDialog { Filter = "Yedek (*.bak)|*.bak" }; if (of.ShowDialog() == DialogResult.OK) { File.Copy(of.FileName, MarketVeritabani.DosyaYolu, true); MarketVeritabani.Yukle(); KopyaKorumaKontrol(); SayfaGoster("POS"); } };
             
             Button btnPaylasimliBak = new Button { Text = "🔗 ORTAK AĞ / 2. KASA VERİTABANI YOLU SEÇ", Location = new Point(20, 200), Size = new Size(430, 33), BackColor = RenkMor, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnPaylasimliBak.FlatAppearance.BorderSize = 0;
             btnPaylasimliBak.Click += (s, e) => 
@@ -101,12 +101,12 @@ namespace RalroRa
                     ServisModulKilitForm servisForm = new ServisModulKilitForm("Ortak Ağ & 2. Kasa (Çoklu Terminal)", "NET");
                     if (servisForm.ShowDialog() != DialogResult.OK || !servisForm.Onaylandi) return;
                 }
-                OpenFileDialog of = new OpenFileDialog { Filter = "Market Veritabanı (*.bak)|*.bak", CheckFileExists = false, FileName = "SolteTec_Market.bak" }; 
+                using OpenFileDialog of = new OpenFileDialog { Filter = "Market Veritabanı (*.bak)|*.bak", CheckFileExists = false, FileName = "SolteTec_Market.bak" }; 
                 if (of.ShowDialog() == DialogResult.OK) { MarketVeritabani.VeritabaniYolunuDegistir(of.FileName); KopyaKorumaKontrol(); LisansRozetGuncelle(); SayfaGoster("Ayarlar"); MessageBox.Show("Ortak veritabanı yolu güncellendi!"); } 
             };
 
             Button btnDisaridanAktar = new Button { Text = "📥 BAŞKA PROGRAMDAN ÜRÜNLERİ ÇEK (CSV/EXCEL)", Location = new Point(20, 237), Size = new Size(430, 33), BackColor = RenkTeal, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnDisaridanAktar.FlatAppearance.BorderSize = 0;
-            btnDisaridanAktar.Click += (s, e) => { new DisaridanUrunAktarForm().ShowDialog(); };
+            btnDisaridanAktar.Click += (s, e) => { using (var f = new DisaridanUrunAktarForm()) f.ShowDialog(); };
 
             Button btnTerazi = new Button { Text = "⚖️ DİJİTAL TERAZİ (COM PORT & BARKODLU TERAZİ) AYARLARI", Location = new Point(20, 274), Size = new Size(430, 33), BackColor = Color.FromArgb(202, 138, 4), ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnTerazi.FlatAppearance.BorderSize = 0;
             btnTerazi.Click += (s, e) => 
@@ -116,7 +116,7 @@ namespace RalroRa
                     ServisModulKilitForm servisForm = new ServisModulKilitForm("Dijital Terazi (RS232 / Barkodlu Terazi) Modülü", "TRZ");
                     if (servisForm.ShowDialog() != DialogResult.OK || !servisForm.Onaylandi) return;
                 }
-                new TeraziAyarlariForm().ShowDialog(); 
+                using (var f = new TeraziAyarlariForm()) f.ShowDialog(); 
                 SayfaGoster("Ayarlar"); 
             };
 
@@ -128,12 +128,12 @@ namespace RalroRa
                     ServisModulKilitForm servisForm = new ServisModulKilitForm("Yazarkasa POS (ÖKC / GMP3) Entegrasyonu", "OKC");
                     if (servisForm.ShowDialog() != DialogResult.OK || !servisForm.Onaylandi) return;
                 }
-                new YazarkasaEntegrasyonForm().ShowDialog(); 
+                using (var f = new YazarkasaEntegrasyonForm()) f.ShowDialog(); 
                 SayfaGoster("Ayarlar"); 
             };
 
             Button btnEFaturaAPI = new Button { Text = "🔌 LUCA / EDM / UYUMSOFT E-FATURA & GENEL API", Location = new Point(20, 348), Size = new Size(430, 33), BackColor = RenkAktifTab, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnEFaturaAPI.FlatAppearance.BorderSize = 0;
-            btnEFaturaAPI.Click += (s, e) => { new EFaturaEntegrasyonForm().ShowDialog(); SayfaGoster("Ayarlar"); };
+            btnEFaturaAPI.Click += (s, e) => { using (var f = new EFaturaEntegrasyonForm()) f.ShowDialog(); SayfaGoster("Ayarlar"); };
 
             Button btnLisans = new Button { Text = "🔑 MAVİ BİLİŞİM DONANIM & FİRMA MÜHÜR EKRANI", Location = new Point(20, 385), Size = new Size(430, 35), BackColor = RenkYesil, ForeColor = Color.White, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand }; btnLisans.FlatAppearance.BorderSize = 0;
             btnLisans.Click += (s, e) => { new MarketLisansForm().ShowDialog(); LisansRozetGuncelle(); this.Text = $"SelbeRel v2.0 | {MarketVeritabani.Veri.MarketAdi} ({MarketVeritabani.Veri.MarketVergiNo}) | Kasiyer: {AktifKullanici!.AdSoyad} | MAVİ BİLİŞİM"; SayfaGoster("Ayarlar"); };
