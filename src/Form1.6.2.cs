@@ -106,8 +106,9 @@ namespace RalroRa
             btnYazdir.FlatAppearance.BorderSize = 0;
             btnYazdir.Click += (s, e) => {
                 try {
-                    var pdK = new System.Drawing.Printing.PrintDocument();
+                    using var pdK = new System.Drawing.Printing.PrintDocument();
                     if (cmbYazicilar.SelectedItem != null) pdK.PrinterSettings.PrinterName = cmbYazicilar.SelectedItem.ToString()!;
+                    pdK.PrinterSettings.Copies = (short)nudKopya.Value;
                     // Termal sıcak bir fişin alt kısmı kesilip yapışmasın diye paper boyu içeriğe göre uzatıldı
                     int fisYuksekligi = 360 + (f.Kalemler.Count * 30);
                     pdK.DefaultPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("TermalFis", 320, fisYuksekligi + 60);
@@ -160,9 +161,13 @@ namespace RalroRa
 
                         gK.DrawLine(penCizgi, margin, y, margin + width, y);
                         y += 12;
-                        gK.DrawString($"TOPLAM TUTAR : {f.ToplamTutar,21:N2} TL", fBaslik, System.Drawing.Brushes.Black, margin, y);
+                        gK.DrawString($"TOPLAM TUTAR : {f.ToplamTutar:N2} TL", fBaslik, System.Drawing.Brushes.Black, margin, y);
                         evK.HasMorePages = false;
                     };
+                    if (!chkDirektBas.Checked) {
+                        using var dlgYazdir = new PrintDialog { Document = pdK };
+                        if (dlgYazdir.ShowDialog() != DialogResult.OK) return;
+                    }
                     pdK.Print();
                     frm.Close();
                 }
