@@ -277,13 +277,13 @@ public partial class Form1 : Form
             foreach (var m in toptancilar.OrderByDescending(c => c.Borc - c.Alacak))
             {
                 double net = m.Borc - m.Alacak;
-                // Values are positional: the fifth value is the net balance and the fourth is the
+                // Values are positional: the third value is the net balance and the fifth is the
                 // credit limit. Their order must match the order the columns were added in above.
-                int idx = dgv.Rows.Add(m.Id, $"🏭 {m.Ad}", m.Tel, $"{m.KrediLimiti:N2} ₺", $"{net:N2} ₺", $"{m.Yillik:N2} ₺", $"{m.Aylik:N2} ₺", $"{m.Haftalik:N2} ₺");
+                int idx = dgv.Rows.Add(m.Id, $"🏭 {m.Ad}", $"{net:N2} ₺", m.Tel, $"{m.KrediLimiti:N2} ₺", $"{m.Yillik:N2} ₺", $"{m.Aylik:N2} ₺", $"{m.Haftalik:N2} ₺");
                 dgv.Rows[idx].Tag = m;
                 // Only the net-balance cell turns red, and only when it is positive; zero or
                 // negative stays in the default colour.
-                if (net > 0) dgv.Rows[idx].Cells[4].Style.ForeColor = RenkKirmizi;
+                if (net > 0) dgv.Rows[idx].Cells[2].Style.ForeColor = RenkKirmizi;
             }
             lblToplamBorc.Text = $"{Interp.EDC} {MarketVeritabani.Veri.Tedarikciler.Sum(m => m.Borc - m.Alacak):N2} ₺";
         }
@@ -293,7 +293,7 @@ public partial class Form1 : Form
         btnOdeme.Click += (x, e) => { if (dgv.CurrentRow?.Tag is Tedarikci m) { IptTedarikciIslemi(m, true, 0); VeriCek(); } };
         // The intake dialog is modal, but the grid is not reloaded after it closes; the refresh
         // button or a search does that.
-        btnMal.Click += (x, e) => new MalKabulForm().ShowDialog();
+        btnMal.Click += (x, e) => { using (var f = new MalKabulForm()) f.ShowDialog(); };
         btnOtomatik.Click += (x, e) => OtomatikSiparisDegerlendir();
         // The statement form opens without the clicked supplier being passed to it.
         dgv.CellDoubleClick += (x, e) => { if (e.RowIndex >= 0 && dgv.Rows[e.RowIndex].Tag is Tedarikci) new CariEkstreForm().Show(); };
@@ -333,7 +333,7 @@ public partial class Form1 : Form
         // The explicit listing call is needed because ValueChanged does not fire when the pickers
         // already show today, and then nothing would refresh.
         btnSifir.Click += (x, e) => { dtpBas.Value = DateTime.Today; dtpBit.Value = DateTime.Today; SatisFisleriniListele(dtpBas.Value, dtpBit.Value, dgv); };
-        btnSatis.Click += (x, e) => new SatisForm().TopMost = true;
+        btnSatis.Click += (x, e) => new SatisForm { TopMost = true }.Show();
         // The summary report uses the dates shown in the pickers, not whatever the grid last
         // listed.
         btnExcel.Click += (x, e) => { ExcelOzetRaporu(dtpBas.Value, dtpBit.Value); };
