@@ -325,7 +325,8 @@ namespace RalroRa
             // the viewer is closed.
             btnSistemLog.Click += (s, e) =>
             {
-                new SistemLogIzlemeForm().ShowDialog();
+                using (var logForm = new SistemLogIzlemeForm())
+                    logForm.ShowDialog();
             };
             ustBar.Controls.AddRange(new Control[] { btnEkle, btnYetkiDuzenle, btnSil, btnSistemLog });
 
