@@ -68,8 +68,8 @@ namespace RalroRa
                         ElleFiyatiKoru = chkKoru.Checked
                     };
                     ayar = yeniAyar;
-                    AyarKaydet(yeniAyar);
-                    MessageBox.Show(yeniAyar.Saglayici + " entegrasyon ayarları kaydedildi.", "Kayıt Tamam", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    if (AyarKaydet(yeniAyar))
+                        MessageBox.Show(yeniAyar.Saglayici + " entegrasyon ayarları kaydedildi.", "Kayıt Tamam", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
 
                 internal async void FaturaCekTiklandi(object s, EventArgs e)

@@ -157,13 +157,20 @@ namespace RalroRa
 
             private static IEnumerable<JsonElement> KalemDizileriniBul(JsonElement kok)
             {
+                var diziAnahtarlari = new[] { "kalemler", "satirlar", "items", "lines", "detaylar", "data", "faturalar" };
                 if (kok.ValueKind == JsonValueKind.Array)
                 {
-                    foreach (var item in kok.EnumerateArray()) yield return item;
+                    foreach (var item in kok.EnumerateArray())
+                    {
+                        if (item.ValueKind == JsonValueKind.Object && item.EnumerateObject().Any(p => diziAnahtarlari.Contains(p.Name, StringComparer.OrdinalIgnoreCase)))
+                        {
+                            foreach (var alt in KalemDizileriniBul(item)) yield return alt;
+                        }
+                        else yield return item;
+                    }
                 }
                 else if (kok.ValueKind == JsonValueKind.Object)
                 {
-                    var diziAnahtarlari = new[] { "kalemler", "satirlar", "items", "lines", "detaylar", "data", "faturalar" };
                     foreach (var prop in kok.EnumerateObject())
                     {
                         if (diziAnahtarlari.Contains(prop.Name, StringComparer.OrdinalIgnoreCase))
@@ -281,12 +288,13 @@ namespace RalroRa
                 return new EFaturaApiAyarlari();
             }
 
-            private static void AyarKaydet(EFaturaApiAyarlari ayar)
+            private static bool AyarKaydet(EFaturaApiAyarlari ayar)
             {
                 try {
                     var json = JsonSerializer.Serialize(ayar, new JsonSerializerOptions { WriteIndented = true });
                     File.WriteAllText(AyarDosyaYolu, json);
-                } catch { }
+                    return true;
+                } catch (Exception ex) { MessageBox.Show("Ayarlar kaydedilemedi: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error); return false; }
             }
         }
     }
