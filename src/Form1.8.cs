@@ -160,7 +160,7 @@ namespace RalroRa
             // nothing, and exceptions from File.Copy are not caught in this handler.
             btnYedek.Click += (s, e) => { SaveFileDialog sfd = new SaveFileDialog { Filter = "Media_Files_Archive.dat|*.dat", FileName = $"Yedek_{DateTime.Now:yyyyMMdd}.dat" }; if (sfd.ShowDialog() == DialogResult.OK) { File.Copy(MarketVeritabani.DosyaYolu, sfd.FileName, true); MessageBox.Show("Cihaz veri arşivi güvenle lokalize edildi."); } };
             // Opens the import form modally, so the settings page waits until it closes.
-            btnDisaridanUrunAktarimi.Click += (s, e) => { new DisaridanUrunAktarForm().ShowDialog(); };
+            btnDisaridanUrunAktarimi.Click += (s, e) => { using (DisaridanUrunAktarForm frm = new DisaridanUrunAktarForm()) { frm.ShowDialog(); } };
             // Passes UygulamaListesi with the null-forgiving operator; the using block disposes
             // the ledger form once ShowDialog returns.
             btnKitabi.Click += (s, e) => { using (VeresiyeDefteriForm frm = new VeresiyeDefteriForm(UygulamaListesi!)) { frm.ShowDialog(); } };
@@ -171,10 +171,10 @@ namespace RalroRa
             // Builds the message text with the daily total from GunlukAnaCiroHesapla formatted N2,
             // then shows whatever string WhatsAppMesajiGonder returns.
             btnWhatsApp.Click += (s, e) => { MessageBox.Show(VeresiyeSoketYoneticisi.WhatsAppMesajiGonder("905000000000", $"🏪 *Örnek Market Finansal Rapor*\nGünlük Ciro: {VeresiyeSoketYoneticisi.GunlukAnaCiroHesapla():N2} ₺\nDükkan Modeli: GARANTİ FABRİKA İÇ UYUM")); };
-            btnGelirAnaliz.Click += (s, e) => { new GelirAnalizForm().ShowDialog(); };
-            btnSatisDefteri.Click += (s, e) => { new SatislarForm().ShowDialog(); };
-            btnKullanicilar.Click += (s, e) => { new UsersManagerForm().ShowDialog(); };
-            btnPersonelPerf.Click += (s, e) => { new PersonelDenetimForm().ShowDialog(); };
+            btnGelirAnaliz.Click += (s, e) => { using (GelirAnalizForm frm = new GelirAnalizForm()) { frm.ShowDialog(); } };
+            btnSatisDefteri.Click += (s, e) => { using (SatislarForm frm = new SatislarForm()) { frm.ShowDialog(); } };
+            btnKullanicilar.Click += (s, e) => { using (UsersManagerForm frm = new UsersManagerForm()) { frm.ShowDialog(); } };
+            btnPersonelPerf.Click += (s, e) => { using (PersonelDenetimForm frm = new PersonelDenetimForm()) { frm.ShowDialog(); } };
             // Opens the same form type as btnBulut, but without setting Bilgi first.
             btnEBirfaturaMultiPanel.Click += (s, e) => { using (VeresiyeBulutAyarForm frm = new VeresiyeBulutAyarForm()) { frm.ShowDialog(); } };
 
@@ -249,6 +249,15 @@ namespace RalroRa
                 pnlFisKagidi.Paint += (s, pe) => 
                 {
                     Graphics g = pe.Graphics;
+                    using Font fBaslik = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.K(), 13.5f, FontStyle.Bold);
+                    using Font fAltBaslik = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 8.25f, FontStyle.Bold);
+                    using Font fM975 = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.75f, FontStyle.Bold);
+                    using Font fM925 = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.25f, FontStyle.Bold);
+                    using Font fM875 = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold);
+                    using Font fMK1125 = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 11.25f, FontStyle.Bold);
+                    using Font fMK135 = new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 13.5f, FontStyle.Bold);
+                    using StringFormat sfOrta = new StringFormat { Alignment = StringAlignment.Center };
+                    using StringFormat sfSag = new StringFormat { Alignment = StringAlignment.Far };
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                     // The dotted frame is drawn at Width - 1 and Height - 1 so its right and
                     // bottom edges fall inside the panel.
@@ -256,33 +265,33 @@ namespace RalroRa
                         g.DrawRectangle(p, 0, 0, pnlFisKagidi.Width - 1, pnlFisKagidi.Height - 1);
 
                     // Header lines are centred inside rectangles with 15 px side margins.
-                    g.DrawString("ORNEK MARKET", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.K(), 13.5f, FontStyle.Bold), Brushes.Black, new Rectangle(15, 25, pnlFisKagidi.Width - 30, 30), new StringFormat { Alignment = StringAlignment.Center });
-                    g.DrawString("SANAL OTONOM ALIŞVERİŞ FİŞİ", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 8.25f, FontStyle.Bold), Brushes.Black, new Rectangle(15, 55, pnlFisKagidi.Width - 30, 20), new StringFormat { Alignment = StringAlignment.Center });
+                    g.DrawString("ORNEK MARKET", fBaslik, Brushes.Black, new Rectangle(15, 25, pnlFisKagidi.Width - 30, 30), sfOrta);
+                    g.DrawString("SANAL OTONOM ALIŞVERİŞ FİŞİ", fAltBaslik, Brushes.Black, new Rectangle(15, 55, pnlFisKagidi.Width - 30, 20), sfOrta);
                     
                     // Separator rules run from x 25 to Width - 25, which is 270 px on the 320 px
                     // paper.
                     g.FillRectangle(Brushes.Black, 25, 80, pnlFisKagidi.Width - 50, 2);
-                    g.DrawString($"Fiş No: {f.FisNo}", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.75f, FontStyle.Bold), Brushes.Black, 25, 95);
-                    g.DrawString($"Tarih: {f.Tarih:dd.MM.yyyy HH:mm}\nKasiyer: {f.KasiyerAdi}", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.25f, FontStyle.Bold), Brushes.Black, 25, 125);
+                    g.DrawString($"Fiş No: {f.FisNo}", fM975, Brushes.Black, 25, 95);
+                    g.DrawString($"Tarih: {f.Tarih:dd.MM.yyyy HH:mm}\nKasiyer: {f.KasiyerAdi}", fM925, Brushes.Black, 25, 125);
                     g.FillRectangle(Brushes.Black, 25, 180, pnlFisKagidi.Width - 50, 2);
 
-                    g.DrawString("ÜRÜN AÇIKLAMASI", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold), Brushes.Black, 25, 195);
+                    g.DrawString("ÜRÜN AÇIKLAMASI", fM875, Brushes.Black, 25, 195);
                     // Column anchors: names start at x 25, quantities are centred on x 165, and
                     // amounts are right-aligned with Far on Width - 25, which is x 295.
-                    g.DrawString("ADT", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold), Brushes.Black, 165, 195, new StringFormat { Alignment = StringAlignment.Center });
-                    g.DrawString("TUTAR", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold), Brushes.Black, pnlFisKagidi.Width - 25, 195, new StringFormat { Alignment = StringAlignment.Far });
+                    g.DrawString("ADT", fM875, Brushes.Black, 165, 195, sfOrta);
+                    g.DrawString("TUTAR", fM875, Brushes.Black, pnlFisKagidi.Width - 25, 195, sfSag);
                     g.FillRectangle(Brushes.Black, 25, 215, pnlFisKagidi.Width - 50, 1);
 
                     // The first item row starts at 230, 15 px below the thin rule at 215.
                     float y = 230;
                     foreach (var k in f.Kalemler)
                     {
-                        g.DrawString(k.UrunAdi, new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.25f, FontStyle.Bold), Brushes.Black, 25, y);
+                        g.DrawString(k.UrunAdi, fM925, Brushes.Black, 25, y);
                         // The quantity sits 18 px lower than the name and amount, inside the same
                         // 42 px row.
-                        g.DrawString($"x{k.Miktar}", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold), Brushes.Black, 165, y + 18, new StringFormat { Alignment = StringAlignment.Center });
+                        g.DrawString($"x{k.Miktar}", fM875, Brushes.Black, 165, y + 18, sfOrta);
                         // Each row's amount is computed here as Miktar times BirimFiyat.
-                        g.DrawString($"{(k.Miktar * k.BirimFiyat):N2} ₺", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 9.25f, FontStyle.Bold), Brushes.Black, pnlFisKagidi.Width - 25, y, new StringFormat { Alignment = StringAlignment.Far });
+                        g.DrawString($"{(k.Miktar * k.BirimFiyat):N2} ₺", fM925, Brushes.Black, pnlFisKagidi.Width - 25, y, sfSag);
                         // The 42 px step must match the per-item term in the height formula, or
                         // the last rows and the total would run past the paper.
                         y += 42;
@@ -291,14 +300,14 @@ namespace RalroRa
                     // After n rows y is 230 + 42n; for example, three items put this rule at 356.
                     g.FillRectangle(Brushes.Black, 25, y, pnlFisKagidi.Width - 50, 2);
                     float toplamY = y + 12;
-                    g.DrawString("GENEL TOPLAM:", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 11.25f, FontStyle.Bold), Brushes.Black, 25, toplamY + 8);
+                    g.DrawString("GENEL TOPLAM:", fMK1125, Brushes.Black, 25, toplamY + 8);
                     // The grand total prints f.ToplamTutar as stored; it is not summed from the
                     // row amounts drawn above.
-                    g.DrawString($"{f.ToplamTutar:N2} ₺", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.MK(), 13.5f, FontStyle.Bold), Brushes.Black, pnlFisKagidi.Width - 25, toplamY + 4, new StringFormat { Alignment = StringAlignment.Far });
+                    g.DrawString($"{f.ToplamTutar:N2} ₺", fMK135, Brushes.Black, pnlFisKagidi.Width - 25, toplamY + 4, sfSag);
                     g.FillRectangle(Brushes.Black, 25, toplamY + 48, pnlFisKagidi.Width - 50, 2);
                     // The footer wraps inside a 30 px high box whose bottom edge is at y + 112,
                     // which is 342 + 42n. That stays within the 370 + 42n paper height.
-                    g.DrawString("Olumsuz ve Geri Dönüşler İçin Mali Paketlemeniz Korunur Emin Ellersiniz", new Font(MarketDugum.AyarlarSayfasının_Fabrika_Ekstra_IYATskin.M2(), 8.75f, FontStyle.Bold), Brushes.Black, new RectangleF(15, toplamY + 70, pnlFisKagidi.Width - 30, 30), new StringFormat { Alignment = StringAlignment.Center });
+                    g.DrawString("Olumsuz ve Geri Dönüşler İçin Mali Paketlemeniz Korunur Emin Ellersiniz", fM875, Brushes.Black, new RectangleF(15, toplamY + 70, pnlFisKagidi.Width - 30, 30), sfOrta);
                 };
 
                 pnlMasaustu.Controls.Add(pnlFisKagidi);
