@@ -111,7 +111,7 @@ namespace RalroRa
                 btnGiderDus.Font = new Font("Segoe UI", 10f, FontStyle.Bold);
                 btnGiderDus.Click += (s2, e2) =>
                 {
-                    if (decimal.TryParse(txtGiderTutar.Text.Replace(".", ","), out decimal tutar) && tutar > 0m)
+                    if (MarketVeritabani.GuvenliTutarOku(txtGiderTutar.Text) is decimal tutar && tutar > 0m)
                     {
                         string aciklama = string.IsNullOrWhiteSpace(txtAciklama.Text) ? "Günlük Market Gideri" : txtAciklama.Text.Trim();
                         MarketVeritabani.CariHareketEkle(0, "Kasa Masraf", "Kasa Gider Çıkışı", aciklama, tutar, AktifKullanici.AdSoyad);
@@ -162,7 +162,7 @@ namespace RalroRa
 
             btnEkle.Click += (s, e) =>
             {
-                new PersonelYetkiForm(null).ShowDialog();
+                using (var frm = new PersonelYetkiForm(null)) frm.ShowDialog();
                 Yenile();
             };
 
@@ -173,7 +173,7 @@ namespace RalroRa
                     Kullanici secilen = MarketVeritabani.Veri.Kullanicilar.FirstOrDefault(x => x.ID == Convert.ToInt32(dgv.SelectedRows[0].Cells[va.aff.cX()].Value));
                     if (secilen != null)
                     {
-                        new PersonelYetkiForm(secilen).ShowDialog();
+                        using (var frm = new PersonelYetkiForm(secilen)) frm.ShowDialog();
                         Yenile();
                     }
                 }
