@@ -66,6 +66,7 @@ namespace RalroRa
                 }
             };
             
+            bool kaydedildi = false;
             AltButonlar("✅ GÜNCELLE VE KALDIĞIM YERDEN DEVAM ET", 0, Form1.RenkYesil).Click += (s, e) =>
             {
                 decimal yAlis = MarketVeritabani.GuvenliTutarOku(tAlis.Text); decimal ySatis = MarketVeritabani.GuvenliTutarOku(tSatis.Text); decimal yStok = MarketVeritabani.GuvenliTutarOku(tStok.Text);
@@ -82,11 +83,12 @@ namespace RalroRa
                 _aktifUrun.AlisFiyati = yAlis; _aktifUrun.SatisFiyati = ySatis; _aktifUrun.StokMiktari = yStok;
                 MarketVeritabani.Kaydet(); 
                 MarketVeritabani.LogEkle("HIZLI_FIYAT", $"Barkod: {_aktifUrun.Barkod} | {_aktifUrun.UrunAdi} | Alış: {eAlis:C2} → {yAlis:C2} | Satış: {eSatis:C2} → {ySatis:C2} | Stok: {eStok:F2} → {yStok:F2}");
-                DialogResult = DialogResult.OK;
+                kaydedildi = true;
                 lblMevcut.Text = $"✅ GÜNCELLENDİ: {_aktifUrun.UrunAdi} | Alış: {yAlis:C2} → Satış: {ySatis:C2} | Stok: {yStok:F2}"; lblMevcut.ForeColor = Form1.RenkYesil;
                 txtBarkod.Clear(); txtBarkod.Focus();
             };
             this.Shown += (s, e) => { txtBarkod.Clear(); txtBarkod.Focus(); };
+            this.FormClosing += (s, e) => { if (kaydedildi) DialogResult = DialogResult.OK; };
         }
     }
 }
