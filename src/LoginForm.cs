@@ -78,7 +78,7 @@ namespace RalroRa
                             using (Font f4 = new Font("Segoe UI", 8f, FontStyle.Regular))
                             {
                                 g.DrawString(item.Item1, f3, Brushes.White, 54, yOff + 8);
-                                g.DrawString(item.Item2, f4, new SolidBrush(Color.FromArgb(203, 213, 225)), 54, yOff + 31);
+                                using (SolidBrush sbAlt = new SolidBrush(Color.FromArgb(203, 213, 225))) g.DrawString(item.Item2, f4, sbAlt, 54, yOff + 31);
                             }
                             yOff += 68;
                         }
@@ -89,7 +89,7 @@ namespace RalroRa
 
                         using (Font fClock = new Font("Consolas", 17f, FontStyle.Bold))
                         {
-                            g.DrawString(canliSaat, fClock, new SolidBrush(Color.FromArgb(74, 222, 128)), 36, pnlSol.Height - 108);
+                            using (SolidBrush sbSaat = new SolidBrush(Color.FromArgb(74, 222, 128))) g.DrawString(canliSaat, fClock, sbSaat, 36, pnlSol.Height - 108);
                             using (Font f5 = new Font("Segoe UI", 9f, FontStyle.Bold))
                             {
                                 StringFormat sfR = new StringFormat { Alignment = StringAlignment.Far };
@@ -100,8 +100,8 @@ namespace RalroRa
                                 g.DrawLine(pLine, 36, pnlSol.Height - 72, clockRect.Right - 12, pnlSol.Height - 72);
                                 using (Font fHw = new Font("Consolas", 8.5f, FontStyle.Bold))
                                 {
-                                    g.DrawString("DONANIM ID: " + MarketLisans.CihazKoduAl(), fHw, new SolidBrush(Color.FromArgb(125, 211, 252)), 36, pnlSol.Height - 64);
-                                    g.DrawString("© 2026 PrisaRix", new Font("Segoe UI", 7.75f, FontStyle.Bold), Brushes.SlateGray, 36, pnlSol.Height - 44);
+                                    using (SolidBrush sbHw = new SolidBrush(Color.FromArgb(125, 211, 252))) g.DrawString("DONANIM ID: " + MarketLisans.CihazKoduAl(), fHw, sbHw, 36, pnlSol.Height - 64);
+                                    using (Font fCopy = new Font("Segoe UI", 7.75f, FontStyle.Bold)) g.DrawString("© 2026 PrisaRix", fCopy, Brushes.SlateGray, 36, pnlSol.Height - 44);
                                 }
                             }
                         }
@@ -125,7 +125,10 @@ namespace RalroRa
             void KullanicilariCiz()
             {
                 flpKullanicilar.SuspendLayout();
+                Control[] eskiKartlar = new Control[flpKullanicilar.Controls.Count];
+                flpKullanicilar.Controls.CopyTo(eskiKartlar, 0);
                 flpKullanicilar.Controls.Clear();
+                foreach (Control eski in eskiKartlar) eski.Dispose();
                 List<Kullanici> kList = MarketVeritabani.Veri.Kullanicilar;
                 for (int i = 0; i < kList.Count; i++)
                 {
@@ -156,13 +159,13 @@ namespace RalroRa
                         using (Font avF = new Font("Segoe UI", 9f, FontStyle.Bold))
                         {
                             StringFormat avSf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-                            g.DrawString(ini, avF, new SolidBrush(avFg), new RectangleF(8, 7, 34, 34), avSf);
+                            using (SolidBrush avFgSb = new SolidBrush(avFg)) g.DrawString(ini, avF, avFgSb, new RectangleF(8, 7, 34, 34), avSf);
                         }
 
                         Color nameCol = secili ? Color.White : Color.FromArgb(30, 41, 59);
                         Color roleCol = secili ? Color.FromArgb(224, 242, 254) : (adminMi ? Color.FromArgb(234, 88, 12) : Color.FromArgb(100, 116, 139));
-                        TextRenderer.DrawText(g, kul.AdSoyad, new Font("Segoe UI", 9f, FontStyle.Bold), new Rectangle(48, 6, kart.Width - 52, 20), nameCol, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
-                        TextRenderer.DrawText(g, adminMi ? "★ YÖNETİCİ" : "● KASİYER", new Font("Segoe UI", 7.5f, FontStyle.Bold), new Rectangle(48, 25, kart.Width - 52, 16), roleCol, TextFormatFlags.Left);
+                        using (Font adF = new Font("Segoe UI", 9f, FontStyle.Bold)) TextRenderer.DrawText(g, kul.AdSoyad, adF, new Rectangle(48, 6, kart.Width - 52, 20), nameCol, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+                        using (Font rolF = new Font("Segoe UI", 7.5f, FontStyle.Bold)) TextRenderer.DrawText(g, adminMi ? "★ YÖNETİCİ" : "● KASİYER", rolF, new Rectangle(48, 25, kart.Width - 52, 16), roleCol, TextFormatFlags.Left);
 
                         using (Pen borderP = new Pen(secili ? Color.FromArgb(96, 165, 250) : Color.FromArgb(203, 213, 225), secili ? 2f : 1f))
                             g.DrawRectangle(borderP, 0, 0, kart.Width - 1, kart.Height - 1);
