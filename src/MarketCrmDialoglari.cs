@@ -35,8 +35,8 @@ namespace RalroRa
                             e.Graphics.FillEllipse(circleBrush, 18, 12, 46, 46);
                             using (Font fProfile = new Font("Segoe UI", 12f, FontStyle.Bold))
                             {
-                                StringFormat sfProfile = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-                                e.Graphics.DrawString(basHarf, fProfile, Brushes.White, new RectangleF(18, 12, 46, 46), sfProfile);
+                                using (StringFormat sfProfile = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+                                    e.Graphics.DrawString(basHarf, fProfile, Brushes.White, new RectangleF(18, 12, 46, 46), sfProfile);
                             }
                         }
                     }
@@ -150,9 +150,19 @@ namespace RalroRa
                     return;
                 }
 
-                decimal.TryParse(tLimit.Text.Replace(".", ","), out decimal nLimit);
+                if (!decimal.TryParse(tLimit.Text.Replace(".", ","), out decimal nLimit) && tLimit.Text.Trim() != "")
+                {
+                    MessageBox.Show("Lütfen geçerli bir limit tutarı giriniz!", "Geçersiz Değer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    tLimit.Focus();
+                    return;
+                }
                 if (nLimit < 0) nLimit = 0;
-                decimal.TryParse(tBakiye.Text.Replace(".", ","), out decimal nBakiye);
+                if (!decimal.TryParse(tBakiye.Text.Replace(".", ","), out decimal nBakiye) && tBakiye.Text.Trim() != "")
+                {
+                    MessageBox.Show("Lütfen geçerli bir devir borç tutarı giriniz!", "Geçersiz Değer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    tBakiye.Focus();
+                    return;
+                }
 
                 if (mevcut == null)
                 {
