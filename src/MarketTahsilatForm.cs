@@ -47,7 +47,7 @@ namespace RalroRa
                         }
                         finally { if (!btnKaydet.IsDisposed) btnKaydet.Enabled = true; }
                     }
-                    else if (tahsilatMi && cmb.Text.Contains("YKB", StringComparison.OrdinalIgnoreCase))
+                    else if (tahsilatMi && cmb.Text.Contains("NAKİT", StringComparison.OrdinalIgnoreCase))
                     {
                         Form1.ParaCekmecesiAc();
                     }
