@@ -24,8 +24,9 @@ namespace RalroRa
         public static void VeritabaniYolunuDegistir(string yeniYol)
         {
             if (string.IsNullOrWhiteSpace(yeniYol)) return;
+            try { File.WriteAllText("db_yol.cfg", yeniYol, Encoding.UTF8); }
+            catch (Exception ex) { MessageBox.Show("Veritabanı yolu kaydedilemedi: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
             DosyaYolu = yeniYol;
-            try { File.WriteAllText("db_yol.cfg", yeniYol, Encoding.UTF8); } catch { }
             Yukle();
         }
 
@@ -41,6 +42,7 @@ namespace RalroRa
             }
             catch { }
 
+            bool okunamadi = false;
             if (File.Exists(DosyaYolu))
             {
                 try
@@ -49,7 +51,7 @@ namespace RalroRa
                     string json = (fileBytes.Length > 0 && fileBytes[0] == 0x7B) ? Encoding.UTF8.GetString(fileBytes) : Encoding.UTF8.GetString(SifreleCoz(fileBytes));
                     Veri = JsonSerializer.Deserialize<MarketVeriDeposu>(json) ?? new MarketVeriDeposu();
                 }
-                catch { Veri = new MarketVeriDeposu(); }
+                catch { Veri = new MarketVeriDeposu(); okunamadi = true; }
             }
 
             // Bulut Ayarları
@@ -96,7 +98,7 @@ namespace RalroRa
                 ToptanciHareketEkle(1, "Mavi Bilişim A.Ş.", "Açılış Devir Borcu", "Devreden Bakiye", 8500.00m);
             }
 
-            Kaydet();
+            if (!okunamadi) Kaydet();
         }
 
         public static void CariHareketEkle(int musId, string musAdi, string tur, string aciklama, decimal tutar, string kasiyer)
