@@ -77,6 +77,7 @@ namespace RalroRa
                 decimal fark = Math.Round(hedef - musteri.Bakiye, 2);
                 if(fark==0){ MessageBox.Show("Müşterinin bakiyesi zaten girdiğiniz tutarla aynı!", "Bilgi", MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
                 string aciklama = Interaction.InputBox("Bu düzeltme için kısa bir açıklama yazın:", "Düzeltme Notu", "Hesap Mutabakatı / Bakiye Düzeltme");
+                if(aciklama == "") return;
                 MarketVeritabani.CariHareketEkle(musteri.ID, musteri.AdSoyad, "Bakiye Düzeltme", $"{aciklama} (Eski: {musteri.Bakiye:N2} ₺ -> Yeni: {hedef:N2} ₺)", fark, Form1.AktifKullanici.AdSoyad);
                 MarketVeritabani.LogEkle("Cari Bakiye Netlendi", $"{musteri.AdSoyad} bakiyesi {hedef:N2} ₺ olarak netlendi (Fark: {fark:N2} ₺).", "Uyari");
                 Yenile();
@@ -96,7 +97,7 @@ namespace RalroRa
                 if(gercek > 0)
                 {
                     bool tahsilatTuru = c.IslemTuru.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || c.IslemTuru.Contains("Ödeme", StringComparison.OrdinalIgnoreCase);
-                    c.Tutar = tahsilatTuru ? -gercek : gercek;
+                    c.Tutar = (tahsilatTuru || c.Tutar < 0) ? -gercek : gercek;
                     MarketVeritabani.MusteriBakiyesiniYenidenHesapla(musteri.ID);
                     MarketVeritabani.Kaydet();
                     MarketVeritabani.LogEkle("Cari Satır Düzenlendi", $"{musteri.AdSoyad} carisindeki #{c.ID} nolu işlem tutarı {gercek:N2} ₺ yapıldı.", "Uyari");
@@ -159,11 +160,11 @@ namespace RalroRa
                             }
                             using (Pen pDash = new Pen(Color.Black) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash }) ev.Graphics.DrawLine(pDash, 10f, y, pw, y);
                             y += 6;
-                            ev.Graphics.DrawString("Mali değeri yoktur.", new Font("Segoe UI", 8f, FontStyle.Italic), Brushes.Gray, 70f, y);
+                            using (Font fNot = new Font("Segoe UI", 8f, FontStyle.Italic)) ev.Graphics.DrawString("Mali değeri yoktur.", fNot, Brushes.Gray, 70f, y);
                         }
                     };
                     using (PrintPreviewDialog p = new PrintPreviewDialog()) { p.Document = pd; p.Width = 450; p.Height = 650; p.ShowDialog(); }
-                } catch { }
+                } catch (Exception ex) { MessageBox.Show("Ekstre yazdırılamadı: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error); }
             };
 
             btnCariSil.Click += (s, e) => { if(MessageBox.Show("Cari silinsin mi?", "Onay", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) { MarketVeritabani.LogEkle("Cari Müşteri Silindi", $"{musteri.AdSoyad} (Bakiye: {musteri.Bakiye:N2} ₺) cari kartı silindi.", "Kritik"); MarketVeritabani.Veri.CariHareketler.RemoveAll(x=>x.MusteriID==musteri.ID); MarketVeritabani.Veri.Musteriler.Remove(musteri); MarketVeritabani.Kaydet(); this.Close(); } };
@@ -177,7 +178,7 @@ namespace RalroRa
         private void Yenile()
         {
             dgv.Rows.Clear();
-            List<CariHareket> hps = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == musteri.ID || x.MusteriAdi == musteri.AdSoyad).OrderBy(x => x.Tarih).ThenBy(x => x.ID).ToList();
+            List<CariHareket> hps = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == musteri.ID).OrderBy(x => x.Tarih).ThenBy(x => x.ID).ToList();
             decimal toplamBorc = 0, toplamOdenen = 0, koşmaBakiye = 0;
             var analiz = new List<(CariHareket item, decimal netEtki, decimal bakiyeSonrasi)>();
             foreach(var h in hps)
