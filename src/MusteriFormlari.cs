@@ -69,7 +69,8 @@ namespace RalroRa
 
             btnYeniMusteri.Click += (s, e) => {
                 int onceki = MarketVeritabani.Veri.Musteriler.Count > 0 ? MarketVeritabani.Veri.Musteriler.Max(x => x.ID) : 0;
-                if (new MarketMusteriForm(null).ShowDialog() == DialogResult.OK)
+                using var musteriForm = new MarketMusteriForm(null);
+                if (musteriForm.ShowDialog() == DialogResult.OK)
                 {
                     int yeni = MarketVeritabani.Veri.Musteriler.Count > 0 ? MarketVeritabani.Veri.Musteriler.Max(x => x.ID) : 0;
                     txtAra.Clear(); Filtrele(yeni > onceki ? yeni : null);
