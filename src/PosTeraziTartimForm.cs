@@ -40,11 +40,12 @@ namespace RalroRa
         // --- VERİ HATTI (DATA ACQUISITION) MOTORLARI ---
         private readonly System.IO.Ports.SerialPort _teraziPort;
         /// <summary>
-        /// Collects raw text across DataReceived calls until a line terminator or eight characters
-        /// arrive; apart from the clear before opening, it is only touched on the port's event
-        /// thread.
+        /// Collects raw text across DataReceived calls until a line terminator arrives, or eight
+        /// characters while no terminator has been seen; apart from the clear before opening, it
+        /// is only touched on the port's event thread.
         /// </summary>
         private readonly StringBuilder _seriTampon;
+        private bool _satirSonuGoruldu;
         private bool _gramOlarakGeliyor;
         /// <summary>
         /// Holds the last line that parsed successfully; an identical following line is dropped, so
@@ -326,6 +327,7 @@ namespace RalroRa
                 // Emptied before opening so leftover partial text from an earlier session cannot
                 // join the first new line.
                 _seriTampon.Clear();
+                _satirSonuGoruldu = false;
                 // Any failure here is swallowed by the catch and leaves the port closed; the boxes
                 // still work when filled by hand.
                 _teraziPort.Open();
@@ -375,6 +377,7 @@ namespace RalroRa
                 int sonTikAdef = tamponString.LastIndexOfAny(new[] { '\r', '\n' });
                 if (sonTikAdef >= 0)
                 {
+                    _satirSonuGoruldu = true;
                     // Satırı al ve temizle
                     string tamHamSatir = tamponString.Substring(0, sonTikAdef);
 
@@ -390,12 +393,12 @@ namespace RalroRa
                         HamSatiriIsle(satir);
                     }
                 }
-                else if (tamponString.Length >= 8)
+                else if (!_satirSonuGoruldu && tamponString.Length >= 8)
                 {
                     // Satır sonu gelmeden tampon dolduysa eldekini işle ve tamponu boşalt
                     HamSatiriIsle(tamponString);
-                    // Text without any terminator is treated as a whole reading once it reaches
-                    // eight characters, e.g. "  12.345", and the buffer is then emptied.
+                    // While the scale has sent no terminator, text is treated as a whole reading
+                    // once it reaches eight characters, e.g. "  12.345", and the buffer is then emptied.
                     _seriTampon.Clear();
                 }
             }
