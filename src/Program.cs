@@ -165,9 +165,10 @@ namespace RalroRa
                 dgv.SelectionChanged += (s, e) => { if (dgv.SelectedRows.Count == 0) return; int id = Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value); secili = MarketVeritabani.Veri.Urunler.FirstOrDefault(x => x.ID == id); StokuGuncelle(); };
                 txtAra.TextChanged += (s, e) => Listele();
                 if (baslangicUrunu != null) { secili = baslangicUrunu; }
-                // Because Listele selects the first row, a preselected product stays chosen here
-                // only when the grid comes back empty.
+                // Listele and the grid's first showing select the first row, so the preselected
+                // product's row is made current once the window is shown.
                 Listele();
+                Shown += (s, e) => { foreach (DataGridViewRow r in dgv.Rows) if (Convert.ToInt32(r.Cells["ID"].Value) == baslangicUrunu?.ID) dgv.CurrentCell = r.Cells["ID"]; };
                 StokuGuncelle();
 
                 Button btnAl = AltButonlar("⬆ AKTAR (DEPODAN → MARKETE)", 0, RenkYesil);
@@ -338,9 +339,9 @@ namespace RalroRa
                     lv.Invalidate();
                 }
 
-                // Rows already in the basket keep the system amount captured when they were added;
-                // only products scanned after the switch read the newly chosen location.
-                cmbYer.SelectedIndexChanged += (s, e) => { SepetiYenile(); SeciliGosterKutuyaDa(); };
+                // On a switch, rows already in the basket reload their system and counted amounts
+                // from the newly chosen location.
+                cmbYer.SelectedIndexChanged += (s, e) => { foreach (var r in satirlari.Values) { r.SistemStok = SistemStok(r.Urun); r.SayilanStok = r.SistemStok; } SepetiYenile(); SeciliGosterKutuyaDa(true); };
 
                 txtBarkod.KeyDown += (s, e) => {
                     if (e.KeyCode != Keys.Enter) return;
