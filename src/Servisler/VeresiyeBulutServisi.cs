@@ -353,12 +353,12 @@ namespace RalroRa.Servisler
                 return;
             }
 
-            // A movement matches when either its customer ID or its customer name equals this
-            // customer's. The newest 25, ordered by date and then ID, are sent newest first. A
+            // A movement matches when its customer ID equals this customer's. The newest 25,
+            // ordered by date and then ID, are sent newest first. A
             // negative amount (a payment in the ledger) is sent as ODEME and zero or positive (a
             // debt) as BORC, always as an absolute value; for example, -40 becomes ODEME 40.
             var hareketler = MarketVeritabani.Veri.CariHareketler
-                .Where(x => x.MusteriID == m.ID || x.MusteriAdi == m.AdSoyad)
+                .Where(x => x.MusteriID == m.ID)
                 .OrderByDescending(x => x.Tarih)
                 .ThenByDescending(x => x.ID)
                 .Take(25)
