@@ -79,14 +79,14 @@ namespace RalroRa
                 dgv.SuspendLayout();
                 dgv.Rows.Clear();
                 DateTime b1 = dtpBas.Value.Date;
-                // The upper bound is the last second of the end day: an end day D gives D
-                // 23:59:59, so the whole end day is included.
-                DateTime b2 = dtpBit.Value.Date.AddDays(1).AddSeconds(-1);
+                // The upper bound is the start of the day after the end day and is exclusive,
+                // so the whole end day is included.
+                DateTime b2 = dtpBit.Value.Date.AddDays(1);
                 string q = txtAra.Text.Trim();
 
                 // The query stays deferred; each Where below narrows it, and nothing runs until
                 // the foreach.
-                var tumLoglar = MarketVeritabani.Veri.SistemLoglari.Where(x => x.Tarih >= b1 && x.Tarih <= b2);
+                var tumLoglar = MarketVeritabani.Veri.SistemLoglari.Where(x => x.Tarih >= b1 && x.Tarih < b2);
 
                 if (cmbKasiyer.SelectedIndex > 0)
                 {
