@@ -45,10 +45,10 @@ namespace RalroRa
             btnKaydet.FlatAppearance.BorderSize = 0;
             btnKaydet.Click += (s, e) =>
             {
-                // Dots are turned into commas before parsing with the current culture, so under a
+                // Dots are turned into the current culture's decimal separator before parsing, so under a
                 // comma-decimal culture "12.50" becomes "12,50" and reads as 12.50; zero, negative
                 // or unparsable input goes to the warning instead.
-                if (decimal.TryParse(tTutar.Text.Replace(".", ","), out decimal tut) && tut > 0)
+                if (decimal.TryParse(tTutar.Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out decimal tut) && tut > 0)
                 {
                     // Keeps the picked day but takes the time of day from the clock, so picking a
                     // past date at 14:05 stores that date at 14:05.
