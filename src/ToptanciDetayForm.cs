@@ -116,10 +116,10 @@ public class ToptanciDetayForm : Form
 
         // The grid is refreshed only when the child form returns OK, so a cancelled form leaves
         // the view unchanged.
-        bMal.Click += (s, e) => { if (new ToptanciMalAlimForm(top).ShowDialog() == DialogResult.OK) HareketleriGetir(); };
-        bBorc.Click += (s, e) => { if (new ToptanciBorcEkleForm(top).ShowDialog() == DialogResult.OK) HareketleriGetir(); };
-        bOdeme.Click += (s, e) => { if (new ToptanciOdemeForm(top).ShowDialog() == DialogResult.OK) HareketleriGetir(); };
-        bHesapKesim.Click += (s, e) => { if (new ToptanciKartForm(top).ShowDialog() == DialogResult.OK) HareketleriGetir(); };
+        bMal.Click += (s, e) => { using var f = new ToptanciMalAlimForm(top); if (f.ShowDialog() == DialogResult.OK) HareketleriGetir(); };
+        bBorc.Click += (s, e) => { using var f = new ToptanciBorcEkleForm(top); if (f.ShowDialog() == DialogResult.OK) HareketleriGetir(); };
+        bOdeme.Click += (s, e) => { using var f = new ToptanciOdemeForm(top); if (f.ShowDialog() == DialogResult.OK) HareketleriGetir(); };
+        bHesapKesim.Click += (s, e) => { using var f = new ToptanciKartForm(top); if (f.ShowDialog() == DialogResult.OK) HareketleriGetir(); };
         bDuzenle.Click += (s, e) => {
             // With full-row selection, the first selected row is the one acted on.
             if (dgv.SelectedRows.Count == 0) { MessageBox.Show(va.aff.Of()); return; }
