@@ -1,7 +1,7 @@
 /*
  * Records one transaction against a supplier balance, either a cash payment, a bank transfer, or a
  * manually entered purchase invoice. The dialog shows the current Borcumuz and pre-fills the
- * amount with it. On confirm with a positive amount, it lowers Borcumuz by that amount, appends a
+ * amount with it. On confirm with a positive amount, it lowers Borcumuz by that amount (raises it for an invoice), appends a
  * supplier movement with the next free ID, and for the invoice choice also adds a cash-book
  * expense. It then saves the data store and closes with OK. The help label changes its text and
  * colour to match the chosen transaction type.
@@ -10,6 +10,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
+using System.Globalization;
 
 namespace RalroRa
 {
@@ -36,7 +37,7 @@ namespace RalroRa
             Label l2 = new Label() { Text = "İşlem Tutar ₺:", ForeColor = Color.White, Location = new Point(20, 154), AutoSize = true };
             // A positive balance is pre-filled so that paying it off in full needs no typing. A
             // zero or negative balance starts the box at 0.00.
-            TextBox tTutar = new TextBox() { Text = top.Borcumuz > 0 ? top.Borcumuz.ToString("N2") : "0.00", Location = new Point(20, 176), Width = 220, Font = new Font("Consolas", 12F, FontStyle.Bold), BackColor = Color.FromArgb(220, 252, 231) };
+            TextBox tTutar = new TextBox() { Text = top.Borcumuz > 0 ? top.Borcumuz.ToString("0.00", CultureInfo.InvariantCulture) : "0.00", Location = new Point(20, 176), Width = 220, Font = new Font("Consolas", 12F, FontStyle.Bold), BackColor = Color.FromArgb(220, 252, 231) };
             Label l3 = new Label() { Text = "Tarih:", ForeColor = Color.White, Location = new Point(260, 154), AutoSize = true };
             DateTimePicker dtpTarih = new DateTimePicker() { Location = new Point(260, 176), Width = 240, Font = new Font("Segoe UI", 10F), Format = DateTimePickerFormat.Short, Value = DateTime.Now };
 
@@ -65,7 +66,7 @@ namespace RalroRa
             btnOnay.Click += (s, e) => {
                 // Dots become commas before parsing. An invalid, zero or negative amount changes
                 // nothing and only shows a message, leaving the dialog open.
-                if (decimal.TryParse(tTutar.Text.Replace(".", ","), out decimal tutar) && tutar > 0) {
+                if (decimal.TryParse(tTutar.Text.Replace(".", ","), NumberStyles.Number, CultureInfo.GetCultureInfo("tr-TR"), out decimal tutar) && tutar > 0) {
                     // Keeps the picked day but takes the time of day from now. For example,
                     // picking some date at 14:05 stores that date at 14:05.
                     DateTime islemTarihi = dtpTarih.Value.Date.Add(DateTime.Now.TimeOfDay);
@@ -73,7 +74,7 @@ namespace RalroRa
                     // counts as a purchase.
                     string islemTuruAd = cmbIslem.SelectedIndex == 0 ? "Nakit Ödeme" : (cmbIslem.SelectedIndex == 1 ? "Havale/EFT Ödeme" : "Mal Alımı");
 
-                    top.Borcumuz -= tutar;
+                    if (cmbIslem.SelectedIndex == 2) top.Borcumuz += tutar; else top.Borcumuz -= tutar;
                     // The new ID is one above the largest existing ID, or 1 for an empty list. For
                     // example, IDs 3 and 7 give 8, so gaps are never reused. Detay and Aciklama
                     // both receive the same trimmed description.
