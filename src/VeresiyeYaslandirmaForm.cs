@@ -121,7 +121,7 @@ namespace RalroRa
                 {
                     // ShowDialog blocks until the account dialog closes, and the list is then
                     // rebuilt so changed balances and movements show up.
-                    new MusteriCariMerkeziForm(musteri).ShowDialog();
+                    using (var cariForm = new MusteriCariMerkeziForm(musteri)) cariForm.ShowDialog();
                     ListeyiYenile();
                 }
             };
