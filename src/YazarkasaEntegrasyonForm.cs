@@ -116,7 +116,11 @@ namespace RalroRa
                             basarili++;
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        f.OkcDurumNotu = $"OKC Gönderim Hatası: {ex.Message} ({DateTime.Now:dd.MM.yyyy HH:mm:ss})";
+                        lblDurum.ForeColor = Form1.RenkKirmizi; lblDurum.Text = "✘ HATA: " + ex.Message;
+                    }
                 }
                 MarketVeritabani.Kaydet();
                 MessageBox.Show($"{ayAy.Count} çıkmayan fişten {basarili} adedi başarıyla Hugin Yazarkasasına iletildi.", "OKC API Cevap Raporu", MessageBoxButtons.OK, MessageBoxIcon.Information);
