@@ -16,6 +16,17 @@ namespace RalroRa
             this.Height = 35;
             this.Padding = new Padding(5);
             
+            UpdateHoverColor();
+        }
+
+        protected override void OnBackColorChanged(System.EventArgs e)
+        {
+            base.OnBackColorChanged(e);
+            UpdateHoverColor();
+        }
+
+        private void UpdateHoverColor()
+        {
             // Hover efektleri (Küçük bir ton farkı)
             if (BackColor == Color.FromArgb(0, 120, 215)) this.FlatAppearance.MouseOverBackColor = Color.FromArgb(0, 100, 190); // Mavi Hover
             else if (BackColor == Color.FromArgb(46, 204, 113)) this.FlatAppearance.MouseOverBackColor = Color.FromArgb(39, 174, 96); // Yeşil Hover
