@@ -99,7 +99,7 @@ namespace RalroRa
             }
             internal void rt(object s, System.Windows.Forms.DataGridViewCellEventArgs e)
             {
-                var u = rq(); if(u!=null){new MarketUrunForm(u, "").ShowDialog();ro();}
+                var u = rq(); if(u!=null){using (var pencere = new MarketUrunForm(u, "")) pencere.ShowDialog();ro();}
             }
             internal void ru(object s, System.EventArgs e)
             {
@@ -111,11 +111,11 @@ namespace RalroRa
             }
             internal void rw(object s, System.EventArgs e)
             {
-                var u = rq(); if(u!=null){new MarketUrunForm(u, "").ShowDialog();ro();}
+                var u = rq(); if(u!=null){using (var pencere = new MarketUrunForm(u, "")) pencere.ShowDialog();ro();}
             }
             internal void rx(object s, System.EventArgs e)
             {
-                new KategoriYonetimForm().ShowDialog(); ro();
+                using (var pencere = new KategoriYonetimForm()) pencere.ShowDialog(); ro();
             }
             internal void ry(object s, System.EventArgs e)
             {

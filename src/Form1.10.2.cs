@@ -77,7 +77,7 @@ namespace RalroRa
                 {
                     if (!Form1.AktifKullanici.YetkiFiyatIndirim) { Form1.YetkiUyarisi("Kasada Fiyat Değiştirme"); return; }
                     decimal eski = kalem.BirimFiyat;
-                    OzelFiyatDegistirForm f = new OzelFiyatDegistirForm(kalem);
+                    using OzelFiyatDegistirForm f = new OzelFiyatDegistirForm(kalem);
                     if (f.ShowDialog() == DialogResult.OK) { kalem.BirimFiyat = f.YeniFiyat; MarketVeritabani.LogEkle("Özel Fiyat Değişimi", $"{kalem.UrunAdi} fiyatı kasada {eski:N2} ₺ -> {kalem.BirimFiyat:N2} ₺ yapıldı.", "Uyari"); }
                 }
                 else if (colName == "Sil") { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' ({kalem.Miktar} {kalem.Birim} - {kalem.Toplam:N2} ₺) silindi!", "Kritik"); qf.aktifSepet.RemoveAt(sira); }

@@ -98,7 +98,7 @@ namespace RalroRa
                 {
                     return;
                 }
-                if (new FisOdemeTuruDegistirForm(fis).ShowDialog() == DialogResult.OK)
+                using var pencere = new FisOdemeTuruDegistirForm(fis); if (pencere.ShowDialog() == DialogResult.OK)
                 {
                     FisleriListele();
                 }

@@ -59,16 +59,16 @@ namespace RalroRa
                     VeresiyeMusteri s = MarketVeritabani.Veri.Musteriler.FirstOrDefault(x => x.ID == Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value));
                     if (s != null)
                     {
-                        new MusteriCariMerkeziForm(s).ShowDialog();
+                        using (var pencere = new MusteriCariMerkeziForm(s)) pencere.ShowDialog();
                         Listele();
                     }
                 }
             }
-            internal void YaslandirmaAc(object s, EventArgs e) { new VeresiyeYaslandirmaForm().ShowDialog(); Listele(); }
+            internal void YaslandirmaAc(object s, EventArgs e) { using (var pencere = new VeresiyeYaslandirmaForm()) pencere.ShowDialog(); Listele(); }
             internal void MusteriHucreCiftTik(object s, DataGridViewCellEventArgs e) { SeciliMusteriAc(); }
             internal void DetayAc(object s, EventArgs e) { SeciliMusteriAc(); }
             internal void Ara(object s, EventArgs e) { Listele(); }
-            internal void MusteriEkle(object s, EventArgs e) { new MarketMusteriForm(null).ShowDialog(); Listele(); }
+            internal void MusteriEkle(object s, EventArgs e) { using (var pencere = new MarketMusteriForm(null)) pencere.ShowDialog(); Listele(); }
         }
 
     }

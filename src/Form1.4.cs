@@ -353,7 +353,7 @@ namespace RalroRa
                                     "Yeni Ürün Tespit Edildi", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     // barkod-bilinmez ürün ekleme — MarketUrunForm
-                    new MarketUrunForm(null, barkod).ShowDialog();
+                    using (var pencere = new MarketUrunForm(null, barkod)) pencere.ShowDialog();
                     // The license badge and the quick buttons are refreshed after the form closes,
                     // whether or not a product was saved.
                     LisansRozetGuncelle(); // Limit formu kapandı → rozetı tazele

@@ -217,8 +217,8 @@ namespace RalroRa
 
             // Both buttons open the same collection form, with true or false choosing the mode.
             // The ledger reloads after the modal dialog closes, whatever it did.
-            bTah.Click += (s, e) => { new MarketTahsilatForm(m, true).ShowDialog(); YenidenYukle(); };
-            bBor.Click += (s, e) => { new MarketTahsilatForm(m, false).ShowDialog(); YenidenYukle(); };
+            bTah.Click += (s, e) => { using (var pencere = new MarketTahsilatForm(m, true)) pencere.ShowDialog(); YenidenYukle(); };
+            bBor.Click += (s, e) => { using (var pencere = new MarketTahsilatForm(m, false)) pencere.ShowDialog(); YenidenYukle(); };
             bWa.Click += async (s, e) =>
             {
                 // Stays disabled while the sync is awaited, so repeated clicks cannot start
@@ -261,7 +261,7 @@ namespace RalroRa
                 }
             };
 
-            bEdit.Click += (s, e) => { new MarketMusteriForm(m).ShowDialog(); YenidenYukle(); };
+            bEdit.Click += (s, e) => { using (var pencere = new MarketMusteriForm(m)) pencere.ShowDialog(); YenidenYukle(); };
             // Deletes the selected ledger entry after confirmation. It recomputes the stored
             // balance and saves before logging; the removed entry object is still used in the log
             // text.

@@ -87,10 +87,10 @@ namespace RalroRa
                 }
             };
 
-            btnMalAl.Click += (s, e) => { if (new ToptanciMalAlimForm(top).ShowDialog() == DialogResult.OK) yenile(); };
-            btnBorcEkle.Click += (s, e) => { if (new ToptanciBorcEkleForm(top).ShowDialog() == DialogResult.OK) yenile(); };
-            btnOde.Click += (s, e) => { if (new ToptanciOdemeForm(top).ShowDialog() == DialogResult.OK) yenile(); };
-            btnDuzenle.Click += (s, e) => { if (new ToptanciKartForm(top).ShowDialog() == DialogResult.OK) yenile(); };
+            btnMalAl.Click += (s, e) => { using var pencere = new ToptanciMalAlimForm(top); if (pencere.ShowDialog() == DialogResult.OK) yenile(); };
+            btnBorcEkle.Click += (s, e) => { using var pencere = new ToptanciBorcEkleForm(top); if (pencere.ShowDialog() == DialogResult.OK) yenile(); };
+            btnOde.Click += (s, e) => { using var pencere = new ToptanciOdemeForm(top); if (pencere.ShowDialog() == DialogResult.OK) yenile(); };
+            btnDuzenle.Click += (s, e) => { using var pencere = new ToptanciKartForm(top); if (pencere.ShowDialog() == DialogResult.OK) yenile(); };
             
             btnSatirSil.Click += (s, e) => {
                 if (dgv.SelectedRows.Count == 0) { MessageBox.Show("Lütfen tablodan silinecek işlem satırını seçin!"); return; }

@@ -41,7 +41,7 @@ namespace RalroRa
             dgv.Columns.Add("Bakiye", "Güncel Borç"); dgv.Columns["Bakiye"].FillWeight = 80;
             dgv.Columns.Add(new DataGridViewButtonColumn { Name = "Whatsapp", HeaderText = "Hatırlatma", Text = "💬 WhatsApp", UseColumnTextForButtonValue = true, FillWeight = 75, FlatStyle = FlatStyle.Flat });
             dgv.CellContentClick += (s, e) => { if (e.RowIndex < 0) return; if (dgv.Columns[e.ColumnIndex].Name == "Whatsapp") { int id = Convert.ToInt32(dgv.Rows[e.RowIndex].Cells["ID"].Value); var m = MarketVeritabani.Veri.Musteriler.FirstOrDefault(x => x.ID == id); if (m != null) { int gecen; int.TryParse(new string((dgv.Rows[e.RowIndex].Cells["GecenGun"].Value?.ToString() ?? "0").Where(char.IsDigit).ToArray()), out gecen); VadeHatirlatmaGonder(m, gecen); } } };
-            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex < 0) return; int id = Convert.ToInt32(dgv.Rows[e.RowIndex].Cells["ID"].Value); var m = MarketVeritabani.Veri.Musteriler.FirstOrDefault(x => x.ID == id); if (m != null) { new MusteriCariMerkeziForm(m).ShowDialog(); Listele(); } };
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex < 0) return; int id = Convert.ToInt32(dgv.Rows[e.RowIndex].Cells["ID"].Value); var m = MarketVeritabani.Veri.Musteriler.FirstOrDefault(x => x.ID == id); if (m != null) { using (var pencere = new MusteriCariMerkeziForm(m)) pencere.ShowDialog(); Listele(); } };
             txtAra.TextChanged += (s, e) => Listele();
             btnTumu.Click += (s, e) => { aktifFiltre = "TUMU"; Listele(); };
             btn30.Click += (s, e) => { aktifFiltre = "30GUN"; Listele(); };
