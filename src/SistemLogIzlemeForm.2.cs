@@ -83,7 +83,7 @@ namespace RalroRa
         {
             dgv.SuspendLayout();
             dgv.Rows.Clear();
-            var filtrelenmis = MarketVeritabani.Veri.SistemLoglari.Where(x => x.Tarih >= dtpBas.Value.Date && x.Tarih <= dtpBit.Value.Date.AddDays(1).AddSeconds(-1));
+            var filtrelenmis = MarketVeritabani.Veri.SistemLoglari.Where(x => x.Tarih >= dtpBas.Value.Date && x.Tarih < dtpBit.Value.Date.AddDays(1));
 
             // 1. Kasiyer Filtresi
             if (cmbKasiyer.SelectedIndex > 0) {
