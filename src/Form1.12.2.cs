@@ -119,6 +119,7 @@ namespace RalroRa
                 decimal brutKar = fisler.Sum(x => x.NetKar);
                 sonNetKar = brutKar - sonGider;
 
+                foreach (Control eskiKart in tlpKartlar.Controls.Cast<Control>().ToArray()) eskiKart.Dispose();
                 tlpKartlar.Controls.Clear();
                 tlpKartlar.Controls.Add(form.OzetKart("💵 NAKİT KASA (ÇEKMECE)", $"{sonNetKasa:N2} ₺", $"Satış: {sonNakitSatis:N2} | Tahsilat: +{nakitTahsilat:N2}", Form1.RenkYesil), 0, 0);
                 tlpKartlar.Controls.Add(form.OzetKart("💳 KREDİ KARTI (POS)", $"{sonKartSatis:N2} ₺", $"Tahsilat Kart: +{kartTahsilat:N2}", Form1.RenkAktifTab), 1, 0);
