@@ -12,6 +12,8 @@ namespace RalroRa
     {
         private sealed partial class ZRaporuSayfasi
         {
+            private static readonly Font satirFontu95 = new Font("Segoe UI", 9.5f, FontStyle.Bold), satirFontu9 = new Font("Segoe UI", 9f, FontStyle.Bold);
+
             internal void RaporuYenile()
             {
                 DateTime baslangic = dtpBas.Value.Date;
@@ -164,9 +166,9 @@ namespace RalroRa
                     int satir = dgvUrunToplam.Rows.Add(urun.UrunAdi, $"{urun.ToplamMiktar:0.###} {urun.Birim}", $"{urun.ToplamTutar:N2} ₺");
                     var hucreler = dgvUrunToplam.Rows[satir].Cells;
                     hucreler[va.aff.dz()].Style.ForeColor = Color.FromArgb(37, 99, 235);
-                    hucreler[va.aff.dz()].Style.Font = new Font("Segoe UI", 9.5f, FontStyle.Bold);
+                    hucreler[va.aff.dz()].Style.Font = satirFontu95;
                     hucreler[va.aff.Ea()].Style.ForeColor = Form1.RenkYesil;
-                    hucreler[va.aff.Ea()].Style.Font = new Font("Segoe UI", 9f, FontStyle.Bold);
+                    hucreler[va.aff.Ea()].Style.Font = satirFontu9;
                 }
 
                 decimal adetToplami = urunSatirlari
@@ -192,7 +194,7 @@ namespace RalroRa
                         var hucreler = dgv.Rows[satir].Cells;
                         hucreler["Grup"].Style.ForeColor = Form1.RenkMor;
                         hucreler["Miktar"].Style.ForeColor = Color.FromArgb(37, 99, 235);
-                        hucreler["Miktar"].Style.Font = new Font("Segoe UI", 9.5f, FontStyle.Bold);
+                        hucreler["Miktar"].Style.Font = satirFontu95;
                         hucreler["EkBilgi"].Style.ForeColor = Form1.RenkYesil;
                     }
                 }
@@ -222,7 +224,7 @@ namespace RalroRa
                         var hucreler = dgv.Rows[satir].Cells;
                         hucreler["Grup"].Style.ForeColor = Color.FromArgb(13, 148, 136);
                         hucreler["Miktar"].Style.ForeColor = Color.FromArgb(37, 99, 235);
-                        hucreler["Miktar"].Style.Font = new Font("Segoe UI", 9f, FontStyle.Bold);
+                        hucreler["Miktar"].Style.Font = satirFontu9;
                         hucreler["EkBilgi"].Style.ForeColor = Form1.RenkYesil;
                     }
                 }
