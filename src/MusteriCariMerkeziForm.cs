@@ -91,10 +91,9 @@ namespace RalroRa
             void YenidenYukle()
             {
                 dgv.Rows.Clear();
-                // Matches entries by ID or by exact name, so entries whose MusteriAdi equals this
-                // name are included even under another customer ID. Ordering by date, then ID,
-                // gives a stable chronological order, which the running balance depends on.
-                var hr = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == m.ID || x.MusteriAdi == m.AdSoyad).OrderBy(x => x.Tarih).ThenBy(x => x.ID).ToList();
+                // Matches entries by customer ID. Ordering by date, then ID, gives a stable
+                // chronological order, which the running balance depends on.
+                var hr = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == m.ID).OrderBy(x => x.Tarih).ThenBy(x => x.ID).ToList();
                 decimal totalDebit = 0, totalCredit = 0, runningBalance = 0;
                 var processed = new System.Collections.Generic.List<(CariHareket h, decimal netAmount, decimal balance)>();
 
@@ -164,11 +163,11 @@ namespace RalroRa
                                 ev.Graphics.DrawString(m1, fs, Brushes.DimGray, new RectangleF(10, y, w-10, 30)); y += 22;
                             }
                             using (Pen p = new Pen(Color.Black){DashStyle=System.Drawing.Drawing2D.DashStyle.Dash}) ev.Graphics.DrawLine(p, 10, y, w, y); y+=6;
-                            ev.Graphics.DrawString("Bu rapor bilgilendirme amaçlıdır.", new Font("Segoe UI", 8f, FontStyle.Italic), Brushes.Gray, 70, y);
+                            using (Font f4 = new Font("Segoe UI", 8f, FontStyle.Italic)) ev.Graphics.DrawString("Bu rapor bilgilendirme amaçlıdır.", f4, Brushes.Gray, 70, y);
                         }
                     };
                     using (PrintPreviewDialog ppd = new PrintPreviewDialog { Document = pd, Width = 450, Height = 650 }) ppd.ShowDialog();
-                } catch {} };
+                } catch (Exception ex) { MessageBox.Show("Ekstre yazdırılamadı: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error); } };
 
             // Writes the log entry before removing anything, so the customer's name and final
             // balance are still available to record.
@@ -187,9 +186,9 @@ namespace RalroRa
                 // gives +50, and with 150 typed gives -50. Identical totals stop here with a
                 // notice.
                 decimal typedTotal = MarketVeritabani.GuvenliTutarOku(input); decimal diff = Math.Round(typedTotal - m.Bakiye, 2); if (diff == 0) { MessageBox.Show("Hesaptaki tutar ile girilen tutar aynı olduğu için borçlandırılmadı.", "Bildiri", MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
-                // The note box is not checked, so a cancelled or empty note still records the
-                // entry. The description keeps both the old and the new totals for reference.
-                string entryNote = Microsoft.VisualBasic.Interaction.InputBox("Yapılan amprik işlemin koşullarını, ticari hatlarını (Örn: Toptan Mal Teslimi - Talep Mal Alımı) gibi açıklamaları elle ekleyin.", "Gelir Türü: (zorunlu)", "Yeni Alım Ekleme"); string dString = $"{entryNote} (₺{m.Bakiye:N2} -> ₺{typedTotal:N2})"; MarketVeritabani.CariHareketEkle(m.ID, m.AdSoyad, "Bakiye Düzeltme", dString, diff, Form1.AktifKullanici.AdSoyad);
+                // A cancelled or empty note records nothing. The description keeps both the old
+                // and the new totals for reference.
+                string entryNote = Microsoft.VisualBasic.Interaction.InputBox("Yapılan amprik işlemin koşullarını, ticari hatlarını (Örn: Toptan Mal Teslimi - Talep Mal Alımı) gibi açıklamaları elle ekleyin.", "Gelir Türü: (zorunlu)", "Yeni Alım Ekleme"); if (entryNote == "") return; string dString = $"{entryNote} (₺{m.Bakiye:N2} -> ₺{typedTotal:N2})"; MarketVeritabani.CariHareketEkle(m.ID, m.AdSoyad, "Bakiye Düzeltme", dString, diff, Form1.AktifKullanici.AdSoyad);
                 string logUN = "Borç"; MarketVeritabani.LogEkle(logUN, $"{m.AdSoyad}" + " hesabına " + $"{typedTotal:N2}" + "₺ borç kapatıldı. (Son Durum: " + $"{diff:N2}₺)", "Cari");
                 YenidenYukle(); MessageBox.Show($"{"Cari borç girişi tamamlandı. Son Borç:"} {m.Bakiye:N2} ₺", "-", MessageBoxButtons.OK, MessageBoxIcon.Information); };
 
@@ -239,7 +238,7 @@ namespace RalroRa
                     string link = null;
                     // Sends the 25 newest entries. Negative amounts are labelled ALACAK and others
                     // BORÇ, and IslemTuru is used as the description when Aciklama is blank.
-                    var hareketler = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == m.ID || x.MusteriAdi == m.AdSoyad).OrderByDescending(x => x.Tarih).ThenByDescending(x => x.ID).Take(25)
+                    var hareketler = MarketVeritabani.Veri.CariHareketler.Where(x => x.MusteriID == m.ID).OrderByDescending(x => x.Tarih).ThenByDescending(x => x.ID).Take(25)
                         .Select(h => new RalroRa.Servisler.VeresiyeHareketDto { Tarih = h.Tarih.ToString("dd.MM.yyyy HH:mm"), Tip = h.Tutar < 0 ? "ALACAK" : "BORÇ", Tutar = Math.Abs(h.Tutar), Aciklama = string.IsNullOrWhiteSpace(h.Aciklama) ? h.IslemTuru : h.Aciklama, FisDetay = h.IslemTuru }).ToList();
                     var sync = await RalroRa.Servisler.VeresiyeBulutServisi.SenkronizeEtAsync(m.ID.ToString(), m.AdSoyad, m.Telefon ?? "-", m.Bakiye, hareketler);
                     // The link is appended only when the sync succeeds and returns one. Otherwise

@@ -70,7 +70,7 @@ namespace RalroRa
                 .Where(m => string.IsNullOrEmpty(q) || m.AdSoyad.ToLower().Contains(q) || m.Telefon.Contains(q))
                 .Select(m =>
                 {
-                    var sonHareket = MarketVeritabani.Veri.CariHareketler.Where(h => h.MusteriID == m.ID || h.MusteriAdi == m.AdSoyad).OrderByDescending(h => h.Tarih).ThenByDescending(h => h.ID).FirstOrDefault();
+                    var sonHareket = MarketVeritabani.Veri.CariHareketler.Where(h => h.MusteriID == m.ID).OrderByDescending(h => h.Tarih).ThenByDescending(h => h.ID).FirstOrDefault();
                     DateTime sonTarih = sonHareket?.Tarih ?? DateTime.Today;
                     int gun = Math.Max(0, (int)(DateTime.Today - sonTarih.Date).TotalDays);
                     string dilim = gun >= 60 ? "🚨 60+ Gün (Riskli)" : (gun >= 30 ? "⚠️ 30-59 Gün (Gecikmiş)" : (gun >= 15 ? "🕒 15-29 Gün (Takip)" : "✅ 0-14 Gün (Yeni)"));

@@ -162,11 +162,11 @@ namespace RalroRa
                 .Where(m => string.IsNullOrEmpty(q) || m.AdSoyad.ToLower().Contains(q) || m.Telefon.Contains(q))
                 .Select(m =>
                 {
-                    // A movement counts if it has the customer's ID or the exact same full name.
+                    // A movement counts if it has the customer's ID.
                     // The newest Tarih wins, and ties go to the highest movement ID. All movements
                     // are scanned once per customer.
                     var son = MarketVeritabani.Veri.CariHareketler
-                        .Where(h => h.MusteriID == m.ID || h.MusteriAdi == m.AdSoyad)
+                        .Where(h => h.MusteriID == m.ID)
                         .OrderByDescending(h => h.Tarih)
                         .ThenByDescending(h => h.ID)
                         .FirstOrDefault();
