@@ -79,8 +79,10 @@ namespace RalroRa
         public static void VeritabaniYolunuDegistir(string yeniYol)
         {
             if (string.IsNullOrWhiteSpace(yeniYol)) return;
-            DosyaYolu = Path.GetFullPath(yeniYol);
-            try { File.WriteAllText(CfgYolu, DosyaYolu, Encoding.UTF8); } catch { }
+            string yol = Path.GetFullPath(yeniYol);
+            try { File.WriteAllText(CfgYolu, yol, Encoding.UTF8); }
+            catch (Exception ex) { MessageBox.Show("Veritabanı yolu kaydedilemedi: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
+            DosyaYolu = yol;
             Yukle();
         }
 
