@@ -126,6 +126,20 @@ namespace RalroRa.Tests
             Assert.Equal(300m, m.KrediLimiti);
         }
 
+        [Fact]
+        public void Musteri_karti_okunamayan_devir_borcunda_uyarir_borcu_silmez()
+        {
+            var v = TestOrtami.TemizVeri();
+            var m = Musteri(v, 1, "Ayşe Yılmaz", 80, 100);
+            var gorulen = CariAdimlari.Pencerede(() => new MarketMusteriForm(m), f =>
+            {
+                CariAdimlari.Kutular(f)[3].Text = "1.234,50";
+                CariAdimlari.KaydetDugmesi(f).PerformClick();
+            });
+            Assert.Contains(gorulen, g => g.StartsWith("Geçersiz Değer"));
+            Assert.Equal(80m, m.Bakiye);
+        }
+
         // ---------------------------------------------------------------- cari hesap penceresi
 
         [Fact]
@@ -137,6 +151,9 @@ namespace RalroRa.Tests
                 Musteri(v, 1, "Ayşe Yılmaz");
                 MarketVeritabani.CariHareketEkle(1, "Ayşe Yılmaz", "Veresiye Satış", "F1 nolu satış fişi", 200m, "Kasa");
                 MarketVeritabani.CariHareketEkle(1, "Ayşe Yılmaz", "Nakit Tahsilat", "Cari Tahsilat", -50m, "Kasa");
+                // Aynı adlı başka bir müşterinin hareketi bu hesaba karışmaz.
+                Musteri(v, 2, "Ayşe Yılmaz");
+                MarketVeritabani.CariHareketEkle(2, "Ayşe Yılmaz", "Veresiye Satış", "F2 nolu satış fişi", 70m, "Kasa");
             }, f =>
             {
                 var dgv = CariAdimlari.Tablo(f, "AdSoyad");

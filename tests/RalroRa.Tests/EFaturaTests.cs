@@ -92,6 +92,15 @@ namespace RalroRa.Tests
             }
         }
 
+        [Fact]
+        public void JsonYanit_FaturaDizisindeKalemleriOkur()
+        {
+            var m = typeof(EForm).GetMethod("YanitAyristir", BindingFlags.NonPublic | BindingFlags.Static);
+            var kalemler = (IList)m.Invoke(null, new object[] { "{\"faturalar\":[{\"id\":\"F1\",\"kalemler\":[{\"barkod\":\"111\",\"urunAdi\":\"Çay\",\"miktar\":2,\"birimFiyat\":12.5}]},{\"id\":\"F2\",\"kalemler\":[{\"barkod\":\"222\",\"urunAdi\":\"Şeker\",\"miktar\":1,\"birimFiyat\":30}]}]}" });
+            Assert.Equal(new[] { "111", "222" }, kalemler.Cast<object>().Select(k => (string)Al(k, "Barkod")));
+            Assert.Equal(12.5m, Al(kalemler[0], "AlisFiyat"));
+        }
+
         private static EForm.EntegrasyonKapsami Kapsam(decimal oran)
         {
             var dgv = new DataGridView { AllowUserToAddRows = false };

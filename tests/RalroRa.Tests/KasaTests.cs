@@ -152,8 +152,12 @@ namespace RalroRa.Tests
                 Okut(f, Ayran);
                 Dugme(f, "⏸️ Beklet").PerformClick();
                 Assert.Empty(Sepet(f));
+                Okut(f, Sut);
                 Alan<Button>(f, "btnBekleyenCagir").PerformClick();
                 Assert.Equal(Ayran, Assert.Single(Sepet(f)).Barkod);
+                // Çağırırken kasadaki sepet kaybolmaz, sıraya girer.
+                Alan<Button>(f, "btnBekleyenCagir").PerformClick();
+                Assert.Equal(Sut, Assert.Single(Sepet(f)).Barkod);
             });
         }
 

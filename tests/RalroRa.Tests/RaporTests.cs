@@ -245,10 +245,20 @@ namespace RalroRa.Tests
                 Dugme(icerik, va.aff.dW()).PerformClick();
                 zamanlayici.Stop();
                 sonra = NetToplam(icerik);
+                // Binlik ayırıcılı tutar: "1.000" bin liradır.
+                zamanlayici = TestOrtami.PencereleriYanitla(null, f =>
+                {
+                    if (f.Text != "Kasa Gider Çıkışı") return;
+                    TestOrtami.TumKontroller(f).OfType<TextBox>().Single(t => t.Text == "100").Text = "1.000";
+                    Dugme(f, "✓ GİDERİ KASADAN DÜŞ").PerformClick();
+                });
+                Dugme(icerik, va.aff.dW()).PerformClick();
+                zamanlayici.Stop();
             });
             Assert.StartsWith("NAKİT KASA: 95,00₺", once);
             Assert.StartsWith("NAKİT KASA: 20,00₺", sonra);
             Assert.Contains(MarketVeritabani.Veri.CariHareketler, h => h.IslemTuru == "Kasa Gider Çıkışı" && h.Aciklama == "Günlük Market Gideri" && Math.Abs(h.Tutar) == 75);
+            Assert.Contains(MarketVeritabani.Veri.CariHareketler, h => h.IslemTuru == "Kasa Gider Çıkışı" && Math.Abs(h.Tutar) == 1000);
         }
 
         // ---- personel ----

@@ -262,6 +262,21 @@ namespace RalroRa.Tests
         }
 
         [Fact]
+        public void Stok_sayimi_yer_degisince_sepetteki_satirlar_yeni_yerin_stogunu_okur()
+        {
+            var veri = TestOrtami.TemizVeri(); veri.Urunler.Clear();
+            var cay = Urun(veri, 3, "Çay", 25m, 10); cay.DepoStok = 20;
+            CariAdimlari.Pencerede(() => new Form1.StokSayimForm(), f =>
+            {
+                var barkod = CariAdimlari.Kutular(f).First(t => t.Width == 340);
+                barkod.Text = cay.Barkod; Enter(barkod);
+                TestOrtami.TumKontroller(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                CariAdimlari.Dugme(f, "💾").PerformClick();
+            }, Evet);
+            Assert.Equal(20m, cay.DepoStok); Assert.Equal(10m, cay.StokMiktari);
+        }
+
+        [Fact]
         public void Hizli_fiyat_barkodla_urun_degistirir_fiyat_ve_stogu_yazar()
         {
             var veri = TestOrtami.TemizVeri(); veri.Urunler.Clear();
