@@ -24,55 +24,55 @@ namespace RalroRa
     public partial class Form1 : Form
     {
 
-        private sealed class aj
+        private sealed class KasaKapsami
         {
-            public Form1 qf;
+            public Form1 form;
             public System.Windows.Forms.FlowLayoutPanel flpKategoriler;
 
-            internal void qg(object s, System.EventArgs e)
+            internal void UrunBul(object s, System.EventArgs e)
             {
-                qf.PosUrunBulRehberiAc();
+                form.PosUrunBulRehberiAc();
             }
-            internal void qh(object s, System.EventArgs e)
+            internal void FiyatGor(object s, System.EventArgs e)
             {
-                qf.FiyatGorAc();
+                form.FiyatGorAc();
             }
-            internal void qi(object s, System.EventArgs e)
+            internal void IadeModuDegistir(object s, System.EventArgs e)
             {
                 if (!Form1.AktifKullanici.YetkiIadeAlma)
                 {
                     Form1.YetkiUyarisi("Satış İade Alma");
                     return;
                 }
-                qf.posIadeModu = !qf.posIadeModu;
-                qf.btnIadeModu.Text = qf.posIadeModu ? "⚠️ İADE: AÇIK" : "↩️ İADE: KAPALI";
-                qf.btnIadeModu.BackColor = qf.posIadeModu ? Form1.RenkKirmizi : Color.FromArgb(71, 85, 105);
-                qf.PosSepetGuncelle("");
-                qf.txtBarkodGiris.Focus();
+                form.posIadeModu = !form.posIadeModu;
+                form.btnIadeModu.Text = form.posIadeModu ? "⚠️ İADE: AÇIK" : "↩️ İADE: KAPALI";
+                form.btnIadeModu.BackColor = form.posIadeModu ? Form1.RenkKirmizi : Color.FromArgb(71, 85, 105);
+                form.PosSepetGuncelle("");
+                form.txtBarkodGiris.Focus();
             }
-            internal void qj(object s, System.EventArgs e)
+            internal void Beklet(object s, System.EventArgs e)
             {
-                qf.MusteriBeklet();
+                form.MusteriBeklet();
             }
-            internal void qk(object s, System.EventArgs e)
+            internal void BekleyeniCagir(object s, System.EventArgs e)
             {
-                qf.BekleyenMusteriCagir();
+                form.BekleyenMusteriCagir();
             }
-            internal void ql(object s, System.EventArgs e)
+            internal void CekmeceAc(object s, System.EventArgs e)
             {
                 MarketVeritabani.LogEkle("Çekmece Açıldı", "Kasa para çekmecesi manuel olarak açıldı.", "Uyari");
                 Form1.ParaCekmecesiAc();
-                qf.txtBarkodGiris.Focus();
+                form.txtBarkodGiris.Focus();
             }
-            internal void qm(object s, System.Windows.Forms.DataGridViewCellEventArgs e)
+            internal void SepetHucresiTiklandi(object s, System.Windows.Forms.DataGridViewCellEventArgs e)
             {
-                if (e.RowIndex < 0 || e.RowIndex >= qf.aktifSepet.Count) return;
+                if (e.RowIndex < 0 || e.RowIndex >= form.aktifSepet.Count) return;
                 // Tablo sepeti tersten listeler (en son eklenen üstte): satır numarası sepette sondan sayılır.
-                int sira = qf.aktifSepet.Count - 1 - e.RowIndex;
-                SepetKalemi kalem = qf.aktifSepet[sira];
-                string colName = qf.dgvPosSepet.Columns[e.ColumnIndex].Name;
+                int sira = form.aktifSepet.Count - 1 - e.RowIndex;
+                SepetKalemi kalem = form.aktifSepet[sira];
+                string colName = form.dgvPosSepet.Columns[e.ColumnIndex].Name;
                 if (colName == "Artir") { kalem.Miktar += 1m; }
-                else if (colName == "Azalt") { if (kalem.Miktar > 1m) kalem.Miktar -= 1m; else { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' miktar azaltılarak silindi.", "Uyari"); qf.aktifSepet.RemoveAt(sira); } }
+                else if (colName == "Azalt") { if (kalem.Miktar > 1m) kalem.Miktar -= 1m; else { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' miktar azaltılarak silindi.", "Uyari"); form.aktifSepet.RemoveAt(sira); } }
                 else if (colName == "Fiyat")
                 {
                     if (!Form1.AktifKullanici.YetkiFiyatIndirim) { Form1.YetkiUyarisi("Kasada Fiyat Değiştirme"); return; }
@@ -80,96 +80,96 @@ namespace RalroRa
                     using OzelFiyatDegistirForm f = new OzelFiyatDegistirForm(kalem);
                     if (f.ShowDialog() == DialogResult.OK) { kalem.BirimFiyat = f.YeniFiyat; MarketVeritabani.LogEkle("Özel Fiyat Değişimi", $"{kalem.UrunAdi} fiyatı kasada {eski:N2} ₺ -> {kalem.BirimFiyat:N2} ₺ yapıldı.", "Uyari"); }
                 }
-                else if (colName == "Sil") { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' ({kalem.Miktar} {kalem.Birim} - {kalem.Toplam:N2} ₺) silindi!", "Kritik"); qf.aktifSepet.RemoveAt(sira); }
-                qf.PosSepetGuncelle(""); qf.txtBarkodGiris.Focus();
+                else if (colName == "Sil") { MarketVeritabani.LogEkle("Sepetten Ürün İptali", $"Sepetteki '{kalem.UrunAdi}' ({kalem.Miktar} {kalem.Birim} - {kalem.Toplam:N2} ₺) silindi!", "Kritik"); form.aktifSepet.RemoveAt(sira); }
+                form.PosSepetGuncelle(""); form.txtBarkodGiris.Focus();
             }
-            internal void qn(object s, System.Windows.Forms.KeyEventArgs e)
+            internal void BarkodTusaBasildi(object s, System.Windows.Forms.KeyEventArgs e)
             {
-                if (e.KeyCode == Keys.Enter && !string.IsNullOrWhiteSpace(qf.txtBarkodGiris.Text)) { e.SuppressKeyPress = true; qf.BarkodIsleVeSepeteAt(qf.txtBarkodGiris.Text.Trim()); qf.txtBarkodGiris.Clear(); qf.txtBarkodGiris.Focus(); }
+                if (e.KeyCode == Keys.Enter && !string.IsNullOrWhiteSpace(form.txtBarkodGiris.Text)) { e.SuppressKeyPress = true; form.BarkodIsleVeSepeteAt(form.txtBarkodGiris.Text.Trim()); form.txtBarkodGiris.Clear(); form.txtBarkodGiris.Focus(); }
             }
-            internal void qo(object s, System.EventArgs e)
+            internal void AlinanParaDegisti(object s, System.EventArgs e)
             {
-                qf.ParaUstuHesapla();
+                form.ParaUstuHesapla();
             }
-            internal void qp(object s, System.EventArgs e)
+            internal void SepetiYenile(object s, System.EventArgs e)
             {
-                qf.PosSepetGuncelle("");
+                form.PosSepetGuncelle("");
             }
-            internal void qq(object s, System.EventArgs e)
+            internal void MuhtelifTutarEkle(object s, System.EventArgs e)
             {
                 string tutar = Interaction.InputBox("Barkodsuz / Muhtelif satış tutarı (₺):", "Muhtelif Satış", "25");
-                if (decimal.TryParse(tutar.Replace(".", ","), out decimal t) && t > 0) { qf.aktifSepet.Add(new SepetKalemi {UrunID=0, Barkod="MUHTELIF", UrunAdi="Muhtelif Reyon Ürünü", Birim="Adet", Miktar=1, AlisFiyati=t*0.75m, BirimFiyat=t, SatisKdvOrani=1}); qf.PosSepetGuncelle(""); }
-                qf.txtBarkodGiris.Focus();
+                if (decimal.TryParse(tutar.Replace(".", ","), out decimal t) && t > 0) { form.aktifSepet.Add(new SepetKalemi {UrunID=0, Barkod="MUHTELIF", UrunAdi="Muhtelif Reyon Ürünü", Birim="Adet", Miktar=1, AlisFiyati=t*0.75m, BirimFiyat=t, SatisKdvOrani=1}); form.PosSepetGuncelle(""); }
+                form.txtBarkodGiris.Focus();
             }
-            internal System.Windows.Forms.Button qr(string m, decimal t, Color r)
+            internal System.Windows.Forms.Button HizliNakitDugmesi(string metin, decimal tutar, Color renk)
             {
-                var b = qf.GridButon(m, r); b.Click += (s, e) => { qf.txtAlinanPara.Text = t == -1 ? qf.NetSepetTutari().ToString("0.##") : t.ToString(); qf.txtBarkodGiris.Focus(); }; return b;
+                var b = form.GridButon(metin, renk); b.Click += (s, e) => { form.txtAlinanPara.Text = tutar == -1 ? form.NetSepetTutari().ToString("0.##") : tutar.ToString(); form.txtBarkodGiris.Focus(); }; return b;
             }
-            internal void qs(object s, System.EventArgs e)
+            internal void SepetiTemizle(object s, System.EventArgs e)
             {
-                if (qf.aktifSepet.Count > 0) MarketVeritabani.LogEkle("Komple Sepet Temizleme", $"{qf.aktifSepet.Count} çeşit ürün bulunan ({qf.NetSepetTutari():N2} ₺ tutarlı) sepet tamamen silindi!", "Kritik");
-                qf.aktifSepet.Clear(); qf.txtIskonto.Text="0"; qf.txtAlinanPara.Text="0"; qf.PosSepetGuncelle(""); qf.txtBarkodGiris.Focus();
+                if (form.aktifSepet.Count > 0) MarketVeritabani.LogEkle("Komple Sepet Temizleme", $"{form.aktifSepet.Count} çeşit ürün bulunan ({form.NetSepetTutari():N2} ₺ tutarlı) sepet tamamen silindi!", "Kritik");
+                form.aktifSepet.Clear(); form.txtIskonto.Text="0"; form.txtAlinanPara.Text="0"; form.PosSepetGuncelle(""); form.txtBarkodGiris.Focus();
             }
-            internal void qt(object s, System.EventArgs e)
+            internal void FisYazdirDegisti(object s, System.EventArgs e)
             {
-                MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir = qf.chkPosFisYazdir.Checked; MarketVeritabani.Kaydet(); qf.txtBarkodGiris.Focus();
+                MarketVeritabani.Veri.SatisSonrasiOtomatikFisYazdir = form.chkPosFisYazdir.Checked; MarketVeritabani.Kaydet(); form.txtBarkodGiris.Focus();
             }
-            internal System.Windows.Forms.Button qu(string b, Color r, System.EventHandler t)
+            internal System.Windows.Forms.Button OdemeDugmesi(string metin, Color renk, System.EventHandler tiklaninca)
             {
-                var x = qf.GridButon(b, r); x.Font = new Font("Segoe UI", 9.5f, System.Drawing.FontStyle.Bold); x.Click += t; return x;
+                var b = form.GridButon(metin, renk); b.Font = new Font("Segoe UI", 9.5f, System.Drawing.FontStyle.Bold); b.Click += tiklaninca; return b;
             }
-            internal void qv(object s, System.EventArgs e)
+            internal void NakitOde(object s, System.EventArgs e)
             {
-                qf.PosSatisTamamla("Nakit");
+                form.PosSatisTamamla("Nakit");
             }
-            internal void qw(object s, System.EventArgs e)
+            internal void KartlaOde(object s, System.EventArgs e)
             {
-                qf.PosSatisTamamla("Kredi Kartı");
+                form.PosSatisTamamla("Kredi Kartı");
             }
-            internal void qx(object s, System.EventArgs e)
+            internal void VeresiyeYaz(object s, System.EventArgs e)
             {
-                qf.PosSatisTamamla("Veresiye");
+                form.PosSatisTamamla("Veresiye");
             }
-            internal void qy(object s, System.EventArgs e)
+            internal void ParcaliOde(object s, System.EventArgs e)
             {
-                qf.ParcaliOdemeAc();
+                form.ParcaliOdemeAc();
             }
         }
 
-        private sealed class ak
+        private sealed class CarpanKapsami
         {
-            public string c;
-            public Form1.aj qz;
+            public string carpan;
+            public Form1.KasaKapsami kasa;
 
-            internal void ra(object s, System.EventArgs e)
+            internal void Tiklandi(object s, System.EventArgs e)
             {
-                qz.qf.txtBarkodGiris.Text = c; qz.qf.txtBarkodGiris.Focus(); qz.qf.txtBarkodGiris.SelectionStart = qz.qf.txtBarkodGiris.Text.Length;
+                kasa.form.txtBarkodGiris.Text = carpan; kasa.form.txtBarkodGiris.Focus(); kasa.form.txtBarkodGiris.SelectionStart = kasa.form.txtBarkodGiris.Text.Length;
             }
         }
 
-        private sealed class al
+        private sealed class KategoriKapsami
         {
             public string kat;
-            public Form1.aj rb;
+            public Form1.KasaKapsami kasa;
 
-            internal void rc(object s, System.EventArgs e)
+            internal void Tiklandi(object s, System.EventArgs e)
             {
-                rb.qf.seciliKategori = kat;
-                foreach (System.Windows.Forms.Control c in rb.flpKategoriler.Controls) { c.BackColor = c.Text == kat ? Form1.RenkAktifTab : Color.FromArgb(226, 232, 240); c.ForeColor = c.Text == kat ? Color.White : Form1.RenkYaziKoyu; }
-                rb.qf.PluVitrinDoldur();
-                rb.qf.txtBarkodGiris.Focus();
+                kasa.form.seciliKategori = kat;
+                foreach (System.Windows.Forms.Control c in kasa.flpKategoriler.Controls) { c.BackColor = c.Text == kat ? Form1.RenkAktifTab : Color.FromArgb(226, 232, 240); c.ForeColor = c.Text == kat ? Color.White : Form1.RenkYaziKoyu; }
+                kasa.form.PluVitrinDoldur();
+                kasa.form.txtBarkodGiris.Focus();
             }
         }
 
-        private sealed class am
+        private sealed class HizliNakitKapsami
         {
-            public decimal t;
-            public Form1.aj rd;
+            public decimal tutar;
+            public Form1.KasaKapsami kasa;
 
-            internal void re(object s, System.EventArgs e)
+            internal void Tiklandi(object s, System.EventArgs e)
             {
-                rd.qf.txtAlinanPara.Text = t == -1 ? rd.qf.NetSepetTutari().ToString("0.##") : t.ToString();
-                rd.qf.txtBarkodGiris.Focus();
+                kasa.form.txtAlinanPara.Text = tutar == -1 ? kasa.form.NetSepetTutari().ToString("0.##") : tutar.ToString();
+                kasa.form.txtBarkodGiris.Focus();
             }
         }
 

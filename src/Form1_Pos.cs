@@ -11,8 +11,8 @@ namespace RalroRa
     {
         private void SayfaPosTerminalCiz()
         {
-            // Sayfanın düğme ve tablo olayları kasa kapanışında (aj) toplanır.
-            aj kapsam = new aj { qf = this };
+            // Sayfanın düğme ve tablo olayları kasa kapanışında (KasaKapsami) toplanır.
+            KasaKapsami kapsam = new KasaKapsami { form = this };
             TableLayoutPanel ana = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 1, BackColor = Color.FromArgb(226, 232, 240), Padding = new Padding(4) };
             ana.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 55));
             ana.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 45));
@@ -32,7 +32,7 @@ namespace RalroRa
                                        new DataGridViewButtonColumn { Name = "Azalt", HeaderText = "-", Text = "➖", UseColumnTextForButtonValue = true, FillWeight = 32, FlatStyle = FlatStyle.Flat },
                                        new DataGridViewButtonColumn { Name = "Fiyat", HeaderText = "Özel Fiyat", Text = "🏷️ Fiyat", UseColumnTextForButtonValue = true, FillWeight = 55, FlatStyle = FlatStyle.Flat },
                                        new DataGridViewButtonColumn { Name = "Sil", HeaderText = "İptal", Text = "🗑️", UseColumnTextForButtonValue = true, FillWeight = 38, FlatStyle = FlatStyle.Flat });
-            dgvPosSepet.CellContentClick += kapsam.qm;
+            dgvPosSepet.CellContentClick += kapsam.SepetHucresiTiklandi;
 
             // 2. ALTTAKİ ÖZET & TOPLAM TUTAR PANELİ (EN SONRA EKLENİYOR)
             TableLayoutPanel pnlOzet = new TableLayoutPanel { Dock = DockStyle.Bottom, Height = 96, BackColor = Color.FromArgb(15, 23, 42), ColumnCount = 3, RowCount = 1, Padding = new Padding(12, 8, 12, 8) };
@@ -68,7 +68,7 @@ namespace RalroRa
 
             tblGiris.Controls.Add(new Label { Text = "🔍 BARKOD:", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, Font = new Font("Segoe UI", 9.5f, FontStyle.Bold), ForeColor = RenkKoyuBar }, 0, 0);
             txtBarkodGiris = new TextBox { Dock = DockStyle.Fill, PlaceholderText = "Barkod okutun veya 5*Barkod yazıp Enter'a basın...", Font = new Font("Consolas", 13, FontStyle.Bold), BackColor = Color.FromArgb(254, 249, 195), ForeColor = Color.Black, Margin = new Padding(0, 4, 6, 4) };
-            txtBarkodGiris.KeyDown += kapsam.qn;
+            txtBarkodGiris.KeyDown += kapsam.BarkodTusaBasildi;
 
             FlowLayoutPanel flpCarpanlar = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, Padding = new Padding(0, 3, 0, 0) };
             foreach (var carpan in new string[] { "2*", "3*", "5*", "10*" })
@@ -84,12 +84,12 @@ namespace RalroRa
             TableLayoutPanel tblButonlar = new TableLayoutPanel { Dock = DockStyle.Bottom, Height = 38, ColumnCount = 6, RowCount = 1 };
             for (int c = 0; c < 6; c++) tblButonlar.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 16.66f));
 
-            var btnUrunBul = GridButon("📋 Ürün Bul [F10]", RenkAktifTab); btnUrunBul.Click += kapsam.qg;
+            var btnUrunBul = GridButon("📋 Ürün Bul [F10]", RenkAktifTab); btnUrunBul.Click += kapsam.UrunBul;
             var btnFiyat = GridButon("🔎 Fiyat Gör [F5]", RenkTeal); btnFiyat.Click += (s, e) => FiyatGorAc();
-            btnIadeModu = GridButon("↩️ İADE: KAPALI", Color.FromArgb(71, 85, 105)); btnIadeModu.Click += kapsam.qi;
-            var btnBeklet = GridButon("⏸️ Beklet [F6]", RenkTuruncu); btnBeklet.Click += kapsam.qj;
-            btnBekleyenCagir = GridButon($"▶️ Çağır ({bekleyenSepetler.Count})", RenkMor); btnBekleyenCagir.Click += kapsam.qk;
-            var btnCekmece = GridButon("🔓 Çekmece [F8]", Color.FromArgb(15, 23, 42)); btnCekmece.Click += kapsam.ql;
+            btnIadeModu = GridButon("↩️ İADE: KAPALI", Color.FromArgb(71, 85, 105)); btnIadeModu.Click += kapsam.IadeModuDegistir;
+            var btnBeklet = GridButon("⏸️ Beklet [F6]", RenkTuruncu); btnBeklet.Click += kapsam.Beklet;
+            btnBekleyenCagir = GridButon($"▶️ Çağır ({bekleyenSepetler.Count})", RenkMor); btnBekleyenCagir.Click += kapsam.BekleyeniCagir;
+            var btnCekmece = GridButon("🔓 Çekmece [F8]", Color.FromArgb(15, 23, 42)); btnCekmece.Click += kapsam.CekmeceAc;
             tblButonlar.Controls.Add(btnUrunBul, 0, 0); tblButonlar.Controls.Add(btnFiyat, 1, 0); tblButonlar.Controls.Add(btnIadeModu, 2, 0); tblButonlar.Controls.Add(btnBeklet, 3, 0); tblButonlar.Controls.Add(btnBekleyenCagir, 4, 0); tblButonlar.Controls.Add(btnCekmece, 5, 0);
 
             pnlBarkodSira.Controls.Add(tblButonlar);
@@ -133,7 +133,7 @@ namespace RalroRa
 
             tblPara.Controls.Add(new Label { Text = "💵 Alınan:", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, Font = new Font("Segoe UI", 9, FontStyle.Bold), ForeColor = Color.White, AutoSize = true }, 0, 0);
             txtAlinanPara = new TextBox { Text = "0", Dock = DockStyle.Fill, Font = new Font("Consolas", 12, FontStyle.Bold), BackColor = Color.FromArgb(30, 41, 59), ForeColor = Color.FromArgb(74, 222, 128), BorderStyle = BorderStyle.FixedSingle, Margin = new Padding(4, 4, 10, 4) };
-            txtAlinanPara.TextChanged += kapsam.qo;
+            txtAlinanPara.TextChanged += kapsam.AlinanParaDegisti;
             tblPara.Controls.Add(txtAlinanPara, 1, 0);
 
             tblPara.Controls.Add(new Label { Text = "🏷️ İskonto:", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, Font = new Font("Segoe UI", 9, FontStyle.Bold), ForeColor = Color.White, AutoSize = true }, 2, 0);
@@ -142,19 +142,19 @@ namespace RalroRa
             tblPara.Controls.Add(txtIskonto, 3, 0);
 
             var btnMuhtelif = GridButon("➕ Muhtelif Tutar", RenkTuruncu);
-            btnMuhtelif.Click += kapsam.qq;
+            btnMuhtelif.Click += kapsam.MuhtelifTutarEkle;
             tblPara.Controls.Add(btnMuhtelif, 4, 0);
 
             // 2. Hızlı Nakit Para Şeriti
             TableLayoutPanel tblHizliNakit = new TableLayoutPanel { Dock = DockStyle.Top, Height = 38, ColumnCount = 6, RowCount = 1, Padding = new Padding(0, 4, 0, 2) };
             for (int c = 0; c < 6; c++) tblHizliNakit.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 16.66f));
 
-            tblHizliNakit.Controls.Add(kapsam.qr("20 ₺", 20, Color.FromArgb(51, 65, 85)), 0, 0);
-            tblHizliNakit.Controls.Add(kapsam.qr("50 ₺", 50, Color.FromArgb(51, 65, 85)), 1, 0);
-            tblHizliNakit.Controls.Add(kapsam.qr("100 ₺", 100, Color.FromArgb(51, 65, 85)), 2, 0);
-            tblHizliNakit.Controls.Add(kapsam.qr("200 ₺", 200, Color.FromArgb(51, 65, 85)), 3, 0);
-            tblHizliNakit.Controls.Add(kapsam.qr("✓ Tam Para", -1, RenkTeal), 4, 0);
-            var btnTemizle = GridButon("🗑️ Temizle", RenkKirmizi); btnTemizle.Click += kapsam.qs;
+            tblHizliNakit.Controls.Add(kapsam.HizliNakitDugmesi("20 ₺", 20, Color.FromArgb(51, 65, 85)), 0, 0);
+            tblHizliNakit.Controls.Add(kapsam.HizliNakitDugmesi("50 ₺", 50, Color.FromArgb(51, 65, 85)), 1, 0);
+            tblHizliNakit.Controls.Add(kapsam.HizliNakitDugmesi("100 ₺", 100, Color.FromArgb(51, 65, 85)), 2, 0);
+            tblHizliNakit.Controls.Add(kapsam.HizliNakitDugmesi("200 ₺", 200, Color.FromArgb(51, 65, 85)), 3, 0);
+            tblHizliNakit.Controls.Add(kapsam.HizliNakitDugmesi("✓ Tam Para", -1, RenkTeal), 4, 0);
+            var btnTemizle = GridButon("🗑️ Temizle", RenkKirmizi); btnTemizle.Click += kapsam.SepetiTemizle;
             tblHizliNakit.Controls.Add(btnTemizle, 5, 0);
 
             // 2.5 Termal Fiş Seçeneği
@@ -167,10 +167,10 @@ namespace RalroRa
             TableLayoutPanel tblOdem = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 4, RowCount = 1, Padding = new Padding(0, 6, 0, 0) };
             for (int c = 0; c < 4; c++) tblOdem.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25));
 
-            tblOdem.Controls.Add(kapsam.qu("💵 NAKİT BİTİR\n[ F1 ]\nKasaya İşle", RenkYesil, kapsam.qv), 0, 0);
-            tblOdem.Controls.Add(kapsam.qu("💳 KREDİ KARTI\n[ F2 ]\nPOS Tek Çekim", RenkAktifTab, kapsam.qw), 1, 0);
-            tblOdem.Controls.Add(kapsam.qu("📒 VERESİYE YAZ\n[ F3 ]\nCariye Ekle", RenkTuruncu, kapsam.qx), 2, 0);
-            tblOdem.Controls.Add(kapsam.qu("🔀 PARÇALI ÖDE\n[ F4 ]\nNakit + Kart", RenkMor, kapsam.qy), 3, 0);
+            tblOdem.Controls.Add(kapsam.OdemeDugmesi("💵 NAKİT BİTİR\n[ F1 ]\nKasaya İşle", RenkYesil, kapsam.NakitOde), 0, 0);
+            tblOdem.Controls.Add(kapsam.OdemeDugmesi("💳 KREDİ KARTI\n[ F2 ]\nPOS Tek Çekim", RenkAktifTab, kapsam.KartlaOde), 1, 0);
+            tblOdem.Controls.Add(kapsam.OdemeDugmesi("📒 VERESİYE YAZ\n[ F3 ]\nCariye Ekle", RenkTuruncu, kapsam.VeresiyeYaz), 2, 0);
+            tblOdem.Controls.Add(kapsam.OdemeDugmesi("🔀 PARÇALI ÖDE\n[ F4 ]\nNakit + Kart", RenkMor, kapsam.ParcaliOde), 3, 0);
 
             pnlAltFatura.Controls.Add(tblOdem);
             pnlAltFatura.Controls.Add(pnlAltSecenekler);
