@@ -4,13 +4,13 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
-        private sealed partial class ay
+        private sealed partial class ToptanciSayfasi
         {
             public System.Windows.Forms.DataGridView dgv;
             public System.Windows.Forms.TextBox txtAra;
             public System.Windows.Forms.Label lblToplamBorc;
 
-            internal void tb()
+            internal void Listele()
             {
                 dgv.Rows.Clear();
 

@@ -35,17 +35,17 @@ namespace RalroRa
             dgv.Columns.Add("ToplamOdenen", "Ödenen (₺)"); dgv.Columns["ToplamOdenen"].FillWeight = 85f;
             dgv.Columns.Add("Borc", "Kalan Borcumuz (₺)"); dgv.Columns["Borc"].FillWeight = 95f;
 
-            // Liste ve toplam borç etiketi toptancı sayfasının kapanışı ay'dan (tb) gelir.
-            ay sayfa = new ay { dgv = dgv, txtAra = txtAra, lblToplamBorc = lblToplamBorc };
-            txtAra.TextChanged += (s, e) => sayfa.tb();
-            btnYeniTopt.Click += (s, e) => { using (var pencere = new ToptanciKartForm(null)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.tb(); };
-            btnStokluAl.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciMalAlimForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
-            btnFaturaEkle.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciBorcEkleForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
-            btnOdeme.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciOdemeForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.tb(); } };
-            btnEkstre.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciDetayForm(t)) pencere.ShowDialog(); sayfa.tb(); } };
-            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciDetayForm(t)) pencere.ShowDialog(); sayfa.tb(); } };
+            // Liste ve toplam borç etiketi toptancı sayfasının kapanışı ToptanciSayfasi'ndan (Listele) gelir.
+            ToptanciSayfasi sayfa = new ToptanciSayfasi { dgv = dgv, txtAra = txtAra, lblToplamBorc = lblToplamBorc };
+            txtAra.TextChanged += (s, e) => sayfa.Listele();
+            btnYeniTopt.Click += (s, e) => { using (var pencere = new ToptanciKartForm(null)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.Listele(); };
+            btnStokluAl.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciMalAlimForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.Listele(); } };
+            btnFaturaEkle.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciBorcEkleForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.Listele(); } };
+            btnOdeme.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciOdemeForm(t)) pencere.ShowDialog(); dgv.DataSource = null; sayfa.Listele(); } };
+            btnEkstre.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; if (int.TryParse(dgv.SelectedRows[0].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciDetayForm(t)) pencere.ShowDialog(); sayfa.Listele(); } };
+            dgv.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && int.TryParse(dgv.Rows[e.RowIndex].Cells["ID"].Value?.ToString(), out int fId)) { Toptanci t = MarketVeritabani.Veri.Toptancilar.FirstOrDefault(x => x.ID == fId); if (t == null) return; using (var pencere = new ToptanciDetayForm(t)) pencere.ShowDialog(); sayfa.Listele(); } };
 
-            sayfa.tb();
+            sayfa.Listele();
             tableCard.Controls.Add(dgv);
             pnlContent.Controls.Add(tableCard);
             pnlContent.Controls.Add(filterBar);

@@ -45,19 +45,19 @@ namespace RalroRa
             dgvList.Columns.Add("SatisKdv", "Satış KDV"); dgvList.Columns["SatisKdv"].FillWeight = 52f;
             dgvList.Columns.Add("Stok", "Stok Miktarı"); dgvList.Columns["Stok"].FillWeight = 80f;
 
-            // Liste, azalanlar süzgeci (bayrak kapanışta durur) ve açılan pencereler ürün sayfasının kapanışı au'dan gelir.
-            au sayfa = new au { dgv = dgvList, txtAra = txtAra, btnKritik = btnKritik, rn = this };
-            btnKritik.Click += sayfa.rs;
-            dgvList.CellDoubleClick += sayfa.rt;
-            txtAra.TextChanged += sayfa.ru;
-            btnYeni.Click += sayfa.rv;
+            // Liste, azalanlar süzgeci (bayrak kapanışta durur) ve açılan pencereler ürün sayfasının kapanışı UrunSayfasi'ndan gelir.
+            UrunSayfasi sayfa = new UrunSayfasi { dgv = dgvList, txtAra = txtAra, btnKritik = btnKritik, form = this };
+            btnKritik.Click += sayfa.KritikFiltreDegistir;
+            dgvList.CellDoubleClick += sayfa.UrunHucreCiftTik;
+            txtAra.TextChanged += sayfa.Ara;
+            btnYeni.Click += sayfa.UrunEkle;
             btnDuzenle.Click += (s, e) => {
                 if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Lütfen düzenlenecek üründen birine tıklayın.", "Uyarı"); return; }
-                sayfa.rw(s, e);
+                sayfa.UrunDuzenle(s, e);
             };
-            btnReyon.Click += sayfa.rx;
-            btnToplu.Click += sayfa.ry;
-            btnIceriAktar.Click += sayfa.rz;
+            btnReyon.Click += sayfa.KategoriYonetimi;
+            btnToplu.Click += sayfa.TopluZam;
+            btnIceriAktar.Click += sayfa.DisaridanAktar;
             btnExcel.Click += (s, e) => {
                 SaveFileDialog sfd = new SaveFileDialog { Filter = "Excel CSV (*.csv)|*.csv", FileName = $"UrunListesi_{DateTime.Now:yyyyMMdd}.csv" };
                 if (sfd.ShowDialog() == DialogResult.OK) {
@@ -69,10 +69,10 @@ namespace RalroRa
             };
             btnSil.Click += (s, e) => {
                 if (dgvList.SelectedRows.Count == 0) { MessageBox.Show("Silmek için ürün seçin.", "Uyarı"); return; }
-                sayfa.sa(s, e);
+                sayfa.UrunSil(s, e);
             };
 
-            sayfa.ro();
+            sayfa.Listele();
             tableCard.Controls.Add(dgvList);
             pnlContent.Controls.Add(tableCard);
             pnlContent.Controls.Add(altToolbar);
@@ -108,20 +108,20 @@ namespace RalroRa
             CheckBox chkKdvGoster = new CheckBox { Text = "Birim ve Tarih Göster (Raf Etiketi)", Location = new Point(235, 168), AutoSize = true, Checked = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold) };
 
             MarketUrun? seciliUrunEtiket = MarketVeritabani.Veri.Urunler.FirstOrDefault();
-            // Liste ve yazdırma etiket sayfasının kapanışı av'dan gelir (renk kodları ProfesyonelEtiketCiz'inkilerle aynı).
-            av sayfa = new av { seciliUrun = seciliUrunEtiket, cmbRenk = cmbRenk, cmbSablon = cmbSablon, sb = this, chkBarkodCizgi = chkBarkodCizgi, chkKdvGoster = chkKdvGoster, dgv = dgvUrun, txtAra = txtAra, nudAdet = nudAdet };
+            // Liste ve yazdırma etiket sayfasının kapanışı EtiketSayfasi'ndan gelir (renk kodları ProfesyonelEtiketCiz'inkilerle aynı).
+            EtiketSayfasi sayfa = new EtiketSayfasi { seciliUrun = seciliUrunEtiket, cmbRenk = cmbRenk, cmbSablon = cmbSablon, form = this, chkBarkodCizgi = chkBarkodCizgi, chkKdvGoster = chkKdvGoster, dgv = dgvUrun, txtAra = txtAra, nudAdet = nudAdet };
 
             Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = Color.FromArgb(241, 245, 249), BorderStyle = BorderStyle.FixedSingle };
             sayfa.pnlOnizleme = pnlOnizleme;
-            pnlOnizleme.Paint += sayfa.sd;
+            pnlOnizleme.Paint += sayfa.OnizlemeCiz;
 
             // Eventlar
-            dgvUrun.SelectionChanged += sayfa.sg;
+            dgvUrun.SelectionChanged += sayfa.SecimDegisti;
             cmbRenk.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             cmbSablon.SelectedIndexChanged += (s, e) => pnlOnizleme.Invalidate();
             chkBarkodCizgi.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
             chkKdvGoster.CheckedChanged += (s, e) => pnlOnizleme.Invalidate();
-            txtAra.TextChanged += sayfa.sm;
+            txtAra.TextChanged += sayfa.Ara;
 
             Button btnYazdirSecili = new Button
             {
@@ -135,7 +135,7 @@ namespace RalroRa
             btnYazdirSecili.FlatStyle = FlatStyle.Flat;
             btnYazdirSecili.Cursor = Cursors.Hand;
             btnYazdirSecili.FlatAppearance.BorderSize = 0;
-            btnYazdirSecili.Click += sayfa.sn;
+            btnYazdirSecili.Click += sayfa.OnizlemeAc;
 
             Button btnToplu = new Button
             {
@@ -149,9 +149,9 @@ namespace RalroRa
             btnToplu.FlatStyle = FlatStyle.Flat;
             btnToplu.Cursor = Cursors.Hand;
             btnToplu.FlatAppearance.BorderSize = 0;
-            btnToplu.Click += sayfa.so;
+            btnToplu.Click += sayfa.TopluRafEtiketiBas;
 
-            sayfa.sf("");
+            sayfa.UrunleriListele("");
 
             leftPanel.Controls.Add(dgvUrun);
             leftPanel.Controls.Add(txtAra);

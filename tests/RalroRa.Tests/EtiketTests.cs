@@ -4,7 +4,7 @@ using RalroRa;
 namespace RalroRa.Tests
 {
     /// <summary>
-    /// Etiket sayfası (av kapanışı), etiket ve fiş baskısı (CUPS üzerinden PDF yazıcısına), etiket ölçü ayarı ve para
+    /// Etiket sayfası (EtiketSayfasi kapanışı), etiket ve fiş baskısı (CUPS üzerinden PDF yazıcısına), etiket ölçü ayarı ve para
     /// çekmecesi (winspool yer tutucusu). Baskı denetimleri varsayılan bir CUPS yazıcısı (cups-pdf) ister: README.
     /// </summary>
     public class EtiketTests

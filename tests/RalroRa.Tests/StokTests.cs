@@ -4,7 +4,7 @@ using RalroRa;
 
 namespace RalroRa.Tests
 {
-    /// <summary>Stok & ürün sayfası (au kapanışı) ve açtığı pencereler; içeri aktarma, depo transferi, stok sayımı.</summary>
+    /// <summary>Stok & ürün sayfası (UrunSayfasi kapanışı) ve açtığı pencereler; içeri aktarma, depo transferi, stok sayımı.</summary>
     public class StokTests
     {
         static MarketUrun Urun(MarketVeriDeposu v, int id, string ad, decimal satis, decimal stok = 50, string barkod = null, string kat = "GIDA")
