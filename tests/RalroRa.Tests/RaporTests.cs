@@ -2,7 +2,7 @@ using RalroRa;
 
 namespace RalroRa.Tests
 {
-    /// <summary>Fiş listesi ve iade, Z raporu, personel sayfası ve log izleme (issue 9).</summary>
+    /// <summary>Fiş listesi ve iade, Z raporu, personel sayfası ve log izleme.</summary>
     public class RaporTests
     {
         // ---- ortak kurulum ----
