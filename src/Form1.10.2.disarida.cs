@@ -1,4 +1,4 @@
-// Form1.10.2.cs'ten taşındı: sayfaların kullanılmayan kapanış ikizleri (af, ax); derlemeye girmez.
+// Form1.KasaKapsamlari.cs'ten taşındı: sayfaların kullanılmayan kapanış ikizleri (af, ax); derlemeye girmez.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,4 @@
-// Derlemeye girmez: ToptanciListesi, ToptanciSayfasi'nın (Form1.13.cs) eksik kopyası (dgv ve Listele yok)
+// Derlemeye girmez: ToptanciListesi, ToptanciSayfasi'nın (Form1.VeresiyeKapsami.cs) eksik kopyası (dgv ve Listele yok)
 using System;
 using System.Collections.Generic;
 using System.Linq;

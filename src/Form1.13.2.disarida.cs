@@ -1,4 +1,4 @@
-// Derlemeye girmez: FisOnizle çağrılmaz; yazıcı denetimleri (cmbYazicilar, nudKopya, chkDirektBas) Form1.17.cs ikizinde kaldı
+// Derlemeye girmez: FisOnizle çağrılmaz; yazıcı denetimleri (cmbYazicilar, nudKopya, chkDirektBas) Form1.FisTasarimi.cs ikizinde kaldı
 using static RalroRa.MarketVeritabani;
 using System;
 using System.IO.Ports;

@@ -1,4 +1,4 @@
-// Form1.13.cs'ten taşındı: sayfaların kullanılmayan kapanış ikizleri (xf, EtiketSayfasi, ToptanciSayfasi, xo); derlemeye girmez.
+// Form1.VeresiyeKapsami.cs'ten taşındı: sayfaların kullanılmayan kapanış ikizleri (xf, EtiketSayfasi, ToptanciSayfasi, xo); derlemeye girmez.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

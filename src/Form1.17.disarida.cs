@@ -1,4 +1,4 @@
-// Form1.17.cs'ten taşındı: BtnBulut_Click (başka bir ana pencerenin sayfaKonteyner ve btnBulut'u) ve GunSonuRaporlaOtomatikBas (başka bir veri modelinin TahsilatGecmisi ve GiderKayitlari); derlemeye girmez.
+// Form1.FisTasarimi.cs'ten taşındı: BtnBulut_Click (başka bir ana pencerenin sayfaKonteyner ve btnBulut'u) ve GunSonuRaporlaOtomatikBas (başka bir veri modelinin TahsilatGecmisi ve GiderKayitlari); derlemeye girmez.
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Drawing.Printing;

@@ -1,4 +1,4 @@
-// Form1.19.cs'in uzak destek metotları: hiçbir yerden çağrılmaz ve programda olmayan röle istemcisi MaviDeskClient'a dayanır; derlemeye girmez.
+// Form1.Yazarkasa.cs'in uzak destek metotları: hiçbir yerden çağrılmaz ve programda olmayan röle istemcisi MaviDeskClient'a dayanır; derlemeye girmez.
 using System;
 using System.Windows.Forms;
 using System.Drawing;

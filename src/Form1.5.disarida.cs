@@ -1,4 +1,4 @@
-// Form1.5.cs'ten taşındı: ürün sayfasının eski kopyası (Form1.3.2.cs kullanılır); derlemeye girmez.
+// Form1.KasaSatisi.cs'ten taşındı: ürün sayfasının eski kopyası (Form1.UrunVeEtiketSayfalari.cs kullanılır); derlemeye girmez.
 using System;
 using System.Drawing;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Form1.7.2.cs'ten taşındı: e-fatura seçicilerinin ikinci kopyaları (Form1.10.cs'tekiler kullanılır); derlemeye girmez.
+// Form1.EFaturaCekme.cs'ten taşındı: e-fatura seçicilerinin ikinci kopyaları (Form1.EFaturaPenceresi.cs'tekiler kullanılır); derlemeye girmez.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Form1.9.cs'ten taşındı: hiçbir yerden çağrılmaz ve başka bir programın adlarını kullanır; derlemeye girmez.
+// Form1.RenklerVeYardimcilar.cs'ten taşındı: hiçbir yerden çağrılmaz ve başka bir programın adlarını kullanır; derlemeye girmez.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;

@@ -1,4 +1,4 @@
-// Form1_Pos.cs'ten taşındı: FiyatGorAc'ın ikinci kopyası (Form1.4.cs'teki kullanılır); derlemeye girmez.
+// Form1_Pos.cs'ten taşındı: FiyatGorAc'ın ikinci kopyası (Form1.KasaSepeti.cs'teki kullanılır); derlemeye girmez.
 using System;
 using System.Drawing;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Derlemeye girmez: çağrılmayan RaporlariTazele ve yardımcısı; olmayan alanları (dgvZRaporu, dtpBaslangic, lblRaporGiro...) okur, işini ZRaporuSayfasi (Form1.12.2.cs) yapar
+// Derlemeye girmez: çağrılmayan RaporlariTazele ve yardımcısı; olmayan alanları (dgvZRaporu, dtpBaslangic, lblRaporGiro...) okur, işini ZRaporuSayfasi (Form1.ZRaporuKapsami.cs) yapar
 using System;
 using System.Collections.Generic;
 using System.Drawing;

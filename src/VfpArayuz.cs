@@ -1,5 +1,5 @@
 /*
- * Arayüzün varsayılan yazı tipi ailesi. Kasa pencereleri (Form1.5.cs) new Font(VfpArayuz.VarsayilanFont(), ...)
+ * Arayüzün varsayılan yazı tipi ailesi. Kasa pencereleri (Form1.KasaSatisi.cs) new Font(VfpArayuz.VarsayilanFont(), ...)
  * ile çağırır; programın geri kalanı gibi "Segoe UI" verir.
  */
 namespace RalroRa

@@ -1,6 +1,6 @@
 /*
  * Yer tutucu (stand-in): Hugin yazarkasa SDK'sı "CylaNix.Hugin" programda yok ve hiçbir paket deposunda
- * bulunmuyor. Bu dosya, programın çağırdığı üyeleri (YazarkasaEntegrasyonForm.cs, Form1.19.cs) çağıranlardan
+ * bulunmuyor. Bu dosya, programın çağırdığı üyeleri (YazarkasaEntegrasyonForm.cs, Form1.Yazarkasa.cs) çağıranlardan
  * yazılmış gerçek bir HTTP istemcisiyle verir: yazarkasanın PC-Link servisi HuginBaseUrl adresindedir
  * (örn. http://127.0.0.1:8007/backend/v1). Yollar ve JSON alanları bu istemci ile
  * stubs/Sunucular/PcLinkSunucusu.cs'teki yer tutucu cihaz arasında tanımlıdır:

@@ -1,5 +1,5 @@
 // YER TUTUCU (stand-in): e-fatura sağlayıcısının yerine 127.0.0.1 üzerinde çalışan küçük HTTP sunucusu.
-// E-fatura penceresinin (Form1.7.2.cs SaglayicidanFaturalariCekAsync) kullandığı üç biçimi konuşur:
+// E-fatura penceresinin (Form1.EFaturaCekme.cs SaglayicidanFaturalariCekAsync) kullandığı üç biçimi konuşur:
 //  1) SOAP (Izibiz/EDM; adres ".svc" ya da ".../SOAP" ile biter): SOAPAction "LoginRequest" -> SESSION_ID,
 //     "GetInvoiceRequest" (SESSION_ID, START_DATE, END_DATE) -> INVOICE düğümleri; kalemler CONTENT içinde
 //     Base64 UBL-TR olarak gelir.

@@ -3,7 +3,7 @@ using RalroRa;
 
 namespace RalroRa.Tests
 {
-    /// <summary>Ayarlar sayfası (Form1.5.2.cs), lisans ekranı ve ek modül kilitleri.</summary>
+    /// <summary>Ayarlar sayfası (Form1.AyarlarSayfasi.cs), lisans ekranı ve ek modül kilitleri.</summary>
     public class AyarTests
     {
         /// <summary>Giriş penceresini yönetici ile geçip ana formu kurar ve Ayarlar sayfasını açar.</summary>

@@ -27,7 +27,7 @@ namespace RalroRa.Tests
 
             Assert.Equal("PASIF", durum);
             Assert.NotEqual("", mesaj);
-            // Form1.20.cs / Form1.5.2.cs: durum AKTIF değil ve modül kapalı -> ServisModulKilitForm("CLD")
+            // Form1.AnaPencere.cs / Form1.AyarlarSayfasi.cs: durum AKTIF değil ve modül kapalı -> ServisModulKilitForm("CLD")
             Assert.False(veri.BulutYedekModuluAktif);
             Assert.Equal("", veri.BulutBitisTarihi);
         }

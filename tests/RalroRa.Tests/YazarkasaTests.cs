@@ -6,7 +6,7 @@ using Sunucular;
 
 namespace RalroRa.Tests
 {
-    /// <summary>Yazarkasa (ÖKC) PC-Link: satış sonu raporu (Form1.5.cs → Form1.19.cs) yer tutucu cihaza karşı.</summary>
+    /// <summary>Yazarkasa (ÖKC) PC-Link: satış sonu raporu (Form1.KasaSatisi.cs → Form1.Yazarkasa.cs) yer tutucu cihaza karşı.</summary>
     public class YazarkasaTests
     {
         private const BindingFlags Gizli = BindingFlags.NonPublic | BindingFlags.Instance;

@@ -1,4 +1,4 @@
-// Form1.10.2.cs'ten taşındı: ürün ve etiket sayfalarının kapanışları.
+// Form1.KasaKapsamlari.cs'ten taşındı: ürün ve etiket sayfalarının kapanışları.
 
 namespace RalroRa
 {

@@ -1,4 +1,4 @@
-// Form1.10.2.cs'ten taşındı: toptancı sayfasının kapanışı.
+// Form1.KasaKapsamlari.cs'ten taşındı: toptancı sayfasının kapanışı.
 
 namespace RalroRa
 {

@@ -1,4 +1,4 @@
-// Form1.3.2.cs'ten taşındı: veresiye ve toptancı sayfaları.
+// Form1.UrunVeEtiketSayfalari.cs'ten taşındı: veresiye ve toptancı sayfaları.
 
 namespace RalroRa
 {

@@ -255,7 +255,7 @@ namespace RalroRa
         }
 
         // ==========================================
-        // SATIŞ SONU YAZARKASA RAPORU (Form1.5.cs SatisiVeritabaninaKaydet)
+        // SATIŞ SONU YAZARKASA RAPORU (Form1.KasaSatisi.cs SatisiVeritabaninaKaydet)
         // ==========================================
         private Task<bool> HuginHk390NakitSatisRaporuGonder(decimal tutar) => HuginPcLinkIleGupSatisAsync("Nakit", "", tutar, SepetKdvOrani());
 
