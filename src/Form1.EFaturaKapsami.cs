@@ -1,4 +1,4 @@
-// E-fatura penceresinin (Form1.EFaturaPenceresi.cs) kurucusunun bağladığı işleyicilerin kapanışı; Form1.9.2.cs'ten taşındı (kâr sütununun adı pencerenin "Oran" sütununa uyduruldu).
+// E-fatura penceresinin (Form1.EFaturaPenceresi.cs) kurucusunun bağladığı işleyicilerin kapanışı; Form1.HamYaziciVeEFaturaKapsamlari.cs'ten taşındı (kâr sütununun adı pencerenin "Oran" sütununa uyduruldu).
 using System;
 using System.Collections.Generic;
 using System.Linq;

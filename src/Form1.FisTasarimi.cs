@@ -1,6 +1,6 @@
 /*
  * Builds modal preview windows at runtime for sales receipts and shelf labels (the backup-centre
- * gate and the day-end cash report moved to Form1.17.disarida.cs). Each window pairs a panel
+ * gate and the day-end cash report moved to Form1.BulutVeGunSonu.disarida.cs). Each window pairs a panel
  * Paint handler with a PrintDocument PrintPage handler that call the same drawing code, so the
  * preview and the printout share one layout. Default printer, copy count and direct-print choices
  * are read from MarketVeritabani.Veri when a window opens. Every window is shown with ShowDialog,

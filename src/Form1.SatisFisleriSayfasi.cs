@@ -7,9 +7,9 @@ namespace RalroRa
 {
     public partial class Form1 : Form
     {
-        // Toptancı listesi işlemleri (eksik kopya: Form1.11.2.disarida.cs)
+        // Toptancı listesi işlemleri (eksik kopya: Form1.ToptanciListesi.disarida.cs)
 
-        // Satış fişleri sayfası: Form1.4.2.cs'teki düzen, işleyicileri SatisFisleriListesi'nde
+        // Satış fişleri sayfası: Form1.SqlFisVeRaporSayfalari.cs'teki düzen, işleyicileri SatisFisleriListesi'nde
         private void SayfaSatisFisleriCiz()
         {
             var liste = new SatisFisleriListesi { form = this };

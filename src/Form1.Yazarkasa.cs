@@ -297,7 +297,7 @@ namespace RalroRa
         }
 
         // ==========================================
-        // UZAK DESTEK KODU - ÖZEL BÖLÜM (Form1.19.UzakDestek.cs, derlemeye girmez)
+        // UZAK DESTEK KODU - ÖZEL BÖLÜM (Form1.UzakDestek.cs, derlemeye girmez)
         // ==========================================
 
     }

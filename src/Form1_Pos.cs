@@ -192,7 +192,7 @@ namespace RalroRa
         }
 
         // Kasanın okunan ama hiçbir yerde tanımlanmamış alanları
-        private DateTime _sonEtkilesim = DateTime.Now;   // son kasiyer etkileşimi (kasa yazar; okuyan boşta yedek denetimi Form1.12.cs derlenmez)
+        private DateTime _sonEtkilesim = DateTime.Now;   // son kasiyer etkileşimi (kasa yazar; okuyan boşta yedek denetimi Form1.StokSayimVeBulutRutinleri.cs derlenmez)
         private CheckBox chkPosKarGoster = null!;        // kâr satırı (bu sayfa kurmaz; PosKarBilgisiniGuncelle boşsa atlar)
         private Label lblPosKarBilgi = null!;
 
