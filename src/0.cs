@@ -292,7 +292,7 @@ namespace RalroRa
                 Location = new Point(20, 280),
                 Width = 400,
                 Height = 48,
-                BackColor = Color.FromArgb(124, 58, 237),
+                BackColor = Form1.RenkMor,
                 ForeColor = Color.White,
                 Font = new Font("Segoe UI", 10, FontStyle.Bold),
                 FlatStyle = FlatStyle.Flat

@@ -19,7 +19,7 @@ namespace RalroRa
     {
         public DisaridanUrunAktarForm()
         {
-            Kur(va.aff.nF(), va.aff.nf(), 640, 560, Color.FromArgb(13,148,136));
+            Kur(va.aff.nF(), va.aff.nf(), 640, 560, Form1.RenkTeal);
             
             var tSecilenDosya = new TextBox { Location = new Point(20, 14), Width = 430, ReadOnly = true, Font = new Font(va.aff.K(), 9.5f), PlaceholderText = va.aff.nG(), BackColor = Color.FromArgb(254,249,195) };
             PnlGovde.Controls.Add(tSecilenDosya);
@@ -37,7 +37,7 @@ namespace RalroRa
             ComboBox cmbBarkod = Kutu(135, 210, 1), cmbUrunAdi = Kutu(135, 245, 2), cmbKategori = Kutu(135, 280, 0), cmbAlis = Kutu(445, 210, 0), cmbSatis = Kutu(445, 245, 3), cmbStok = Kutu(445, 280, 0);
             PnlGovde.Controls.AddRange(new Control[] { L(va.aff.nh(),20,214), cmbBarkod, L(va.aff.nI(),20,249), cmbUrunAdi, L(va.aff.ni(),20,284), cmbKategori, L(va.aff.nJ(),310,214), cmbAlis, L(va.aff.nj(),310,249,Form1.RenkYesil), cmbSatis, L(va.aff.nK(),310,284), cmbStok });
 
-            Button btnTumunuSil = new Button { Text = va.aff.nk(), Location = new Point(20, 325), Size = new Size(580, 36), BackColor = Color.FromArgb(220, 38, 38), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font(va.aff.K(), 9, FontStyle.Bold), Cursor = Cursors.Hand };
+            Button btnTumunuSil = new Button { Text = va.aff.nk(), Location = new Point(20, 325), Size = new Size(580, 36), BackColor = Form1.RenkKirmizi, ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font(va.aff.K(), 9, FontStyle.Bold), Cursor = Cursors.Hand };
             btnTumunuSil.FlatAppearance.BorderSize = 0;
             // After confirmation, all products are removed and the category list is reset to six
             // fixed entries. The dialog stays open, so a file can still be imported into the

@@ -134,7 +134,7 @@ namespace RalroRa
                 using (Font fFiyat = new Font(GenelGorunumAyarlari.KullaniciArayuzuFontAdi, v.EtiketFiyatPunt, FontStyle.Bold))
                 using (Font fBarkod = new Font(GenelGorunumAyarlari.SayiFontAdi, 8.5f, FontStyle.Bold))
                 using (SolidBrush br = new SolidBrush(Color.FromArgb(15, 23, 42)))
-                using (SolidBrush bf = new SolidBrush(Color.FromArgb(22, 163, 74)))
+                using (SolidBrush bf = new SolidBrush(Form1.RenkYesil))
                 {
                     // The rows use fixed heights: the name is 16 high at the top and the product
                     // is 28 high from +18. The barcode starts at +48 and is limited to the left 52

@@ -240,7 +240,7 @@ namespace RalroRa
                 Text = "2. EKRAN", 
                 Location = new Point(214, 13), 
                 Size = new Size(88, 36), 
-                BackColor = Color.FromArgb(13, 148, 136), 
+                BackColor = RenkTeal, 
                 ForeColor = Color.White, 
                 Font = new Font("Segoe UI", 8f, FontStyle.Bold), 
                 FlatStyle = FlatStyle.Flat, 
@@ -365,7 +365,7 @@ namespace RalroRa
                 btn.BackColor = RenkYesil; btn.Text = "EKRAN: AÇIK";
             } else {
                 MusteriEkrani.Close(); MusteriEkrani = null;
-                btn.BackColor = Color.FromArgb(13, 148, 136); btn.Text = "2. EKRAN";
+                btn.BackColor = RenkTeal; btn.Text = "2. EKRAN";
             }
             txtBarkodGiris?.Focus();
         }

@@ -269,7 +269,7 @@ namespace RalroRa
                 pnlUst.Controls.AddRange(new Control[] { cmbYer, txtBarkod, chkSifirla });
 
                 // ── ALT PANEL: Seçili ürün düzenleme kutusu ──
-                Panel pnlDuzenle = new Panel { Dock = DockStyle.Bottom, Height = 50, BackColor = Color.FromArgb(241, 245, 249), Padding = new Padding(4, 8, 4, 8) };
+                Panel pnlDuzenle = new Panel { Dock = DockStyle.Bottom, Height = 50, BackColor = RenkArkaPlan, Padding = new Padding(4, 8, 4, 8) };
                 Label lblSeciliUrun = new Label { Text = "Satır Seçilmedi (Sepetten bir satır tıklayın)", Location = new Point(6, 14), Size = new Size(345, 22), Font = new Font("Segoe UI", 8.75f, FontStyle.Bold), ForeColor = RenkYaziKoyu };
                 Label lblSayilan = new Label { Text = "Sayılan Adet:", Location = new Point(358, 14), AutoSize = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold), ForeColor = RenkYaziKoyu };
                 TextBox txtSayilanAdet = new TextBox { Location = new Point(450, 10), Size = new Size(115, 28), Font = new Font("Segoe UI", 10.5f, FontStyle.Bold), BackColor = Color.White, ForeColor = Color.FromArgb(21, 128, 61) };

@@ -327,7 +327,7 @@ namespace RalroRa
                 var pnlAlt = new Panel
                 {
                     Dock = DockStyle.Bottom, Height = 62,
-                    BackColor = Color.FromArgb(241, 245, 249),
+                    BackColor = RenkArkaPlan,
                     Padding = new Padding(14, 10, 14, 10)
                 };
                 var btnIptal = new Button
@@ -455,7 +455,7 @@ namespace RalroRa
                 var pnlAlt = new Panel
                 {
                     Dock = DockStyle.Bottom, Height = 62,
-                    BackColor = Color.FromArgb(241, 245, 249),
+                    BackColor = RenkArkaPlan,
                     Padding = new Padding(14, 10, 14, 10)
                 };
                 var btnTumu = new Button

@@ -23,7 +23,7 @@ namespace RalroRa
                 Text = "🖨️ Gün Sonu Raporu Önizleme",
                 Size = new Size(430, 530),
                 StartPosition = FormStartPosition.CenterParent,
-                BackColor = Color.FromArgb(241, 245, 249),
+                BackColor = RenkArkaPlan,
                 FormBorderStyle = FormBorderStyle.FixedDialog,
                 MaximizeBox = false,
                 MinimizeBox = false

@@ -504,7 +504,7 @@ namespace RalroRa
                 {
                     Text = "Çıktılar Tamamlandı / Satışı Bitir",
                     Location = new Point(20, 192), Size = new Size(460, 44),
-                    BackColor = Color.FromArgb(22, 163, 74), ForeColor = Color.White,
+                    BackColor = RenkYesil, ForeColor = Color.White,
                     Font = new Font(VfpArayuz.VarsayilanFont(), 10, FontStyle.Bold),
                     FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand
                 };

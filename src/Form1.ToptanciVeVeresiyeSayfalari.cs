@@ -18,7 +18,7 @@ namespace RalroRa
             TextBox txtAra = new TextBox { PlaceholderText = "🔍 Toptancı firma veya yetkili ara...", Dock = DockStyle.Fill, Font = new Font("Segoe UI", 10f), Margin = new Padding(0, 3, 8, 3) };
             Button btnYeniTopt = GridButon("🏢 Yeni Toptancı", RenkAktifTab);
             Button btnStokluAl = GridButon("📦 Stoklu Mal Al", RenkYesil);
-            Button btnFaturaEkle = GridButon("📄 Borç / Fatura Ekle", Color.FromArgb(124, 58, 237));
+            Button btnFaturaEkle = GridButon("📄 Borç / Fatura Ekle", RenkMor);
             Button btnOdeme = GridButon("💸 Ödeme Yap", RenkTuruncu);
             Button btnEkstre = GridButon("📋 Ekstre & Detay", RenkMor);
 

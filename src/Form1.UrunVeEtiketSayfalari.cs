@@ -111,7 +111,7 @@ namespace RalroRa
             // Liste ve yazdırma etiket sayfasının kapanışı EtiketSayfasi'ndan gelir (renk kodları ProfesyonelEtiketCiz'inkilerle aynı).
             EtiketSayfasi sayfa = new EtiketSayfasi { seciliUrun = seciliUrunEtiket, cmbRenk = cmbRenk, cmbSablon = cmbSablon, form = this, chkBarkodCizgi = chkBarkodCizgi, chkKdvGoster = chkKdvGoster, dgv = dgvUrun, txtAra = txtAra, nudAdet = nudAdet };
 
-            Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = Color.FromArgb(241, 245, 249), BorderStyle = BorderStyle.FixedSingle };
+            Panel pnlOnizleme = new Panel { Location = new Point(20, 205), Size = new Size(440, 215), BackColor = RenkArkaPlan, BorderStyle = BorderStyle.FixedSingle };
             sayfa.pnlOnizleme = pnlOnizleme;
             pnlOnizleme.Paint += sayfa.OnizlemeCiz;
 

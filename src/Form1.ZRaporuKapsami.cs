@@ -222,7 +222,7 @@ namespace RalroRa
                             $"{kalem.Kar:N2} ₺ Kâr",
                             kalem.Kasiyer);
                         var hucreler = dgv.Rows[satir].Cells;
-                        hucreler["Grup"].Style.ForeColor = Color.FromArgb(13, 148, 136);
+                        hucreler["Grup"].Style.ForeColor = RenkTeal;
                         hucreler["Miktar"].Style.ForeColor = Color.FromArgb(37, 99, 235);
                         hucreler["Miktar"].Style.Font = satirFontu9;
                         hucreler["EkBilgi"].Style.ForeColor = Form1.RenkYesil;

@@ -118,7 +118,7 @@ namespace RalroRa
             pnlKategorilerAlani.Controls.Add(flpKategoriler);
             pnlKategorilerAlani.Controls.Add(lblKatTanim);
 
-            flpPluTuslari = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = Color.FromArgb(241, 245, 249), Padding = new Padding(8) };
+            flpPluTuslari = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = RenkArkaPlan, Padding = new Padding(8) };
 
             // Alt Fatura Çekmecesi Kasası
             Panel pnlAltFatura = new Panel { Dock = DockStyle.Bottom, Height = 260, BackColor = Color.FromArgb(15, 23, 42), Padding = new Padding(12) };

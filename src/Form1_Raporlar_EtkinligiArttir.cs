@@ -62,7 +62,7 @@ namespace RalroRa
                 FlowLayoutPanel pnlHizliTutar = new FlowLayoutPanel { Location = new Point(22, 88), Size = new Size(416, 34), Margin = new Padding(0) };
                 foreach (int tutar in new[] { 50, 100, 200, 500, 1000 })
                 {
-                    Button btnTutar = new Button { Text = $"{tutar} ₺", Size = new Size(78, 28), Margin = new Padding(0, 0, 6, 0), BackColor = Color.FromArgb(241, 245, 249), ForeColor = Color.FromArgb(30, 41, 59), Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
+                    Button btnTutar = new Button { Text = $"{tutar} ₺", Size = new Size(78, 28), Margin = new Padding(0, 0, 6, 0), BackColor = RenkArkaPlan, ForeColor = Color.FromArgb(30, 41, 59), Font = new Font("Segoe UI", 8.5f, FontStyle.Bold) };
                     btnTutar.FlatStyle = FlatStyle.Flat;
                     btnTutar.Cursor = Cursors.Hand;
                     btnTutar.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);

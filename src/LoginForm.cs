@@ -109,7 +109,7 @@ namespace RalroRa
                 }
             };
 
-            Panel pnlSag = new Panel() { Dock = DockStyle.Fill, BackColor = Color.FromArgb(241, 245, 249), Padding = new Padding(24, 16, 24, 16) };
+            Panel pnlSag = new Panel() { Dock = DockStyle.Fill, BackColor = Form1.RenkArkaPlan, Padding = new Padding(24, 16, 24, 16) };
             SurukleBagla(pnlSag);
 
             Button btnUstKapat = new Button() { Text = "✕", Location = new Point(460, 10), Size = new Size(34, 30), BackColor = Color.FromArgb(226, 232, 240), ForeColor = Color.FromArgb(71, 85, 105), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand, Font = new Font("Segoe UI", 10f, FontStyle.Bold) };
@@ -141,7 +141,7 @@ namespace RalroRa
                     {
                         Size = new Size(214, 48),
                         Margin = new Padding(3, 2, 6, 4),
-                        BackColor = secili ? (adminMi ? Color.FromArgb(37, 99, 235) : Color.FromArgb(13, 148, 136)) : Color.White,
+                        BackColor = secili ? (adminMi ? Color.FromArgb(37, 99, 235) : Form1.RenkTeal) : Color.White,
                         Cursor = Cursors.Hand
                     };
 
@@ -152,7 +152,7 @@ namespace RalroRa
                         g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
 
                         Color avBg = secili ? Color.White : (adminMi ? Color.FromArgb(219, 234, 254) : Color.FromArgb(204, 251, 241));
-                        Color avFg = secili ? (adminMi ? Color.FromArgb(37, 99, 235) : Color.FromArgb(13, 148, 136)) : (adminMi ? Color.FromArgb(30, 64, 175) : Color.FromArgb(15, 118, 110));
+                        Color avFg = secili ? (adminMi ? Color.FromArgb(37, 99, 235) : Form1.RenkTeal) : (adminMi ? Color.FromArgb(30, 64, 175) : Color.FromArgb(15, 118, 110));
 
                         using (SolidBrush avSb = new SolidBrush(avBg)) g.FillEllipse(avSb, 8, 7, 34, 34);
                         string ini = kul.AdSoyad.Length >= 2 ? kul.AdSoyad.Substring(0, 2).ToUpper() : "KA";
@@ -163,7 +163,7 @@ namespace RalroRa
                         }
 
                         Color nameCol = secili ? Color.White : Color.FromArgb(30, 41, 59);
-                        Color roleCol = secili ? Color.FromArgb(224, 242, 254) : (adminMi ? Color.FromArgb(234, 88, 12) : Color.FromArgb(100, 116, 139));
+                        Color roleCol = secili ? Color.FromArgb(224, 242, 254) : (adminMi ? Form1.RenkTuruncu : Color.FromArgb(100, 116, 139));
                         using (Font adF = new Font("Segoe UI", 9f, FontStyle.Bold)) TextRenderer.DrawText(g, kul.AdSoyad, adF, new Rectangle(48, 6, kart.Width - 52, 20), nameCol, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
                         using (Font rolF = new Font("Segoe UI", 7.5f, FontStyle.Bold)) TextRenderer.DrawText(g, adminMi ? "★ YÖNETİCİ" : "● KASİYER", rolF, new Rectangle(48, 25, kart.Width - 52, 16), roleCol, TextFormatFlags.Left);
 
@@ -192,7 +192,7 @@ namespace RalroRa
                 bool sil = t == "⌫ SİL";
                 Color normalBg = tem ? Color.FromArgb(254, 226, 226) : (sil ? Color.FromArgb(254, 243, 199) : Color.White);
                 Color hoverBg = tem ? Color.FromArgb(248, 113, 113) : (sil ? Color.FromArgb(251, 191, 36) : Color.FromArgb(37, 99, 235));
-                Color normalFg = tem ? Color.FromArgb(220, 38, 38) : (sil ? Color.FromArgb(217, 119, 6) : Color.FromArgb(15, 23, 42));
+                Color normalFg = tem ? Form1.RenkKirmizi : (sil ? Color.FromArgb(217, 119, 6) : Color.FromArgb(15, 23, 42));
 
                 Button b = new Button() { Text = t, Dock = DockStyle.Fill, Margin = new Padding(3), BackColor = normalBg, ForeColor = normalFg, Font = new Font("Segoe UI", (tem || sil) ? 9.5f : 13.5f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
                 b.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225); b.FlatAppearance.BorderSize = 1;

@@ -15,7 +15,7 @@ namespace RalroRa
         {
             bool duzenlemeMi = mevcut != null;
             Kur(duzenlemeMi ? "✏️ Veresiye Müşteri Kartını Düzenle" : "📒 Yeni Veresiye Müşteri Kartı Aç", "Müşteri iletişim, adres, limit ve devir bakiye bilgilerini tanımlayın", 620, 620, duzenlemeMi ? Form1.RenkTuruncu : Form1.RenkAktifTab);
-            PnlGovde.BackColor = Color.FromArgb(241, 245, 249);
+            PnlGovde.BackColor = Form1.RenkArkaPlan;
             PnlGovde.Padding = new Padding(18);
 
             string basHarf = "MÜ";

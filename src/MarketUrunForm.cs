@@ -28,7 +28,7 @@ namespace RalroRa
         {
             bool duzenleme = mevcut != null;
             Kur(duzenleme ? "ÜRÜN DÜZENLE" : "YENİ ÜRÜN KARTI", "Ürün bilgilerini girin", 660, 680, duzenleme ? Form1.RenkTuruncu : Form1.RenkAktifTab);
-            PnlGovde.BackColor = Color.FromArgb(241, 245, 249); PnlGovde.Padding = new Padding(14);
+            PnlGovde.BackColor = Form1.RenkArkaPlan; PnlGovde.Padding = new Padding(14);
             var pnlKart = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(16, 10, 16, 10) };
             // The rectangle is drawn to Width-1 and Height-1 so the right and bottom edges of the
             // one-pixel border fall inside the panel.

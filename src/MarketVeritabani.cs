@@ -322,7 +322,7 @@ namespace RalroRa
                 Label lblNot = new Label { Text = "👉 Not: Devam ederseniz borç ve sistem logları limit aşımı raporu olarak kaydedilecektir.", Location = new Point(22, 202), Size = new Size(446, 26), Font = new Font("Segoe UI", 9f, FontStyle.Bold), ForeColor = Color.FromArgb(153, 27, 27), TextAlign = ContentAlignment.MiddleCenter };
                 pnlIcerik.Controls.AddRange(new Control[] { pnlKart, lblNot });
 
-                Panel pnlAlt = new Panel { Dock = DockStyle.Bottom, Height = 66, BackColor = Color.FromArgb(241, 245, 249), Padding = new Padding(22, 11, 22, 11) };
+                Panel pnlAlt = new Panel { Dock = DockStyle.Bottom, Height = 66, BackColor = Form1.RenkArkaPlan, Padding = new Padding(22, 11, 22, 11) };
                 Button btnIptal = new Button { Text = "XIPTAL ET & UYARILI ADİSYONU KAPAT", Location = new Point(22, 11), Size = new Size(215, 44), BackColor = Form1.RenkKirmizi, ForeColor = Color.White, Font = new Font("Segoe UI", 9.5f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
                 btnIptal.FlatAppearance.BorderSize = 0;
                 btnIptal.Click += (s, e) => { devamEdilsinMi = false; frm.Close(); };

@@ -103,7 +103,7 @@ namespace RalroRa
             for (int i = 0; i < gButonlari.Length; i++)
             {
                 var gItem = gButonlari[i];
-                Button btnG = new Button { Text = $"{gItem.Kap}\n({gItem.Kg * urun.SatisFiyati:N2} ₺)", Dock = DockStyle.Fill, Margin = new Padding(3), BackColor = Color.FromArgb(241, 245, 249), ForeColor = Form1.RenkKoyuBar, Font = new Font("Segoe UI", 9F, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
+                Button btnG = new Button { Text = $"{gItem.Kap}\n({gItem.Kg * urun.SatisFiyati:N2} ₺)", Dock = DockStyle.Fill, Margin = new Padding(3), BackColor = Form1.RenkArkaPlan, ForeColor = Form1.RenkKoyuBar, Font = new Font("Segoe UI", 9F, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
                 btnG.FlatAppearance.BorderColor = Color.FromArgb(203, 213, 225);
                 btnG.Click += (s, e) => { txtKg.Text = gItem.Kg.ToString("0.000"); };
                 pnlKgGrid.Controls.Add(btnG, i % 4, i / 4);

@@ -46,7 +46,7 @@ namespace RalroRa
                 }
             };
 
-            var btn = new Button { Text = "✓ ÖDEMEYİ KAYDET VE BORÇTAN DÜŞ", Location = new Point(20, 345), Width = 480, Height = 48, BackColor = Color.FromArgb(234, 88, 12), ForeColor = Color.White, Font = new Font("Segoe UI", 10f, FontStyle.Bold), FlatStyle = FlatStyle.Flat };
+            var btn = new Button { Text = "✓ ÖDEMEYİ KAYDET VE BORÇTAN DÜŞ", Location = new Point(20, 345), Width = 480, Height = 48, BackColor = Form1.RenkTuruncu, ForeColor = Color.White, Font = new Font("Segoe UI", 10f, FontStyle.Bold), FlatStyle = FlatStyle.Flat };
             btn.FlatAppearance.BorderSize = 0;
             btn.Click += (s, e) =>
             {

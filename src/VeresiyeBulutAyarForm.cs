@@ -38,7 +38,7 @@ namespace RalroRa
             TextBox txtUrl = new TextBox { Text = ayarlar.SyncUrl, Left = 135, Top = 20, Width = 290, Font = new Font(TemaRenkleri.AnaFont, 9.5f) };
 
             Label lblCihaz = new Label { Text = Metinler.VeresiyeEkranlariMetinleri.VBA_LBL_CIHAZ_KODU, Left = 20, Top = 62, Width = 110, Font = new Font(TemaRenkleri.AnaFont, 9.5f, FontStyle.Bold) };
-            TextBox txtCihaz = new TextBox { Text = cKod, Left = 135, Top = 60, Width = 290, ReadOnly = true, BackColor = Color.FromArgb(241, 245, 249), Font = new Font(TemaRenkleri.AcikFontAdi, 9.5f, FontStyle.Bold) };
+            TextBox txtCihaz = new TextBox { Text = cKod, Left = 135, Top = 60, Width = 290, ReadOnly = true, BackColor = Form1.RenkArkaPlan, Font = new Font(TemaRenkleri.AcikFontAdi, 9.5f, FontStyle.Bold) };
 
             Label lblAnahtar = new Label { Text = Metinler.VeresiyeEkranlariMetinleri.VBA_LBL_API_ANAHTAR, Left = 20, Top = 102, Width = 110, Font = new Font(TemaRenkleri.AnaFont, 9.5f, FontStyle.Bold) };
             // UseSystemPasswordChar hides the key on screen; Text still holds the plain value.
@@ -52,7 +52,7 @@ namespace RalroRa
                 UseSystemPasswordChar = true
             };
 
-            Button btnKaydet = new Button { Text = Metinler.VeresiyeEkranlariMetinleri.VBA_BTN_KAYDET_BAGLAN, Left = 135, Top = 155, Width = 170, Height = 38, BackColor = Color.FromArgb(22, 163, 74), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font(TemaRenkleri.AnaFont, 9.5f, FontStyle.Bold), Cursor = Cursors.Hand };
+            Button btnKaydet = new Button { Text = Metinler.VeresiyeEkranlariMetinleri.VBA_BTN_KAYDET_BAGLAN, Left = 135, Top = 155, Width = 170, Height = 38, BackColor = Form1.RenkYesil, ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font(TemaRenkleri.AnaFont, 9.5f, FontStyle.Bold), Cursor = Cursors.Hand };
             btnKaydet.FlatAppearance.BorderSize = 0;
             btnKaydet.Click += async (s, e) =>
             {

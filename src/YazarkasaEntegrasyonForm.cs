@@ -28,7 +28,7 @@ namespace RalroRa
             tVkn = new TextBox { Text = varsayilanSoftwareId, Location = new Point(342, 66), Width = 200, Font = new Font("Consolas", 10, FontStyle.Bold) };
 
             var lblMac = new Label { Text = "Bilgisayarın MAC Adresi (HardwareId):", Location = new Point(20, 104), AutoSize = true, Font = new Font("Segoe UI", 8.75f, FontStyle.Bold) };
-            tMac = new TextBox { Text = varsayilanMac, Location = new Point(20, 124), Width = 240, ReadOnly = true, Font = new Font("Consolas", 9.5f, FontStyle.Bold), BackColor = Color.FromArgb(241, 245, 249) };
+            tMac = new TextBox { Text = varsayilanMac, Location = new Point(20, 124), Width = 240, ReadOnly = true, Font = new Font("Consolas", 9.5f, FontStyle.Bold), BackColor = Form1.RenkArkaPlan };
 
             var btnMacYenile = new Button { Text = "🔄 Yenile", Location = new Point(266, 123), Size = new Size(85, 27), BackColor = Color.FromArgb(71, 85, 105), ForeColor = Color.White, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI", 8, FontStyle.Bold), Cursor = Cursors.Hand };
             btnMacYenile.FlatAppearance.BorderSize = 0;
