@@ -172,7 +172,7 @@ namespace RalroRa
             // Writes the log entry before removing anything, so the customer's name and final
             // balance are still available to record.
             bSil.Click += (s, e) => { if (MessageBox.Show("Hesabı silmek istiyor musunuz?\nKişiye ait tüm hesap hareketleri ve detayları silinerek kayıt geri alınamaz hale dönüştürülecek.", "Hesap Sil?", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
-                 string uN = "Bilgi"; MarketVeritabani.LogEkle(uN, $"{musteri.AdSoyad}" + " isimli hesap silindi. [₺:" + $"{musteri.Bakiye:N2} ₺]", "Silme"); 
+                 MarketVeritabani.LogEkle("Bilgi", $"{musteri.AdSoyad}" + " isimli hesap silindi. [₺:" + $"{musteri.Bakiye:N2} ₺]", "Silme"); 
                  // Removes only the entries matching this customer ID, then the customer itself,
                  // saves, and closes the form without reloading.
                  MarketVeritabani.Veri.CariHareketler.RemoveAll(x => x.MusteriID == musteri.ID); MarketVeritabani.Veri.Musteriler.Remove(musteri); MarketVeritabani.Kaydet(); this.Close(); } };
@@ -189,8 +189,8 @@ namespace RalroRa
                 // A cancelled or empty note records nothing. The description keeps both the old
                 // and the new totals for reference.
                 string entryNote = Microsoft.VisualBasic.Interaction.InputBox("Yapılan amprik işlemin koşullarını, ticari hatlarını (Örn: Toptan Mal Teslimi - Talep Mal Alımı) gibi açıklamaları elle ekleyin.", "Gelir Türü: (zorunlu)", "Yeni Alım Ekleme"); if (entryNote == "") return; string dString = $"{entryNote} (₺{m.Bakiye:N2} -> ₺{typedTotal:N2})"; MarketVeritabani.CariHareketEkle(m.ID, m.AdSoyad, "Bakiye Düzeltme", dString, diff, Form1.AktifKullanici.AdSoyad);
-                string logUN = "Borç"; MarketVeritabani.LogEkle(logUN, $"{m.AdSoyad}" + " hesabına " + $"{typedTotal:N2}" + "₺ borç kapatıldı. (Son Durum: " + $"{diff:N2}₺)", "Cari");
-                YenidenYukle(); MessageBox.Show($"{"Cari borç girişi tamamlandı. Son Borç:"} {m.Bakiye:N2} ₺", "-", MessageBoxButtons.OK, MessageBoxIcon.Information); };
+                MarketVeritabani.LogEkle("Borç", $"{m.AdSoyad}" + " hesabına " + $"{typedTotal:N2}" + "₺ borç kapatıldı. (Son Durum: " + $"{diff:N2}₺)", "Cari");
+                YenidenYukle(); MessageBox.Show($"Cari borç girişi tamamlandı. Son Borç: {m.Bakiye:N2} ₺", "-", MessageBoxButtons.OK, MessageBoxIcon.Information); };
 
             dgv.CellDoubleClick += (s, e) => {
                 // Reads the selected row rather than the clicked cell, so a double-click with no
@@ -209,7 +209,7 @@ namespace RalroRa
                     // Recomputes the stored balance and saves before logging and reloading, so the
                     // change is persisted even though the grid refresh happens later.
                     MarketVeritabani.MusteriBakiyesiniYenidenHesapla(m.ID); MarketVeritabani.Kaydet();
-                    string logUN = "Düzenleme"; MarketVeritabani.LogEkle(logUN, $"{m.AdSoyad} hesabında ID:{hr.ID} hareket tutarı {tutar:N2} ₺ olarak güncellendi.", "Cari");
+                    MarketVeritabani.LogEkle("Düzenleme", $"{m.AdSoyad} hesabında ID:{hr.ID} hareket tutarı {tutar:N2} ₺ olarak güncellendi.", "Cari");
                     YenidenYukle();
                 }
             };
@@ -265,7 +265,7 @@ namespace RalroRa
             // balance and saves before logging; the removed entry object is still used in the log
             // text.
             bExcel.Click += (s, e) => { if (dgv.SelectedRows.Count == 0) return; int hid = Convert.ToInt32(dgv.SelectedRows[0].Cells["ID"].Value); var hr=MarketVeritabani.Veri.CariHareketler.FirstOrDefault(x=>x.ID==hid); if(hr!=null){ if(MessageBox.Show($"⚠ {hr.IslemTuru} - {Math.Abs(hr.Tutar):N2} ₺ " + "bu hesap ekstre satırını gerçekten silmek istiyor musunuz??", "Hesap Sil?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) { MarketVeritabani.Veri.CariHareketler.Remove(hr); MarketVeritabani.MusteriBakiyesiniYenidenHesapla(m.ID); MarketVeritabani.Kaydet();
-                 string logUN = "Bilgi"; MarketVeritabani.LogEkle(logUN, $"{m.AdSoyad}" + " hesabı üzerinden " + $"{hr.Tutar:N2}" + "₺ borç silindi. (Hesap Hareketi:" + $"{hr.IslemTuru})", "Silme"); YenidenYukle(); } } };
+                 MarketVeritabani.LogEkle("Bilgi", $"{m.AdSoyad}" + " hesabı üzerinden " + $"{hr.Tutar:N2}" + "₺ borç silindi. (Hesap Hareketi:" + $"{hr.IslemTuru})", "Silme"); YenidenYukle(); } } };
         }
     }
 }
