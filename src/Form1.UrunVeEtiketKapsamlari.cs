@@ -119,7 +119,7 @@ namespace RalroRa
             }
             internal void TopluZam(object s, System.EventArgs e)
             {
-                new MarketZamForm(SeciliUrun()).ShowDialog();Listele();
+                using (var pencere = new MarketZamForm(SeciliUrun())) pencere.ShowDialog();Listele();
             }
             internal void DisaridanAktar(object s, System.EventArgs e)
             {
