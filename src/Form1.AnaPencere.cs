@@ -231,7 +231,7 @@ namespace RalroRa
                         return;
                     }
                 }
-                YazarkasaEntegrasyonForm frmOkc = new YazarkasaEntegrasyonForm();
+                using YazarkasaEntegrasyonForm frmOkc = new YazarkasaEntegrasyonForm();
                 frmOkc.ShowDialog();
                 OkcDurumRozetGuncelle();
             };
@@ -293,7 +293,7 @@ namespace RalroRa
                         return;
                     }
                 }
-                BulutYedekMerkeziForm frmBulut = new BulutYedekMerkeziForm(); 
+                using BulutYedekMerkeziForm frmBulut = new BulutYedekMerkeziForm(); 
                 frmBulut.ShowDialog(); 
                 BulutDurumRozetGuncelle(); 
             };

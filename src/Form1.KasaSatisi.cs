@@ -57,7 +57,7 @@ namespace RalroRa
             if (odemeTuru == "Veresiye")
             {
                 // 1. Müşteri Seçtir (Yeni Pencere)
-                VeresiyeMusteriSecForm frmMusteri = new VeresiyeMusteriSecForm(toplamTutar, posIadeModu);
+                using VeresiyeMusteriSecForm frmMusteri = new VeresiyeMusteriSecForm(toplamTutar, posIadeModu);
                 // Cancelling the picker and confirming it without a selection both abort the sale.
                 // The picker receives the total and the refund flag.
                 if (frmMusteri.ShowDialog() != DialogResult.OK || frmMusteri.SecilenMusteri == null)

@@ -26,7 +26,7 @@ namespace RalroRa
         {
             // Shown modally, so the cashier can't scan into the cart while the price-check kiosk
             // is open; focus then goes back to the barcode box for the next scan.
-            var kiosk = new FiyatGorKioskForm();
+            using var kiosk = new FiyatGorKioskForm();
             kiosk.ShowDialog();
             txtBarkodGiris?.Focus();
         }
@@ -41,7 +41,7 @@ namespace RalroRa
             decimal net = NetSepetTutari();
             // The dialog gets the net amount after the discount, so any split it returns is
             // measured against the same total the screen shows.
-            var dlg = new ParcaliOdemeForm(net);
+            using var dlg = new ParcaliOdemeForm(net);
             // Cancelling the dialog saves nothing and leaves the cart as it is.
             if (dlg.ShowDialog() == DialogResult.OK)
             {
