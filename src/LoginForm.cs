@@ -125,10 +125,8 @@ namespace RalroRa
             void KullanicilariCiz()
             {
                 flpKullanicilar.SuspendLayout();
-                Control[] eskiKartlar = new Control[flpKullanicilar.Controls.Count];
-                flpKullanicilar.Controls.CopyTo(eskiKartlar, 0);
+                foreach (Control eski in flpKullanicilar.Controls.Cast<Control>().ToArray()) eski.Dispose();
                 flpKullanicilar.Controls.Clear();
-                foreach (Control eski in eskiKartlar) eski.Dispose();
                 List<Kullanici> kList = MarketVeritabani.Veri.Kullanicilar;
                 for (int i = 0; i < kList.Count; i++)
                 {
