@@ -235,25 +235,22 @@ namespace RalroRa.Tests
                 using var form = AnaPencere();
                 ZRaporuVerisi();
                 var icerik = SayfaAc(form, "ZRaporu");
-                once = NetToplam(icerik);
-                var zamanlayici = TestOrtami.PencereleriYanitla(null, f =>
+                void GiderDus(string tutar)
                 {
-                    if (f.Text != "Kasa Gider Çıkışı") return;
-                    TestOrtami.TumKontroller(f).OfType<TextBox>().Single(t => t.Text == "100").Text = "75";
-                    Dugme(f, "✓ GİDERİ KASADAN DÜŞ").PerformClick();
-                });
-                Dugme(icerik, va.aff.dW()).PerformClick();
-                zamanlayici.Stop();
+                    var zamanlayici = TestOrtami.PencereleriYanitla(null, f =>
+                    {
+                        if (f.Text != "Kasa Gider Çıkışı") return;
+                        TestOrtami.TumKontroller(f).OfType<TextBox>().Single(t => t.Text == "100").Text = tutar;
+                        Dugme(f, "✓ GİDERİ KASADAN DÜŞ").PerformClick();
+                    });
+                    Dugme(icerik, va.aff.dW()).PerformClick();
+                    zamanlayici.Stop();
+                }
+                once = NetToplam(icerik);
+                GiderDus("75");
                 sonra = NetToplam(icerik);
                 // Binlik ayırıcılı tutar: "1.000" bin liradır.
-                zamanlayici = TestOrtami.PencereleriYanitla(null, f =>
-                {
-                    if (f.Text != "Kasa Gider Çıkışı") return;
-                    TestOrtami.TumKontroller(f).OfType<TextBox>().Single(t => t.Text == "100").Text = "1.000";
-                    Dugme(f, "✓ GİDERİ KASADAN DÜŞ").PerformClick();
-                });
-                Dugme(icerik, va.aff.dW()).PerformClick();
-                zamanlayici.Stop();
+                GiderDus("1.000");
             });
             Assert.StartsWith("NAKİT KASA: 95,00₺", once);
             Assert.StartsWith("NAKİT KASA: 20,00₺", sonra);
