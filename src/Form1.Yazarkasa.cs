@@ -129,7 +129,7 @@ namespace RalroRa
                     SoftwareId = softwareId,
                     HardwareId = hardwareId,
                     SerialNo = veri.HuginSerialNo.Trim(),
-                    AllowUntrustedCertForLocalTest = true
+                    AllowUntrustedCertForLocalTest = false
                 };
 
                 using HuginPcLinkClient huginClient = new HuginPcLinkClient(options);
@@ -222,7 +222,7 @@ namespace RalroRa
                             SoftwareId = softwareId,
                             HardwareId = hardwareId,
                             SerialNo = veri.HuginSerialNo.Trim(),
-                            AllowUntrustedCertForLocalTest = true
+                            AllowUntrustedCertForLocalTest = false
                         };
 
                         using HuginPcLinkClient cancelClient = new HuginPcLinkClient(options);
@@ -284,7 +284,7 @@ namespace RalroRa
                     SoftwareId = !string.IsNullOrWhiteSpace(veri.HuginSoftwareId) ? veri.HuginSoftwareId.Trim() : (veri.MarketVergiNo ?? "").Trim(),
                     HardwareId = !string.IsNullOrWhiteSpace(veri.HuginHardwareId) ? veri.HuginHardwareId.Trim() : HuginDeviceHelper.GetPrimaryMacAddress(),
                     SerialNo = veri.HuginSerialNo.Trim(),
-                    AllowUntrustedCertForLocalTest = true
+                    AllowUntrustedCertForLocalTest = false
                 });
                 await iptalClient.CancelDocumentAsync(belgeNo);
                 _aktifHuginDocumentId = null;

@@ -100,7 +100,7 @@ namespace RalroRa
             int basarili = 0;
             try
             {
-                using var client = new HuginPcLinkClient(new HuginOptions { BaseUrl = tUrl.Text.Trim(), SoftwareId = tVkn.Text.Trim(), HardwareId = string.IsNullOrWhiteSpace(tMac.Text) ? MacGuvenliAl() : tMac.Text.Trim(), SerialNo = tSerial.Text.Trim(), AllowUntrustedCertForLocalTest = true });
+                using var client = new HuginPcLinkClient(new HuginOptions { BaseUrl = tUrl.Text.Trim(), SoftwareId = tVkn.Text.Trim(), HardwareId = string.IsNullOrWhiteSpace(tMac.Text) ? MacGuvenliAl() : tMac.Text.Trim(), SerialNo = tSerial.Text.Trim(), AllowUntrustedCertForLocalTest = false });
                 foreach (var f in ayAy)
                 {
                     try
@@ -137,7 +137,7 @@ namespace RalroRa
             btnEsles.Enabled = false; btnEsles.Text = "⌛ Yazarkasa ile eşleşiliyor...";
             try
             {
-                using var client = new HuginPcLinkClient(new HuginOptions { BaseUrl = url, SoftwareId = sw, HardwareId = mac, AllowUntrustedCertForLocalTest = true });
+                using var client = new HuginPcLinkClient(new HuginOptions { BaseUrl = url, SoftwareId = sw, HardwareId = mac, AllowUntrustedCertForLocalTest = false });
                 var resp = await client.PairAndGetSettingsAsync();
                 string? serial = resp.Data?.SerialNo;
                 if (string.IsNullOrWhiteSpace(serial)) throw new Exception("Yazarkasa serial no dönmedi. Durum: " + resp.Status + " Mesaj: " + resp.Message);
