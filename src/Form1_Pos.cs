@@ -75,7 +75,7 @@ namespace RalroRa
             {
                 Button btnCrp = new Button { Text = carpan.Replace("*", "x"), Size = new Size(46, 34), Margin = new Padding(2, 0, 2, 0), BackColor = Color.FromArgb(226, 232, 240), ForeColor = RenkKoyuBar, Font = new Font("Segoe UI", 8.5f, FontStyle.Bold), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
                 btnCrp.FlatAppearance.BorderSize = 0;
-                btnCrp.Click += (s, e) => { txtBarkodGiris.Text = carpan; txtBarkodGiris.Focus(); txtBarkodGiris.SelectionStart = 2; };
+                btnCrp.Click += (s, e) => { txtBarkodGiris.Text = carpan; txtBarkodGiris.Focus(); txtBarkodGiris.SelectionStart = txtBarkodGiris.Text.Length; };
                 flpCarpanlar.Controls.Add(btnCrp);
             }
             tblGiris.Controls.Add(txtBarkodGiris, 1, 0);

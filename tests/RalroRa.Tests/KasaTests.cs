@@ -53,6 +53,12 @@ namespace RalroRa.Tests
                 Okut(f, "5*");
                 Assert.Single(Sepet(f));
                 Assert.Equal(3m, Sepet(f)[0].Miktar);
+
+                // 10x düğmesinden sonra okutulan barkod imleçte, yıldızın ardına yazılır
+                var t = Alan<TextBox>(f, "txtBarkodGiris");
+                Dugme(f, "10x").PerformClick();
+                t.SelectedText = Ayran; Tus(t, Keys.Enter);
+                Assert.Equal(10m, Sepet(f).Single(k => k.Barkod == Ayran).Miktar);
             });
         }
 
