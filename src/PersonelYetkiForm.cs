@@ -14,7 +14,7 @@ namespace RalroRa
 
             TextBox tKul = Alan(va.aff.pL(), 10, mevcut?.KullaniciAdi ?? va.aff.h());
             TextBox tAd = Alan(va.aff.pl(), 68, mevcut?.AdSoyad ?? va.aff.h());
-            TextBox tSifre = Alan(va.aff.pM(), 126, mevcut?.Sifre ?? va.aff.Hx());
+            TextBox tSifre = Alan(va.aff.pM(), 126, mevcut?.Sifre ?? va.aff.h());
 
             ComboBox cmbRol = new ComboBox { Location = new Point(220, 185), Width = 190, Font = new Font(va.aff.K(), 10), DropDownStyle = ComboBoxStyle.DropDownList };
             cmbRol.Items.AddRange(new object[] { va.aff.dM(), va.aff.hT() });
@@ -34,7 +34,7 @@ namespace RalroRa
 
             Button btnKaydet = AltButonlar(va.aff.pp(), 0, Form1.RenkYesil);
             btnKaydet.Click += (s, e) => {
-                if (string.IsNullOrWhiteSpace(tKul.Text.Trim()) || string.IsNullOrWhiteSpace(tAd.Text.Trim())) return;
+                if (string.IsNullOrWhiteSpace(tKul.Text.Trim()) || string.IsNullOrWhiteSpace(tAd.Text.Trim()) || string.IsNullOrWhiteSpace(tSifre.Text.Trim())) return;
                 if (mevcut == null)
                 {
                     int nid = MarketVeritabani.Veri.Kullanicilar.Count > 0 ? MarketVeritabani.Veri.Kullanicilar.Max(x => x.ID) + 1 : 1;

@@ -13,7 +13,7 @@ namespace RalroRa
 
             TextBox tKul = Alan("Kullanıcı Adı:", 10, mevcut?.KullaniciAdi ?? "");
             TextBox tAd = Alan("Adı Soyadı:", 68, mevcut?.AdSoyad ?? "");
-            TextBox tSifre = Alan("Şifre:", 126, mevcut?.Sifre ?? "1234");
+            TextBox tSifre = Alan("Şifre:", 126, mevcut?.Sifre ?? "");
 
             ComboBox cmbRol = new ComboBox { Location = new Point(220, 185), Width = 190, Font = new Font("Segoe UI", 10), DropDownStyle = ComboBoxStyle.DropDownList };
             cmbRol.Items.AddRange(new object[] { "Kasiyer", "Admin" });
@@ -36,7 +36,7 @@ namespace RalroRa
             Button save = AltButonlar("✓ PERSONELİ KAYDET", 0, Form1.RenkYesil);
             save.Click += (s, e) =>
             {
-                if (string.IsNullOrWhiteSpace(tKul.Text) || string.IsNullOrWhiteSpace(tAd.Text)) return;
+                if (string.IsNullOrWhiteSpace(tKul.Text) || string.IsNullOrWhiteSpace(tAd.Text) || string.IsNullOrWhiteSpace(tSifre.Text)) return;
                 if (mevcut == null)
                 {
                     int yeniId = MarketVeritabani.Veri.Kullanicilar.Count > 0 ? MarketVeritabani.Veri.Kullanicilar.Max(x => x.ID) + 1 : 1;

@@ -272,18 +272,25 @@ namespace RalroRa.Tests
                 Assert.Equal(MarketVeritabani.Veri.Kullanicilar.Count, dgv.Rows.Count);
                 Assert.Contains("Z Raporu", (string)dgv.Rows[0].Cells[4].Value);
 
-                void Kaydet(Form f, string kul, string ad)
+                void Kaydet(Form f, string kul, string ad, string sifre = null)
                 {
                     if (f is not PersonelYetkiForm) return;
                     var kutular = TestOrtami.TumKontroller(f).OfType<TextBox>().ToList();
                     kutular[0].Text = kul; kutular[1].Text = ad;
+                    if (sifre != null) kutular[2].Text = sifre;
                     Dugme(f, "✓ PERSONELİ KAYDET").PerformClick();
                 }
+                // Şifresi yazılmayan yeni personel kaydedilmez (kodda yazılı bir şifreyle açılmaz)
                 var z = TestOrtami.PencereleriYanitla(null, f => Kaydet(f, "ali", "Ali Kaya"));
+                Dugme(icerik, va.aff.Eb()).PerformClick();
+                z.Stop();
+                Assert.DoesNotContain(MarketVeritabani.Veri.Kullanicilar, k => k.KullaniciAdi == "ali");
+                z = TestOrtami.PencereleriYanitla(null, f => Kaydet(f, "ali", "Ali Kaya", "4821"));
                 Dugme(icerik, va.aff.Eb()).PerformClick();
                 z.Stop();
                 var ali = MarketVeritabani.Veri.Kullanicilar.Single(k => k.KullaniciAdi == "ali");
                 Assert.Equal("Kasiyer", ali.Rol);
+                Assert.Equal("4821", ali.Sifre);
                 Assert.Contains(dgv.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells[2].Value == "Ali Kaya");
 
                 SatirSec(dgv, r => (int)r.Cells[0].Value == ali.ID);
