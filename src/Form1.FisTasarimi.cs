@@ -31,11 +31,13 @@ namespace RalroRa
             };
 
             // Right shift by one halves the form width as read while the form is being built.
-            // Subtracting 190, half of the 380 panel width, centres the panel on that point.
+            // Subtracting 190, half of the 380 panel width, centres the panel on that point; anchored
+            // to the top alone, the panel and the two buttons stay centred once the form is maximized.
             Panel pnlFisKagidi = new Panel
             {
                 Size = new Size(380, 496),
                 Location = new Point((frm.Width >> 1) - 190, 70),
+                Anchor = AnchorStyles.Top,
                 BackColor = Color.Empty,
                 BorderStyle = BorderStyle.None
             };
@@ -86,6 +88,7 @@ namespace RalroRa
                 Text = va.aff.kG(),
                 Cursor = Cursors.Hand,
                 Location = new Point((frm.Width >> 1) - 220, 505),
+                Anchor = AnchorStyles.Top,
                 Width = 220,
                 Height = 40,
                 BackColor = Color.White,
@@ -170,6 +173,7 @@ namespace RalroRa
                 Text = va.aff.PY(),
                 Cursor = Cursors.Hand,
                 Location = new Point((frm!.Width >> 1) + 20, 505),
+                Anchor = AnchorStyles.Top,
                 Width = 220,
                 Height = 40,
                 BackColor = Color.White,

@@ -108,7 +108,7 @@ namespace RalroRa.Tests
         [Fact]
         public void Fisler_sayfasi_fisi_alt_not_ve_KDV_ile_yazicisina_dogrudan_basar()
         {
-            var bas = DateTime.Now; var yaziciPencereleri = new List<string>();
+            var bas = DateTime.Now; var yaziciPencereleri = new List<string>(); (int kagit, int yazdir) kaymalar = (99, -1);
             CariAdimlari.Sayfada("Fisler", v =>
             {
                 UcUrun(v); v.FisAltNotu = "Yine bekleriz"; v.FisteKdvGoster = true; v.FisDirektBas = true;
@@ -117,7 +117,14 @@ namespace RalroRa.Tests
                 fis.Kalemler.Add(new SepetKalemi { UrunAdi = "Tam Yağlı Beyaz Peynir 1 kg", Miktar = 1, BirimFiyat = 100m, SatisKdvOrani = 10 });
                 v.SatisFisleri.Add(fis);
             }, f => CariAdimlari.Dugme(f, "🖨️ Bilgi Fişi Bas").PerformClick(),
-                p => FisiYazdir(p, yaziciPencereleri));
+                p =>
+                {
+                    // Ekranı dolduran önizlemede fiş ve yazdır düğmesi ortada, ekranın içinde kalır
+                    if (p.Text == "Es") { p.Width = 1600; var kagit = p.Controls.OfType<Panel>().Single(); kaymalar = (kagit.Left + kagit.Width / 2 - p.ClientSize.Width / 2, CariAdimlari.Dugme(p, "kG").Left); }
+                    FisiYazdir(p, yaziciPencereleri);
+                });
+            Assert.InRange(kaymalar.kagit, -10, 10);
+            Assert.True(kaymalar.yazdir > 0);
             Assert.Empty(yaziciPencereleri); // doğrudan basım
             string pdf = BasilanPdfMetni(bas);
             foreach (var s in new[] { "DENEME MARKET", "LyF-000042", "LZKasa Bir", "lANakit", "Kahve 100 g", "2cCAdetlC64,5cdlb20aP", "129,0cd",
