@@ -68,9 +68,9 @@ namespace RalroRa
             decimal diger = sonTahsilat - (nakitTahsilat + kartTahsilat + havaleTahsilat);
             if (diger > 0) nakitTahsilat += diger;
 
-            // A separate list holding the same current-account movements; supplier movements are
-            // appended to this list, not to the collections list.
-            var giderHarici = MarketVeritabani.Veri.CariHareketler.Where(x => x.Tarih >= dt1 && x.Tarih <= dt2).ToList();
+            // A separate list holding only the till expense movements of the period; supplier
+            // movements are appended to this list, not to the collections list.
+            var giderHarici = MarketVeritabani.Veri.CariHareketler.Where(x => x.Tarih >= dt1 && x.Tarih <= dt2 && x.IslemTuru == "Kasa Gider Çıkışı").ToList();
             // Supplier movements whose description contains "[IADE-MAL]" are not treated as
             // expenses.
             foreach (var tOdeme in MarketVeritabani.Veri.ToptanciHareketleri.Where(x => x.Tarih >= dt1 && x.Tarih <= dt2 && !x.Aciklama.Contains("[IADE-MAL]")).ToList())
