@@ -86,13 +86,13 @@ namespace RalroRa
                 Veri.Urunler.Add(new MarketUrun { ID = 4, Barkod = "8690004", Kategori = "TEMEL GIDA", UrunAdi = "Çaykur Tiryaki Çayı 1 Kg", Birim = "Paket", AlisFiyati = 135m, SatisFiyati = 175m, StokMiktari = 40 });
             }
 
-            if (Veri.Musteriler.Count == 0)
+            if (!okunamadi && Veri.Musteriler.Count == 0)
             {
                 Veri.Musteriler.Add(new VeresiyeMusteri { ID = 1, AdSoyad = "Ahmet Yılmaz", Telefon = "0500 000 00 00", AdresNot = "Mahalle Sakinleri", Bakiye = 450.00m });
                 CariHareketEkle(1, "Ahmet Yılmaz", "Açılış Devir Borcu", "Devreden Bakiye", 450.00m, "Mağaza Yöneticisi");
             }
 
-            if (Veri.Toptancilar.Count == 0)
+            if (!okunamadi && Veri.Toptancilar.Count == 0)
             {
                 Veri.Toptancilar.Add(new Toptanci { ID = 1, FirmaAdi = "Mavi Bilişim A.Ş.", Yetkili = "Kemal Bey (Plasiyer)", Telefon = "0500 000 00 00", Notlar = "Salı ve Cuma", Borcumuz = 8500.00m });
                 ToptanciHareketEkle(1, "Mavi Bilişim A.Ş.", "Açılış Devir Borcu", "Devreden Bakiye", 8500.00m);
@@ -104,7 +104,7 @@ namespace RalroRa
         public static void CariHareketEkle(int musId, string musAdi, string tur, string aciklama, decimal tutar, string kasiyer)
         {
             int id = Veri.CariHareketler.Count > 0 ? Veri.CariHareketler.Max(x => x.ID) + 1 : 1;
-            bool isTahsilat = tur.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || tur.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase) || tur.Contains("Ödeme", StringComparison.OrdinalIgnoreCase);
+            bool isTahsilat = tur.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || tur.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) || tur.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase) || tur.Contains("Ödeme", StringComparison.OrdinalIgnoreCase) || tur.Contains("Havale", StringComparison.OrdinalIgnoreCase);
             decimal normalizedTutar = (tur.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) || tur.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase)) ? tutar : (isTahsilat ? -Math.Abs(tutar) : Math.Abs(tutar));
             Veri.CariHareketler.Add(new CariHareket { ID = id, MusteriID = musId, MusteriAdi = musAdi, Tarih = DateTime.Now, IslemTuru = tur, Aciklama = aciklama, Tutar = normalizedTutar, KasiyerAdi = kasiyer });
             if (musId > 0) MusteriBakiyesiniYenidenHesapla(musId);
@@ -118,7 +118,7 @@ namespace RalroRa
             decimal toplamBakiye = 0m;
             foreach (var h in musHareketleri)
             {
-                bool isTahsilat = h.IslemTuru.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Ödeme", StringComparison.OrdinalIgnoreCase);
+                bool isTahsilat = h.IslemTuru.Contains("Tahsilat", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Fiş İadesi", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Veresiye İade", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Ödeme", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Havale", StringComparison.OrdinalIgnoreCase);
                 if (h.IslemTuru.Contains("Düzeltme", StringComparison.OrdinalIgnoreCase) || h.IslemTuru.Contains("Mutabakat", StringComparison.OrdinalIgnoreCase)) toplamBakiye += h.Tutar;
                 else if (isTahsilat) toplamBakiye -= Math.Abs(h.Tutar);
                 else toplamBakiye += Math.Abs(h.Tutar); 
