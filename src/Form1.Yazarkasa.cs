@@ -80,7 +80,8 @@ namespace RalroRa
         {
             MarketVeriDeposu veri = MarketVeritabani.Veri;
 
-            if (!veri.YazarkasaAktif)
+            // İade modundaki satış yazarkasaya satış belgesi olarak gönderilmez (bekleyen fişler de iadeleri atlar).
+            if (!veri.YazarkasaAktif || posIadeModu)
                 return true;
 
             bool hugintypeKart =

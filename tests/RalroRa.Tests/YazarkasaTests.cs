@@ -66,9 +66,18 @@ namespace RalroRa.Tests
                 Assert.Contains(gorulen, g => g.StartsWith("Başarılı"));
                 Assert.DoesNotContain(gorulen, g => g.StartsWith("Hugin"));
                 Assert.Contains(gorulen, g => g.StartsWith("Yazar Kasa Fiş Onayı") && g.Contains("Uygulama cihaza aşağıdaki değerleri gönderir:"));
-            });
 
-            var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri);
+                // İade modundaki satış yazarkasaya satış belgesi olarak gitmez
+                typeof(Form1).GetField("posIadeModu", Gizli).SetValue(form, true);
+                typeof(Form1).GetMethod("SepeteUrunEkle", Gizli).Invoke(form, new object[] { MarketVeritabani.Veri.Urunler[0], 1m });
+                z = TestOrtami.PencereleriYanitla(gorulen);
+                typeof(Form1).GetMethod("PosSatisTamamla", Gizli).Invoke(form, new object[] { "Nakit" });
+                Bekle(() => gorulen.Count(g => g.StartsWith("Başarılı")) == 2);
+                z.Stop();
+            });
+            Assert.Contains(MarketVeritabani.Veri.SatisFisleri, f => f.IadeMi);
+
+            var fis = Assert.Single(MarketVeritabani.Veri.SatisFisleri, f => !f.IadeMi);
             Assert.True(fis.OkcGonderildiMi);
             string tutar = fis.ToplamTutar.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
             Assert.True(fis.ToplamTutar > 0);
