@@ -1,7 +1,7 @@
 /*
  * Builds the sales report for the chosen date and time window from the in-memory data in
  * MarketVeritabani.Veri and shows it in the summary cards, two grids and three labels. Receipts
- * are totalled by payment type. Current-account movements are split into collection types by
+ * are totalled by payment type. Current-account collections are split into collection types by
  * keywords in their transaction type. Supplier movements are merged into an expense list unless a
  * matching movement already exists. The totals are kept in form fields such as sonCiro and
  * sonNetKasa, and every grid and card panel is cleared first, so calling the method again redraws
@@ -31,9 +31,10 @@ namespace RalroRa
             // day; "08:30" gives that day at 08:30.
             if (TimeSpan.TryParse(cmbBasSaat.Text, out TimeSpan bs)) dt1 = dt1.Add(bs);
             DateTime dt2 = dtpBit.Value.Date;
-            // If the end time text does not parse, the end falls back to 23:59:59, so the whole
-            // end day is covered.
-            if (TimeSpan.TryParse(cmbBitSaat.Text, out TimeSpan bt)) dt2 = dt2.Add(bt);
+            // The end minute is covered to its last second ("18:59" gives 18:59:59). If the end
+            // time text does not parse, the end falls back to 23:59:59, so the whole end day is
+            // covered.
+            if (TimeSpan.TryParse(cmbBitSaat.Text, out TimeSpan bt)) dt2 = dt2.Add(bt).AddSeconds(59);
             else dt2 = dt2.AddHours(23).AddMinutes(59).AddSeconds(59);
 
             // Materialised once, so the sums below and the product breakdown all read the same
@@ -45,7 +46,9 @@ namespace RalroRa
             sonVeresiyeSatis = satislar.Sum(x => x.VeresiyeTutar);
             sonCiro = sonNakitSatis + sonKartSatis + sonVeresiyeSatis;
 
-            var tahsilatCariHareketleri = MarketVeritabani.Veri.CariHareketler.Where(x => x.Tarih >= dt1 && x.Tarih <= dt2).ToList();
+            // Only collections, payments and transfers count; credit sales, expenses and
+            // corrections are not money received.
+            var tahsilatCariHareketleri = MarketVeritabani.Veri.CariHareketler.Where(x => x.Tarih >= dt1 && x.Tarih <= dt2 && ((x.IslemTuru ?? "").Contains("Tahsilat") || (x.IslemTuru ?? "").Contains("Ödeme") || (x.IslemTuru ?? "").Contains("Havale")) && !(x.IslemTuru ?? "").Contains("Düzeltme")).ToList();
             // Absolute values are used, so a movement counts toward collections the same way
             // whether it is stored as positive or negative.
             sonTahsilat = tahsilatCariHareketleri.Sum(x => Math.Abs(x.Tutar));
