@@ -255,6 +255,7 @@ namespace RalroRa
                     if (guncellenen > 0 || eklenen > 0)
                     {
                         MarketVeritabani.Kaydet();
+                        dgv.Rows.Clear(); // aktarılan satırlar ikinci onayda stoğa yeniden eklenmez
                         MessageBox.Show($"Aktarım tamamlandı!\n• Güncellenen ürün: {guncellenen}\n• Yeni açılıp eklenen ürün: {eklenen}", "Aktarım Tamam", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;
                     }

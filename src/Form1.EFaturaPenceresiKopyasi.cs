@@ -400,6 +400,7 @@ namespace RalroRa
                     if (guncellenen > 0 || eklenen > 0)
                     {
                         MarketVeritabani.Kaydet();
+                        dgv.Rows.Clear(); // aktarılan satırlar ikinci onayda stoğa yeniden eklenmez
                         MessageBox.Show(va.aff.sx() + guncellenen + va.aff.sY() + eklenen, va.aff.sy(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     else MessageBox.Show(va.aff.sZ(), va.aff.Lp(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -447,9 +448,9 @@ namespace RalroRa
 
                 foreach (var kalem in fatura.Kalemler)
                 {
-                    // Rows are added in list order, which keeps row i aligned with
-                    // fatura.Kalemler[i] for the index loop in the confirm handler.
-                    dgvKalem.Rows.Add(false, kalem.Barkod, kalem.UrunAdi, kalem.Miktar, kalem.AlisFiyat);
+                    // Each row carries its invoice line in Tag, so the confirm handler still finds
+                    // the right line after the grid is sorted by a column header.
+                    dgvKalem.Rows[dgvKalem.Rows.Add(false, kalem.Barkod, kalem.UrunAdi, kalem.Miktar, kalem.AlisFiyat)].Tag = kalem;
                 }
 
                 dgvKalem.CellDoubleClick += (sDlgv, eDlgv) =>
@@ -488,13 +489,12 @@ namespace RalroRa
                     dgvKalem.CommitEdit(DataGridViewDataErrorContexts.Commit);
                     
                     // Tüm tabloyu tarayıp işaretlenmiş fatura kalemlerini topla
-                    for (int i = 0; i < dgvKalem.Rows.Count && i < fatura.Kalemler.Count; i++)
+                    for (int i = 0; i < dgvKalem.Rows.Count; i++)
                     {
-                        // The loop stops at the shorter of the row count and the line count, so a
-                        // mismatch cannot index past fatura.Kalemler.
+                        // The line comes from the row's Tag, so a row without one is skipped.
                         var cellVal = dgvKalem.Rows[i].Cells[va.aff.ja()].Value;
                         bool secili = (cellVal is bool b) && b;
-                        if (secili) sonuc.Add(fatura.Kalemler[i]);
+                        if (secili && dgvKalem.Rows[i].Tag is FaturaSatirDto kalem) sonuc.Add(kalem);
                     }
 
                     // With nothing checked, the window stays open and the result stays empty, so

@@ -122,9 +122,10 @@ namespace RalroRa.Tests
                 k.FiyatlariHesapla();
                 TestOrtami.PencereleriYanitla(gorulenler);
                 k.StogaAktar(null, EventArgs.Empty);
+                k.StogaAktar(null, EventArgs.Empty); // ikinci onay aktarılmış satırları yeniden eklemez
             });
 
-            Assert.Contains(gorulenler, g => g.StartsWith("Aktarım Tamam"));
+            Assert.Single(gorulenler, g => g.StartsWith("Aktarım Tamam"));
             var ayran = veri.Urunler.Single(u => u.Barkod == "8690000000010");
             Assert.Equal(144m, ayran.StokMiktari);
             Assert.Equal(7.75m, ayran.AlisFiyati);
