@@ -333,9 +333,8 @@ namespace RalroRa
                 btnTabloyuOnayla.FlatAppearance.BorderSize = 0;
 
                 // Applies every grid row to the product list. A row updates the first product with
-                // the same barcode or adds a new one. The grid is not cleared, so pressing the
-                // button again applies the same rows a second time and adds the quantities once
-                // more.
+                // the same barcode or adds a new one. After a save the grid is cleared, so pressing
+                // the button again does not add the same quantities once more.
                 btnTabloyuOnayla.Click += (s, e) =>
                 {
                     int guncellenen = 0;
